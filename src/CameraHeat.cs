@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CameraHeat : MonoBehaviour
+{
+    public GameObject heatEffect;
+    public GameObject volumetricEffect;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ForceCameraDrawDistance : MonoBehaviour
+{
+    public float drawDistance = 5000f;
+
+    void Update()
+    {
+        Camera.main.farClipPlane = drawDistance;
+    }
+}

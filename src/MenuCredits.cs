@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class MenuCredits : MonoBehaviour
+{
+    public PauseMenu pm;
+
+    public Transform credits;
+
+    private float t;
+
+    private void Update()
+    {
+        pm.SetFakeMarbleOn(on: false);
+        if (t > 0.1f)
+        {
+            credits.gameObject.SetActive(value: true);
+        }
+        float num = t / 60f;
+        credits.localPosition = new Vector3(0f, -17f + 29f * num, 2f);
+        t += Time.unscaledDeltaTime;
+    }
+
+    private void OnDisable()
+    {
+        ResetCredits();
+    }
+
+    public void ResetCredits()
+    {
+        pm.SetFakeMarbleOn(on: true);
+        credits.gameObject.SetActive(value: false);
+        t = 0f;
+    }
+}

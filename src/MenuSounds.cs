@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class MenuSounds : MonoBehaviour
+{
+    public static MenuSounds instance;
+
+    public void Start()
+    {
+        instance = this;
+    }
+}

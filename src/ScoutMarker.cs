@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ScoutMarker : MonoBehaviour
+{
+    public ScoutMarker successor;
+    public float secondsToNext;
+}

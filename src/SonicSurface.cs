@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SonicSurface : MonoBehaviour
+{
+    public SonicMaterial material;
+    public bool isForceField;
+}
