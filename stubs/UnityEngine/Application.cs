@@ -1,0 +1,127 @@
+// Stand-in for UnityEngine's Application, Debug, Cursor, Screen and ScreenCapture (the Unity engine
+// is not here). The data paths are folders a host can point elsewhere (EngineHost); Quit ends the
+// loop after OnApplicationQuit; Debug writes to standard error and to EngineHost.log.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        public static string persistentDataPath
+        {
+            get
+            {
+                Directory.CreateDirectory(EngineHost.persistentDataPath);
+                return EngineHost.persistentDataPath;
+            }
+        }
+
+        public static string dataPath
+        {
+            get { return EngineHost.dataPath; }
+        }
+
+        public static string streamingAssetsPath
+        {
+            get { return Path.Combine(EngineHost.dataPath, "StreamingAssets"); }
+        }
+
+        public static void Quit()
+        {
+            EngineHost.RequestQuit();
+        }
+    }
+
+    public static class Debug
+    {
+        private static void Write(string kind, object message)
+        {
+            string line = kind + message;
+            EngineHost.log.Add(line);
+            Console.Error.WriteLine(line);
+        }
+
+        public static void Log(object message)
+        {
+            Write("", message);
+        }
+
+        public static void LogWarning(object message)
+        {
+            Write("warning: ", message);
+        }
+
+        public static void LogError(object message)
+        {
+            Write("error: ", message);
+        }
+
+        public static void LogException(Exception exception)
+        {
+            Write("exception: ", exception);
+        }
+    }
+
+    public enum CursorLockMode
+    {
+        None,
+        Locked,
+        Confined
+    }
+
+    public enum CursorMode
+    {
+        Auto,
+        ForceSoftware
+    }
+
+    public static class Cursor
+    {
+        public static CursorLockMode lockState;
+        public static bool visible = true;
+        internal static Texture2D texture;
+
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
+        {
+            Cursor.texture = texture;
+        }
+    }
+
+    public enum FullScreenMode
+    {
+        ExclusiveFullScreen,
+        FullScreenWindow,
+        MaximizedWindow,
+        Windowed
+    }
+
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+        public int refreshRate { get; set; }
+
+        public override string ToString()
+        {
+            return width + " x " + height + " @ " + refreshRate + "Hz";
+        }
+    }
+
+    public static class Screen
+    {
+        internal static Resolution current = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        internal static FullScreenMode mode = FullScreenMode.FullScreenWindow;
+
+        internal static int width
+        {
+            get { return current.width; }
+        }
+
+        internal static int height
+        {
+            get { return current.height; }
+        }
+    }
+}
