@@ -111,8 +111,24 @@ namespace UnityEngine
 
     public static class Screen
     {
-        internal static Resolution current = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        private static readonly Resolution[] available =
+        {
+            new Resolution { width = 1280, height = 720, refreshRate = 60 },
+            new Resolution { width = 1600, height = 900, refreshRate = 60 },
+            new Resolution { width = 1920, height = 1080, refreshRate = 60 },
+            new Resolution { width = 2560, height = 1440, refreshRate = 60 }
+        };
+        internal static Resolution current = available[2];
         internal static FullScreenMode mode = FullScreenMode.FullScreenWindow;
+
+        static Screen()
+        {
+            EngineHost.ResetHooks += () =>
+            {
+                current = available[2];
+                mode = FullScreenMode.FullScreenWindow;
+            };
+        }
 
         internal static int width
         {
@@ -122,6 +138,29 @@ namespace UnityEngine
         internal static int height
         {
             get { return current.height; }
+        }
+
+        /// <summary>The modes of a plausible monitor (nothing is shown), smallest first.</summary>
+        public static Resolution[] resolutions
+        {
+            get { return (Resolution[])available.Clone(); }
+        }
+
+        public static Resolution currentResolution
+        {
+            get { return current; }
+        }
+
+        public static FullScreenMode fullScreenMode
+        {
+            get { return mode; }
+            set { mode = value; }
+        }
+
+        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
+        {
+            current = new Resolution { width = width, height = height, refreshRate = current.refreshRate };
+            mode = fullscreenMode;
         }
     }
 }

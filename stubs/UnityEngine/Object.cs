@@ -206,6 +206,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             Component component = (Component)Activator.CreateInstance(type);
+            ObjectCopier.InitializeSerializedFields(component);
             component.owner = this;
             components.Add(component);
             EngineHost.ComponentAdded(component);
@@ -454,7 +455,9 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject
         {
-            return (T)Activator.CreateInstance(typeof(T));
+            T created = (T)Activator.CreateInstance(typeof(T));
+            ObjectCopier.InitializeSerializedFields(created);
+            return created;
         }
     }
 }

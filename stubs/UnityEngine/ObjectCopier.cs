@@ -62,6 +62,40 @@ namespace UnityEngine
                 || type.Assembly == typeof(Object).Assembly || type.IsDefined(typeof(SerializableAttribute), false);
         }
 
+        /// <summary>Unity never leaves a serialized field null: strings start empty, arrays and lists empty, [Serializable] objects made.</summary>
+        internal static void InitializeSerializedFields(object target, int depth = 0)
+        {
+            if (depth > 7)
+            {
+                return;
+            }
+            foreach (FieldInfo field in SerializedFields(target.GetType()))
+            {
+                if (field.DeclaringType.Assembly == typeof(Object).Assembly || field.GetValue(target) != null)
+                {
+                    continue;
+                }
+                Type type = field.FieldType;
+                if (type == typeof(string))
+                {
+                    field.SetValue(target, "");
+                }
+                else if (type.IsArray)
+                {
+                    field.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
+                }
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) || type.IsClass && !typeof(Object).IsAssignableFrom(type) && !type.IsAbstract)
+                {
+                    object value = Activator.CreateInstance(type, true);
+                    field.SetValue(target, value);
+                    if (!(value is IList))
+                    {
+                        InitializeSerializedFields(value, depth + 1);
+                    }
+                }
+            }
+        }
+
         internal static object CopyValue(object value, Dictionary<Object, Object> map)
         {
             if (value == null)

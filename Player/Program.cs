@@ -1,0 +1,48 @@
+// The start: builds the game's first scene in code, as Unity's scene file would, and runs the
+// frame loop of the engine stand-in at 60 frames a second, one step at a time. A step "KEY:N"
+// holds KEY (a Unity key name; "KEY+KEY:N" holds several) for N frames, a bare "N" runs N frames
+// with nothing held; after each step one line tells the frame, the scene and its state.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        List<string> steps = new List<string>();
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--data" && i + 1 < args.Length)
+            {
+                EngineHost.persistentDataPath = args[++i];
+            }
+            else
+            {
+                steps.Add(args[i]);
+            }
+        }
+
+        Scenes.Register();
+        EngineHost.StartScene(Scenes.title);
+        foreach (string step in steps)
+        {
+            int split = step.LastIndexOf(':');
+            string count = split < 0 ? step : step.Substring(split + 1);
+            if (!int.TryParse(count, out int frames) || frames < 0)
+            {
+                Console.Error.WriteLine("A step is KEY:N, KEY+KEY:N or N (frames); not \"" + step + "\".");
+                return 2;
+            }
+            EngineHost.Hold(split < 0 ? new string[0] : step.Substring(0, split).Split('+'));
+            EngineHost.Frames(frames);
+            Console.WriteLine("frame " + Time.frameCount + "  scene " + SceneManager.GetActiveScene().name + "  " + Scenes.Describe());
+            if (EngineHost.hasQuit)
+            {
+                break;
+            }
+        }
+        return 0;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class QuitTheGame : MonoBehaviour
+{
+    public static void QuitGameStatic()
+    {
+        Application.Quit();
+    }
+}

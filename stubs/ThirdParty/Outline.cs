@@ -1,0 +1,12 @@
+// Stand-in for the Quick Outline asset (not here): the outline component holds its colour and width;
+// nothing is drawn.
+using UnityEngine;
+
+public class Outline : MonoBehaviour
+{
+    private Color outlineColor = Color.white;
+    private float outlineWidth = 2f;
+
+    public Color OutlineColor { get { return outlineColor; } set { outlineColor = value; } }
+    public float OutlineWidth { get { return outlineWidth; } set { outlineWidth = value; } }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Every test starts from a fresh engine, an empty scene and its own data folder.</summary>
+public abstract class EngineTest : IDisposable
+{
+    protected readonly string dataFolder;
+
+    protected EngineTest()
+    {
+        dataFolder = Path.Combine(Path.GetTempPath(), "marble-tests", Guid.NewGuid().ToString("N"));
+        EngineHost.persistentDataPath = Path.Combine(dataFolder, "persistent");
+        EngineHost.dataPath = Path.Combine(dataFolder, "data");
+        EngineHost.Reset();
+        SaveSystem.SetSaveNumber(0);
+        EngineHost.StartScene("test");
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        if (Directory.Exists(dataFolder))
+        {
+            Directory.Delete(dataFolder, true);
+        }
+    }
+
+    protected string SaveFile(int number = 0)
+    {
+        return Path.Combine(EngineHost.persistentDataPath, "saveData" + number + ".dat");
+    }
+}
