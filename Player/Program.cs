@@ -24,6 +24,9 @@ public static class Program
             }
         }
 
+        EngineHost.logFile = System.IO.Path.Combine(Application.persistentDataPath, "Player.log");
+        System.IO.File.WriteAllText(EngineHost.logFile, "");
+        EngineHost.SetMousePosition(new Vector3(Screen.currentResolution.width / 2, Screen.currentResolution.height / 2, 0));
         Scenes.Register();
         EngineHost.StartScene(Scenes.title);
         foreach (string step in steps)

@@ -851,7 +851,7 @@ public class MarbleControl : MonoBehaviour
             else
             {
                 if (!Physics.Raycast(transform.position + gravityDirection * 0.2f,
-                    gravityDirection, out hit, 0.1f, ~2048))
+                    gravityDirection, out RaycastHit hit, 0.1f, ~2048))
                 {
                     Quaternion r = camera.transform.rotation * Quaternion.Euler(90, 0, 0);
                     float rot_diff = Quaternion.Angle(rigidbody.rotation, r);

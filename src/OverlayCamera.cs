@@ -75,7 +75,7 @@ public class OverlayCamera : MonoBehaviour
                     gameIsPaused = true;
                     pauseMenu.gameObject.SetActive(true);
                     pauseMenu.OpenMenu("");
-                    InputSystem.SetInMenu(inMenu: true);
+                    InputSystem.SetInMenu(isInMenu: true);
                     FindObjectOfType<MarbleCamera>()?.UpdatePortalOverlayVisibility();
                     Cursor.lockState = CursorLockMode.None;
                     Cursor.visible = true;
@@ -96,7 +96,7 @@ public class OverlayCamera : MonoBehaviour
     {
         pauseMenu.gameObject.SetActive(true);
         pauseMenu.OpenMenu(menuName);
-        InputSystem.SetInMenu(inMenu: true);
+        InputSystem.SetInMenu(isInMenu: true);
         Cursor.lockState = CursorLockMode.None;
         Cursor.visible = true;
         displayDarkBackground2 = true;
@@ -112,7 +112,7 @@ public class OverlayCamera : MonoBehaviour
         pauseMenu.CloseMenu();
         pauseMenu.gameObject.SetActive(value: false);
         gameIsPaused = false;
-        InputSystem.SetInMenu(inMenu: false);
+        InputSystem.SetInMenu(isInMenu: false);
         FindObjectOfType<MarbleCamera>()?.UpdatePortalOverlayVisibility();
         Cursor.lockState = CursorLockMode.Locked;
         Cursor.visible = false;

@@ -59,7 +59,7 @@ public class PauseMenu : MonoBehaviour
 
     private void OpenMenuAfter()
     {
-        fakeMarble = UnityEngine.Object.Instantiate(marbleModel, base.transform, worldPositionStays: true);
+        fakeMarble = UnityEngine.Object.Instantiate(marbleModel, base.transform, instantiateInWorldSpace: true);
         SetLayerRecursively(fakeMarble, LayerMask.NameToLayer("UI"));
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's Application, Debug, Cursor, Screen and ScreenCapture (the Unity engine
 // is not here). The data paths are folders a host can point elsewhere (EngineHost); Quit ends the
-// loop after OnApplicationQuit; Debug writes to standard error and to EngineHost.log.
+// loop after OnApplicationQuit; Debug writes to EngineHost.log and the host's log file.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,7 +40,10 @@ namespace UnityEngine
         {
             string line = kind + message;
             EngineHost.log.Add(line);
-            Console.Error.WriteLine(line);
+            if (EngineHost.logFile != null)
+            {
+                File.AppendAllText(EngineHost.logFile, line + Environment.NewLine);
+            }
         }
 
         public static void Log(object message)

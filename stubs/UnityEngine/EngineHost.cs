@@ -58,6 +58,9 @@ namespace UnityEngine
         /// <summary>Every line Debug wrote, for a host to read.</summary>
         public static readonly List<string> log = new List<string>();
 
+        /// <summary>A file Debug also appends its lines to (Unity's player log); none when null.</summary>
+        public static string logFile;
+
         private static string DefaultDataPath(string variable, string folder)
         {
             string path = Environment.GetEnvironmentVariable(variable);

@@ -1,0 +1,5 @@
+//Told by the marble at the end of every respawn (MarbleControl.RegisterRespawn)
+public interface HasOnRespawn
+{
+    void OnRespawn();
+}
