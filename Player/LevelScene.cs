@@ -1,5 +1,5 @@
-// The first level, "splitcomplex", as the game puts a level together: its managers first (the
-// save system wakes before everything else), then the main camera, the overlay with the HUD and the
+// The first level, "splitcomplex", as the game puts a level together: its managers first, then the
+// main camera, the overlay with the HUD and the
 // pause menu, the marble with its powers, and a floor to roll on. There is no art: renderers get
 // blank materials and sounds are silent clips of a set length.
 using System.Collections.Generic;

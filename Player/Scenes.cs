@@ -12,6 +12,9 @@ public static class Scenes
 
     public static void Register()
     {
+        //The project's script execution order: the save system loads the level once every other script
+        //is awake (the Saveables set themselves up in Awake, then Load restores them)
+        EngineHost.SetExecutionOrder(typeof(SaveSystem), 100);
         EngineHost.RegisterScene(title, BuildTitle);
         EngineHost.RegisterScene(loading, BuildLoading);
         EngineHost.RegisterScene(firstLevel, LevelScene.Build);

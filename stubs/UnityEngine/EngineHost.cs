@@ -29,6 +29,7 @@ namespace UnityEngine
         private static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
         private static readonly List<Object> pendingDestroys = new List<Object>();
         private static readonly List<MonoBehaviour> pendingAwakes = new List<MonoBehaviour>();
+        private static readonly Dictionary<Type, int> executionOrder = new Dictionary<Type, int>();
         private static readonly Dictionary<(Type, string), MethodInfo> messageCache = new Dictionary<(Type, string), MethodInfo>();
         private static int buildDepth;
         private static int prefabDepth;
@@ -71,6 +72,28 @@ namespace UnityEngine
             return path;
         }
 
+        /// <summary>Unity's Script Execution Order (a project setting): scripts of a lower order get each message first; 0 by default.</summary>
+        public static void SetExecutionOrder(Type type, int order)
+        {
+            executionOrder[type] = order;
+        }
+
+        private static int OrderOf(MonoBehaviour behaviour)
+        {
+            return executionOrder.TryGetValue(behaviour.GetType(), out int order) ? order : 0;
+        }
+
+        private static void Register(MonoBehaviour behaviour)
+        {
+            int order = OrderOf(behaviour);
+            int index = behaviours.Count;
+            while (index > 0 && OrderOf(behaviours[index - 1]) > order)
+            {
+                index--;
+            }
+            behaviours.Insert(index, behaviour);
+        }
+
         /// <summary>Registers the code that fills a scene when it loads (by name).</summary>
         public static void RegisterScene(string name, Action build)
         {
@@ -106,7 +129,7 @@ namespace UnityEngine
             }
             if (buildDepth == 0)
             {
-                List<MonoBehaviour> queued = new List<MonoBehaviour>(pendingAwakes);
+                List<MonoBehaviour> queued = new List<MonoBehaviour>(System.Linq.Enumerable.OrderBy(pendingAwakes, OrderOf));
                 pendingAwakes.Clear();
                 foreach (MonoBehaviour behaviour in queued)
                 {
@@ -143,6 +166,7 @@ namespace UnityEngine
             }
             activeScene = new SceneData { name = "" };
             sceneBuilders.Clear();
+            executionOrder.Clear();
             behaviours.Clear();
             invokes.Clear();
             pendingDestroys.Clear();
@@ -399,7 +423,7 @@ namespace UnityEngine
         {
             if (component is MonoBehaviour behaviour)
             {
-                behaviours.Add(behaviour);
+                Register(behaviour);
                 if (component.owner.scene != null && component.owner.activeInHierarchy)
                 {
                     if (buildDepth > 0)
@@ -641,7 +665,7 @@ namespace UnityEngine
             {
                 if (copied is MonoBehaviour behaviour)
                 {
-                    behaviours.Add(behaviour);
+                    Register(behaviour);
                 }
             }
             if (scene != null && clone.activeInHierarchy)

@@ -76,4 +76,69 @@ public class CounterTests : LevelTest
         Assert.True(upgrades.moduleUpgrades[11]);
         Assert.Equal(1, System.Array.FindAll(upgrades.selfUpgrades, b => b).Length + System.Array.FindAll(upgrades.moduleUpgrades, b => b).Length - 1);
     }
+
+    private static IonCell Cell(string identifier, Vector3 position)
+    {
+        GameObject cellObject = new GameObject("Ion Cell");
+        cellObject.transform.position = position;
+        cellObject.AddComponent<AudioSource>().clip = LevelScene.Clip("ding", 0.5f);
+        SphereCollider trigger = cellObject.AddComponent<SphereCollider>();
+        trigger.isTrigger = true;
+        trigger.radius = 0.3f;
+        GameObject model = new GameObject("Model");
+        model.transform.SetParent(cellObject.transform, false);
+        model.AddComponent<MeshRenderer>();
+        IonCell cell = cellObject.AddComponent<IonCell>();
+        cell.identifier = identifier;
+        cell.value = 5;
+        cell.particlePrefab = EngineHost.Prefab("Sparkle");
+        return cell;
+    }
+
+    [Fact]
+    public void AnIonCellCountsOnceAndStaysCollectedAfterAReload()
+    {
+        EngineHost.RegisterScene(Scenes.firstLevel, () =>
+        {
+            LevelScene.Build();
+            Cell("cell_a", new Vector3(0, 0.3f, 4));
+        });
+        EngineHost.StartScene(Scenes.firstLevel);
+        EngineHost.Frames(10);
+        IonCell cell = Object.FindObjectOfType<IonCell>();
+        Press(70, "w");
+        EngineHost.Frames(40);
+        CellCounter counter = Object.FindObjectOfType<CellCounter>();
+        Assert.Equal(5, counter.total);
+        Assert.Equal("5", SaveSystem.GetString(":CellCount_splitcomplex"));
+        Assert.False(cell.GetComponentInChildren<MeshRenderer>().enabled);
+        Assert.NotNull(GameObject.Find("Sparkle(Clone)"));
+
+        Object.FindObjectOfType<MarbleControl>().GetComponent<Rigidbody>().position = new Vector3(0, 0.3f, 4);
+        EngineHost.Frames(40);
+        Assert.Equal(5, counter.total);
+        SaveSystem.SaveGame();
+
+        SaveSystem.SetSaveNumber(0);
+        EngineHost.StartScene(Scenes.firstLevel);
+        EngineHost.Frame();
+        cell = Object.FindObjectOfType<IonCell>();
+        Assert.False(cell.GetComponentInChildren<MeshRenderer>().enabled);
+        Assert.Equal(5, IonInventory.instance.GetScore());
+        Assert.Equal("5", SaveSystem.GetString(":CellCount_splitcomplex"));
+    }
+
+    [Fact]
+    public void ModulesAndTheirSlotsSurviveALevelReload()
+    {
+        ModuleLists.GiveModule("shoot");
+        Object.FindObjectOfType<ModuleLists>().SetModule(0, "shoot");
+        SaveSystem.SaveGame();
+        SaveSystem.SetSaveNumber(0);
+
+        EngineHost.StartScene(Scenes.firstLevel);
+        EngineHost.Frame();
+        Assert.True(ModuleLists.HasModule("shoot"));
+        Assert.Equal("shoot", Object.FindObjectOfType<ModuleLists>().GetCenterModule().name);
+    }
 }
