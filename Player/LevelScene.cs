@@ -1,7 +1,7 @@
 // The first level, "splitcomplex", as the game puts a level together: its managers first (the
 // save system wakes before everything else), then the main camera, the overlay with the HUD and the
-// pause menu, the marble with its powers, and a floor to roll on. There is no art: renderers get
-// blank materials and sounds are silent clips of a set length.
+// pause menu, the marble with its powers, a floor to roll on and the music. There is no art:
+// renderers get blank materials and sounds are silent clips of a set length.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -20,6 +20,9 @@ public static class LevelScene
     {
         "jump", "blast", "glue", "pause", "shadow", "rocket", "bubble", "shoot", "grapple", "teleport", "glider", "ethereal"
     };
+
+    //The level music's layers, calm to hype, as VelocityBasedMusic picks them by the marble's speed
+    public static readonly string[] musicLayers = { "calm", "gentle", "intense", "hype" };
 
     public static void Build()
     {
@@ -59,9 +62,25 @@ public static class LevelScene
         GameObject spawn = new GameObject("Spawn Point");
         spawn.transform.position = new Vector3(0, 0.3f, 0);
         spawn.AddComponent<DefaultSpawnPoint>();
+
+        GameObject music = new GameObject("Music");
+        VerticalMixingLoopPoints vmlp = music.AddComponent<VerticalMixingLoopPoints>();
+        vmlp.startSample = 44100 * 4;
+        vmlp.endSample = 44100 * 68;
+        vmlp.fadeTime = 2;
+        vmlp.sources = new AudioSource[musicLayers.Length];
+        for (int i = 0; i < musicLayers.Length; i++)
+        {
+            vmlp.sources[i] = Child(music.transform, musicLayers[i]).AddComponent<AudioSource>();
+            vmlp.sources[i].clip = Clip(musicLayers[i], 72);
+            vmlp.sources[i].loop = true;
+        }
+        VelocityBasedMusic velocityMusic = music.AddComponent<VelocityBasedMusic>();
+        velocityMusic.marble = marble.transform;
+        velocityMusic.vmlp = vmlp;
     }
 
-    /// <summary>The line Player prints: the marble, its temperature, the pause menu and the ion count.</summary>
+    /// <summary>The line Player prints: the marble, its temperature, the pause menu, the ion count and the loudest music layer.</summary>
     public static string Describe()
     {
         MarbleControl marble = Object.FindObjectOfType<MarbleControl>();
@@ -72,8 +91,17 @@ public static class LevelScene
         Vector3 p = marble.transform.position;
         Vector3 v = marble.GetComponent<Rigidbody>().velocity;
         string menu = OverlayCamera.currentMenu == null ? "-" : OverlayCamera.currentMenu.options[OverlayCamera.currentMenu.selectedIndex].GetComponent<Text>().text;
-        return string.Format("marble ({0:0.00}, {1:0.00}, {2:0.00}) v ({3:0.00}, {4:0.00}, {5:0.00}) temp {6:0.00}  paused {7}  menu {8}  ions {9}",
-            p.x, p.y, p.z, v.x, v.y, v.z, MarbleTemperature.GetTemperature(), OverlayCamera.gameIsPaused ? "yes" : "no", menu, Object.FindObjectOfType<CellCounter>().total);
+        AudioSource loudest = null;
+        foreach (AudioSource layer in Object.FindObjectOfType<VerticalMixingLoopPoints>().sources)
+        {
+            if (loudest == null || layer.volume > loudest.volume)
+            {
+                loudest = layer;
+            }
+        }
+        return string.Format("marble ({0:0.00}, {1:0.00}, {2:0.00}) v ({3:0.00}, {4:0.00}, {5:0.00}) temp {6:0.00}  paused {7}  menu {8}  ions {9}  music {10} {11:0.00} at {12:0.0}s",
+            p.x, p.y, p.z, v.x, v.y, v.z, MarbleTemperature.GetTemperature(), OverlayCamera.gameIsPaused ? "yes" : "no", menu, Object.FindObjectOfType<CellCounter>().total,
+            loudest.name, loudest.volume, loudest.time);
     }
 
     private static T FindInactive<T>()

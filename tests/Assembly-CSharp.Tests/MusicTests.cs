@@ -352,3 +352,27 @@ public class MusicTests : EngineTest
         Assert.Equal(6f, decay);
     }
 }
+
+public class LevelMusicTests : LevelTest
+{
+    [Fact]
+    public void TheLevelMusicRisesWithTheMarblesSpeedButNotWithAJumpOfPosition()
+    {
+        VerticalMixingLoopPoints music = Object.FindObjectOfType<VerticalMixingLoopPoints>();
+        // One jump in the first half second of a sampled pair, one in the second half of the next
+        body.position = new Vector3(0, 0.2f, 60);
+        EngineHost.Frames(90);
+        body.position = new Vector3(0, 0.2f, 0);
+        EngineHost.Frames(120);
+        Assert.Equal(1f, music.sources[0].volume);
+
+        Press(240, "w");
+        Assert.True(music.sources[1].volume > 0.5f);
+        Assert.Equal(0f, music.sources[2].volume);
+
+        body.velocity = Vector3.zero;
+        body.angularVelocity = Vector3.zero;
+        EngineHost.Frames(420);
+        Assert.Equal(1f, music.sources[0].volume);
+    }
+}
