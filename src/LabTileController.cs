@@ -72,7 +72,7 @@ public class LabTileController : Saveable
             z = Mathf.LerpUnclamped(a.z, b.z, t);
         }
 
-        return new Vector3(x, y, z);
+        return new Vector3(Mathf.Repeat(x + 6, 12) - 6, y, Mathf.Repeat(z + 6, 12) - 6);
     }
 
     void Update()
