@@ -37,4 +37,117 @@ public class MachineryTests : MachineTest
         Assert.False(platform.GetComponent<Collider>().enabled);
         Assert.True(body.position.y < 1);
     }
+
+    private UpdateHyperShader Hyper(Transform observer, Transform geometry)
+    {
+        UpdateHyperShader hyper = Part<UpdateHyperShader>("Hyper", Vector3.zero);
+        hyper.observer = observer;
+        hyper.geometryBase = geometry;
+        hyper.marbleBody = body;
+        return hyper;
+    }
+
+    [Fact]
+    public void TheHeightWidensTheGeometryByEToTheHeightAndTheWarpBendsTheMarblesPathUp()
+    {
+        Shader warp = Shader.Find("Hyperbolic");
+        MeshRenderer wall = Part<MeshRenderer>("Wall", new Vector3(5, 0, 50));
+        wall.sharedMaterial = new Material(warp);
+        wall.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+        MeshRenderer plain = Part<MeshRenderer>("Plain", new Vector3(-5, 0, 50));
+        plain.sharedMaterial = off;
+        Transform observer = Part<Transform>("Observer", Vector3.zero);
+        Transform geometry = Part<Transform>("Geometry", new Vector3(10, 0, 0));
+        UpdateHyperShader hyper = Hyper(observer, geometry);
+        hyper.shaders.Add(warp);
+        hyper.gameObject.AddComponent<AddShaderUpdate>().MakeShaderComponents();
+        Assert.NotNull(wall.GetComponent<UpdateMyShader>());
+        Assert.Null(plain.GetComponent<UpdateMyShader>());
+        EngineHost.Frames(2);
+        Assert.Equal(10000f, wall.GetComponent<MeshFilter>().mesh.bounds.size.x);
+
+        observer.position = new Vector3(0, 20, 0);
+        EngineHost.Frames(3);
+        Assert.Equal(new Vector3(Mathf.Exp(1), 1, Mathf.Exp(1)), geometry.localScale);
+        Assert.Equal(10 * Mathf.Exp(1), geometry.position.x, 3);
+        Assert.Equal(new Vector4(0, 20, 0, 1), wall.material.GetVector("_Observer"));
+        Assert.Equal(20f, wall.material.GetFloat("_AbsoluteUnit"));
+
+        body.velocity = new Vector3(8, 0, 0);
+        EngineHost.Frames(3);
+        Assert.True(body.velocity.y > 0.3f);
+        Assert.True(body.velocity.x < 8);
+
+        hyper.SetGlobalScale(0.5f);
+        marble.Explode();
+        EngineHost.Frames(100);
+        Assert.Equal(1f, hyper.GetGlobalScale());
+    }
+
+    [Fact]
+    public void TheResizerGrowsAndShrinksTheWorldWithHorizontalAndAJumpLetsTheMarbleGo()
+    {
+        UpdateHyperShader hyper = Hyper(marble.transform, Part<Transform>("Geometry", Vector3.zero));
+        Resizer resizer = Part<Resizer>("Resizer", new Vector3(0, 0, 10));
+        resizer.marbleSnap = Part<Transform>("Snap", new Vector3(0, 0.2f, 10));
+        resizer.cage = Part<Transform>("Cage", new Vector3(0, 0, 10));
+        resizer.twistSource = resizer.cage.GetComponent<AudioSource>();
+        resizer.biggerClip = LevelScene.Clip("bigger", 1);
+        resizer.smallerClip = LevelScene.Clip("smaller", 1);
+        Part<ResizerMesh>("Resizer Mesh", new Vector3(0, 0, 3), Vector3.one).resizer = resizer;
+        EngineHost.Frames(2);
+        Assert.Equal(0.2f, resizer.cage.localScale.x, 3);
+
+        Put(new Vector3(0, 1.5f, 3));
+        EngineHost.Frames(40);
+        Assert.Equal(10f, body.position.z, 2);
+        Press(70, "d");
+        Assert.Equal(1f, resizer.cage.localScale.x, 3);
+        Assert.Equal(0.2f, hyper.GetGlobalScale(), 3);
+        Assert.Same(resizer.biggerClip, resizer.twistSource.clip);
+        Press(20, "a");
+        Assert.Same(resizer.smallerClip, resizer.twistSource.clip);
+        Assert.InRange(hyper.GetGlobalScale(), 0.22f, 0.4f);
+        EngineHost.Frames(40);
+        Assert.Equal(0.2f, hyper.GetGlobalScale(), 3);
+
+        Press(2, "space");
+        EngineHost.Frames(2);
+        Assert.True(body.velocity.y > 5);
+        Assert.Equal(1f, resizer.cage.localScale.x, 3);
+    }
+
+    [Fact]
+    public void TowerButtonsRaiseTheElevatorsTopAndItCarriesTheMarbleUp()
+    {
+        TowerElevator elevator = Part<TowerElevator>("Elevator", new Vector3(10, 0, 0), new Vector3(2, 0.2f, 2));
+        elevator.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        elevator.oneShotSource = elevator.GetComponent<AudioSource>();
+        elevator.b1 = LevelScene.Clip("b1", 1);
+        elevator.b4 = LevelScene.Clip("b4", 1);
+        HoroForcePane pane = Part<HoroForcePane>("Pane", Vector3.zero);
+        pane.forcePane = Part<Transform>("Force Field", new Vector3(10, 40, 0));
+        EngineHost.Frames(2);
+        Put(new Vector3(10, 0.5f, 0));
+        EngineHost.Frames(200);
+        Assert.Equal(32f, elevator.transform.position.y, 2);
+        Assert.True(body.position.y > 31);
+
+        for (int i = 0; i < 5; i++)
+        {
+            HoroTowerButton button = Part<HoroTowerButton>("Tower Button", Vector3.zero);
+            button.renderer = Glass("Tower Glass");
+            button.onMaterial = on;
+            button.elevator = elevator;
+            button.Activate();
+            button.Activate();
+            Assert.Same(on, button.renderer.sharedMaterial);
+        }
+        Assert.Equal(new[] { "b1", "b1", "b1", "b4", "b1" }, elevator.oneShotSource.oneShots.ConvertAll(shot => shot.clip.name));
+        pane.Deactivate();
+        EngineHost.Frames(200);
+        Assert.Equal(64f, elevator.transform.position.y, 2);
+        Assert.True(body.position.y > 63);
+        Assert.False(pane.forcePane.gameObject.activeSelf);
+    }
 }
