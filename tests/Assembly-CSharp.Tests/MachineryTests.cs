@@ -150,4 +150,134 @@ public class MachineryTests : MachineTest
         Assert.True(body.position.y > 63);
         Assert.False(pane.forcePane.gameObject.activeSelf);
     }
+
+    private static TurnThing Crank(float x)
+    {
+        TurnThing crank = Part<TurnThing>("Crank", new Vector3(x, 0, 40));
+        crank.turnyBit = Part<Rigidbody>("Handle", new Vector3(x, 2, 40), Vector3.one);
+        crank.turnyBit.useGravity = false;
+        crank.turnyBit.angularDrag = 0;
+        crank.turnyBit.maxAngularVelocity = 50;
+        crank.telescopes = new[] { Part<Transform>("Telescope", Vector3.zero, default, crank.transform) };
+        crank.wind = crank.finish = LevelScene.Clip("wind", 1);
+        return crank;
+    }
+
+    private static WirePuzzlePieces Wires(params Vector3[] pieces)
+    {
+        WirePuzzlePieces wires = null;
+        EngineHost.Build(() =>
+        {
+            wires = Part<WirePuzzlePieces>("Wires", Vector3.zero);
+            wires.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+            wires.pieces = System.Array.ConvertAll(pieces, at => Part<Transform>("Piece", at, new Vector3(2, 0.2f, 2), wires.transform));
+            wires.solvedTurns = new[] { 1, 2 };
+        });
+        return wires;
+    }
+
+    [Fact]
+    public void TurningTheCranksForwardAndTheWirePiecesIntoPlaceLightsTheMapAndRaisesTheWhirlwind()
+    {
+        DatacenterMap map = Part<DatacenterMap>("Map", Vector3.zero);
+        map.offMaterial = off;
+        map.onMaterial = on;
+        map.ramps = Glass("Ramps");
+        map.fans = Glass("Fans");
+        map.whirl1 = Glass("Whirl 1");
+        map.whirl2 = Glass("Whirl 2");
+        map.boss = Glass("Boss");
+        map.rampPuzzle = Wires(new Vector3(20, 0.1f, 0), new Vector3(30, 0.1f, 0));
+        map.fanPuzzle = Wires();
+        DatacenterWhirlwind whirlwind = Part<DatacenterWhirlwind>("Whirlwind", Vector3.zero);
+        whirlwind.parts = new GameObject("Whirl Parts");
+        whirlwind.trig = new GameObject("Whirl Trigger");
+        map.northTT = whirlwind.northTT = Crank(0);
+        map.southTT = whirlwind.southTT = Crank(10);
+        EngineHost.Frames(2);
+        Assert.Equal(-4.6f, map.northTT.telescopes[0].localPosition.y, 3);
+
+        map.northTT.turnyBit.angularVelocity = new Vector3(0, 40, 0);
+        map.southTT.turnyBit.angularVelocity = new Vector3(0, -40, 0);
+        EngineHost.Frames(100);
+        Assert.True(map.northTT.GetSolved());
+        Assert.False(map.southTT.GetSolved());
+        Assert.Equal(0f, map.northTT.telescopes[0].localPosition.y, 3);
+        Assert.Same(on, map.whirl1.sharedMaterial);
+        Assert.Same(off, map.whirl2.sharedMaterial);
+        Assert.False(whirlwind.parts.activeSelf);
+
+        map.southTT.turnyBit.angularVelocity = new Vector3(0, 40, 0);
+        EngineHost.Frames(100);
+        Assert.Same(on, map.whirl2.sharedMaterial);
+        Assert.True(whirlwind.parts.activeSelf && whirlwind.trig.activeSelf);
+        bool bossOn = false, bossOff = false;
+        for (int i = 0; i < 120; i++)
+        {
+            EngineHost.Frame();
+            bossOn |= map.boss.sharedMaterial == on;
+            bossOff |= map.boss.sharedMaterial == off;
+        }
+        Assert.True(bossOn && bossOff);
+
+        int wins = 0;
+        map.rampPuzzle.winCallback.AddListener(() => wins++);
+        float[] hits = { 20, 30, 30, 20 };
+        for (int i = 0; i < 4; i++)
+        {
+            Assert.Same(i < 3 ? off : on, map.ramps.sharedMaterial);
+            Put(new Vector3(hits[i], 1.5f, 0));
+            EngineHost.Frames(40);
+        }
+        Assert.Same(on, map.ramps.sharedMaterial);
+        Assert.Same(off, map.fans.sharedMaterial);
+        Assert.Equal(new[] { 90f, 180f }, System.Array.ConvertAll(map.rampPuzzle.pieces, piece => Mathf.Round(piece.eulerAngles.y)));
+        Assert.Equal(1, wins);
+    }
+
+    [Fact]
+    public void FanBladesBlowUpTheMarbleUntilTheyStopAServerHeatsItAndTheCeilingFallsApart()
+    {
+        DatacenterFanBlades fan = Part<DatacenterFanBlades>("Fan", new Vector3(10, 0.5f, 0), new Vector3(3, 3, 0.5f));
+        fan.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        Part<ServerCabinet>("Server", new Vector3(20, 0.5f, 0), Vector3.one);
+        CeilingExplode ceiling = Part<CeilingExplode>("Ceiling", new Vector3(0, 10, 30));
+        ceiling.repeatX = ceiling.repeatZ = 1;
+        ceiling.tilePrefab = EngineHost.Prefab("Ceiling Tile", tile =>
+        {
+            tile.AddComponent<BoxCollider>();
+            tile.AddComponent<Rigidbody>().isKinematic = true;
+            tile.AddComponent<ShrinkDestroy>();
+        });
+        int explosions = 0;
+        ceiling.callback.AddListener(() => explosions++);
+        EngineHost.Frames(2);
+        Transform tiles = GameObject.Find("Ceiling Tiles").transform;
+        Assert.Equal(9, tiles.GetComponentsInChildren<Rigidbody>().Length);
+
+        Put(new Vector3(10, 2, 0));
+        EngineHost.Frames(40);
+        Assert.False(marble.gameObject.activeSelf);
+        EngineHost.Frames(100);
+        fan.StopBlades();
+        EngineHost.Frames(150);
+        Assert.True(Quaternion.Angle(Quaternion.Euler(-90, 0, 0), fan.transform.rotation) < 0.5f);
+        Assert.Equal(0f, fan.GetComponent<AudioSource>().pitch, 3);
+        Put(new Vector3(10, 2, 0));
+        EngineHost.Frames(40);
+        Assert.True(marble.gameObject.activeSelf);
+        Assert.Equal("True", fan.Save());
+
+        Put(new Vector3(20, 1.5f, 0));
+        EngineHost.Frames(60);
+        Assert.True(MarbleTemperature.GetTemperature() > 0.1f);
+
+        ceiling.Explode();
+        ceiling.Explode();
+        EngineHost.Frames(160);
+        Assert.Equal(1, explosions);
+        Assert.True(tiles.GetChild(4).position.y < 9);
+        EngineHost.Frames(240);
+        Assert.Empty(tiles.GetComponentsInChildren<Rigidbody>());
+    }
 }
