@@ -1,0 +1,5 @@
+//Asked by CombatPlatform whether an enemy on it has exploded yet
+public interface CanTestIfExploded
+{
+    bool HasExploded();
+}
