@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class PistonUnswitcher : MonoBehaviour
+public class PistonUnswitcher : HasBoolean
 {
     public Rigidbody[] pistonsToForce;
     public float minZ = -0.7f;
@@ -20,6 +20,11 @@ public class PistonUnswitcher : MonoBehaviour
     }
 
     public bool IsSwitched()
+    {
+        return switched;
+    }
+
+    public override bool GetBoolValue()
     {
         return switched;
     }
