@@ -227,15 +227,25 @@ namespace UnityEngine
             {
                 StartScene(pendingScene);
             }
-            if (quitRequested && !hasQuit)
+            if (quitRequested)
             {
-                hasQuit = true;
-                foreach (MonoBehaviour behaviour in new List<MonoBehaviour>(behaviours))
+                Quit();
+            }
+        }
+
+        /// <summary>Ends the game as closing the player does: OnApplicationQuit to every script of the scene, once.</summary>
+        public static void Quit()
+        {
+            if (hasQuit)
+            {
+                return;
+            }
+            hasQuit = true;
+            foreach (MonoBehaviour behaviour in new List<MonoBehaviour>(behaviours))
+            {
+                if (!behaviour.destroyed && behaviour.owner.scene != null)
                 {
-                    if (!behaviour.destroyed && behaviour.owner.scene != null)
-                    {
-                        Send(behaviour, "OnApplicationQuit");
-                    }
+                    Send(behaviour, "OnApplicationQuit");
                 }
             }
         }
@@ -271,18 +281,23 @@ namespace UnityEngine
             }
         }
 
+        // As Unity's update lists: a script enabled or activated during the pass waits for the next one
         private static void Broadcast(string message)
         {
-            int count = behaviours.Count;
-            for (int i = 0; i < count; i++)
+            List<MonoBehaviour> due = behaviours.FindAll(IsRunning);
+            foreach (MonoBehaviour behaviour in due)
             {
-                MonoBehaviour behaviour = behaviours[i];
-                if (behaviour.started && !behaviour.destroyed && behaviour.enabled
-                    && behaviour.owner.scene != null && behaviour.owner.activeInHierarchy)
+                if (IsRunning(behaviour))
                 {
                     Send(behaviour, message);
                 }
             }
+        }
+
+        private static bool IsRunning(MonoBehaviour behaviour)
+        {
+            return behaviour.started && !behaviour.destroyed && behaviour.enabled
+                && behaviour.owner.scene != null && behaviour.owner.activeInHierarchy;
         }
 
         private static void RunInvokes()
