@@ -1,10 +1,12 @@
 // The first level, "splitcomplex", as the game puts a level together: its managers first (the
 // save system wakes before everything else), then the main camera, the overlay with the HUD and the
-// pause menu, the marble with its powers, and a floor to roll on. There is no art: renderers get
-// blank materials and sounds are silent clips of a set length.
+// pause menu with its settings pages, the marble with its powers, and a floor to roll on. There is
+// no art: renderers get blank materials and sounds are silent clips of a set length.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.PostProcessing;
+using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -35,6 +37,13 @@ public static class LevelScene
         upgrades.identifier = "MarbleUpgrades";
         upgrades.selfUpgrades = new bool[6];
         upgrades.moduleUpgrades = new bool[12];
+        AudioSettingsSystem audioSettings = new GameObject("Audio Settings").AddComponent<AudioSettingsSystem>();
+        audioSettings.mixer = new AudioMixer();
+        audioSettings.volumes = new[] { "MasterVolume", "MusicVolume", "SoundVolume" };
+        GraphicsSettingsSystem graphicsSettings = new GameObject("Graphics Settings").AddComponent<GraphicsSettingsSystem>();
+        graphicsSettings.profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
+        graphicsSettings.defaultSettings = Preset("high", 1);
+        new GameObject("Controller FX").AddComponent<ControllerFXSystem>();
         GameObject menuSounds = new GameObject("Menu Sounds");
         menuSounds.AddComponent<AudioSource>().playOnAwake = false;
         menuSounds.AddComponent<MenuSounds>();
@@ -61,7 +70,7 @@ public static class LevelScene
         spawn.AddComponent<DefaultSpawnPoint>();
     }
 
-    /// <summary>The line Player prints: the marble, its temperature, the pause menu and the ion count.</summary>
+    /// <summary>The line Player prints: the marble, its temperature, the pause menu's option and value, and the ion count.</summary>
     public static string Describe()
     {
         MarbleControl marble = Object.FindObjectOfType<MarbleControl>();
@@ -71,7 +80,12 @@ public static class LevelScene
         }
         Vector3 p = marble.transform.position;
         Vector3 v = marble.GetComponent<Rigidbody>().velocity;
-        string menu = OverlayCamera.currentMenu == null ? "-" : OverlayCamera.currentMenu.options[OverlayCamera.currentMenu.selectedIndex].GetComponent<Text>().text;
+        Menu current = OverlayCamera.currentMenu;
+        string menu = current == null ? "-" : current.options[current.selectedIndex].GetComponent<Text>().text;
+        if (current != null && current.valueText.text != "")
+        {
+            menu += " [" + current.valueText.text + "]";
+        }
         return string.Format("marble ({0:0.00}, {1:0.00}, {2:0.00}) v ({3:0.00}, {4:0.00}, {5:0.00}) temp {6:0.00}  paused {7}  menu {8}  ions {9}",
             p.x, p.y, p.z, v.x, v.y, v.z, MarbleTemperature.GetTemperature(), OverlayCamera.gameIsPaused ? "yes" : "no", menu, Object.FindObjectOfType<CellCounter>().total);
     }
@@ -96,7 +110,7 @@ public static class LevelScene
         GameObject overlayObject = Child(mainCamera, "Overlay Camera");
         Camera overlay = overlayObject.AddComponent<Camera>();
         OverlayCamera overlayCamera = overlayObject.AddComponent<OverlayCamera>();
-        overlayCamera.mixer = new AudioMixer();
+        overlayCamera.mixer = Object.FindObjectOfType<AudioSettingsSystem>().mixer;
         overlayCamera.fadeMaterial = Blank("Fade");
         overlayCamera.background = Child(overlayObject.transform, "Background").AddComponent<MeshRenderer>();
         overlayCamera.background2 = Child(overlayObject.transform, "Background 2").AddComponent<MeshRenderer>();
@@ -175,9 +189,123 @@ public static class LevelScene
         pauseObject.transform.localPosition = new Vector3(0, 0, 1);
         pauseObject.transform.localScale = Vector3.one * 0.0005f;
         PauseMenu pauseMenu = pauseObject.AddComponent<PauseMenu>();
-        pauseMenu.otherMenus = new PauseMenu.OtherMenu[0];
 
-        GameObject menuObject = Child(pauseObject.transform, "Main Menu");
+        Menu menu = NewMenu(pauseMenu, "Main Menu");
+        Menu controls = NewMenu(pauseMenu, "controls");
+        Menu graphics = NewMenu(pauseMenu, "graphics");
+        Menu confirm = NewMenu(pauseMenu, "keep graphics");
+        Menu audio = NewMenu(pauseMenu, "audio");
+        Menu game = NewMenu(pauseMenu, "game");
+        Menu controller = NewMenu(pauseMenu, "controller");
+        Menu credits = NewMenu(pauseMenu, "credits");
+        Menu[] pages = { controls, graphics, audio, game, controller, credits };
+        ExtraOption extra = pauseObject.AddComponent<ExtraOption>();
+        extra.menu = menu;
+        List<MenuOption> options = new List<MenuOption> { Option(menu, "resume", "Back to the game.", overlayCamera.Unpause) };
+        extra.extraOption = Option(menu, "extra", "", extra.ExtraCallback);
+        options.Add(extra.extraOption);
+        pauseMenu.otherMenus = new PauseMenu.OtherMenu[pages.Length];
+        for (int i = 0; i < pages.Length; i++)
+        {
+            pauseMenu.otherMenus[i] = new PauseMenu.OtherMenu { menuName = pages[i].name, menu = pages[i] };
+            options.Add(Option(menu, pages[i].name, "Change the " + pages[i].name + " settings.", pages[i].EnterMenu));
+        }
+        options.Add(Option(menu, "title screen", "Leave the level for the title screen.", () => SceneManager.LoadScene(Scenes.title)));
+        options.Add(Option(menu, "quit", "Close the game.", QuitTheGame.QuitGameStatic));
+        menu.options = options.ToArray();
+        pauseMenu.firstMenu = menu;
+
+        //Controls: one binding editor per keyboard binding, the two gamepad configs, the camera speeds
+        string[] bindings =
+        {
+            "move forward", "move backward", "move left", "move right", "turn up", "turn down", "turn left", "turn right",
+            "auxiliary 1", "auxiliary 2", "auxiliary 3", "auxiliary 4", "select left", "select center", "select right"
+        };
+        options.Clear();
+        foreach (string binding in bindings)
+        {
+            MenuOption option = Option(controls, binding, "Press a key for " + binding + ".", null);
+            BindingEditor editor = option.gameObject.AddComponent<BindingEditor>();
+            editor.bindingIdentifier = binding;
+            option.callback.AddListener(editor.GrabKey);
+            options.Add(option);
+        }
+        for (int i = 0; i < 2; i++)
+        {
+            MenuOption option = Option(controls, "gamepad " + (i + 1), "The config file of gamepad " + (i + 1) + ".", () => InputSystem.instance.SaveMiscellaneous());
+            option.gameObject.AddComponent<InputConfigAdjustment>().configIndex = i;
+            options.Add(option);
+        }
+        options.Add(Reflected(controls, "camera speed", "InputSystem", "cameraSpeed", () => InputSystem.instance.SaveMiscellaneous()));
+        options.Add(Reflected(controls, "mouse sensitivity", "InputSystem", "mouseSensitivity", () => InputSystem.instance.SaveMiscellaneous()));
+        controls.options = options.ToArray();
+
+        //Graphics: a preset, the resolution and the brightness, single effects; applying asks to keep them
+        QualityAdjustment quality = Option(graphics, "quality", "A preset of the effects.", null).gameObject.AddComponent<QualityAdjustment>();
+        quality.presets = new[] { Preset("low", 0), Preset("medium", 0.5f), Preset("high", 1) };
+        graphics.options = new[]
+        {
+            quality.GetComponent<MenuOption>(),
+            Adjusted<ResolutionAdjustment>(graphics, "resolution", "The size of the window."),
+            Reflected(graphics, "brightness", "GraphicsSettingsSystem", "brightness", null),
+            ShaderOption(graphics, "bloom", "bloom", EventReflectionAdjustment.NumericType.Float),
+            ShaderOption(graphics, "motion blur", "motionBlur", EventReflectionAdjustment.NumericType.Float),
+            ShaderOption(graphics, "anti-aliasing", "antiAliasing", EventReflectionAdjustment.NumericType.Bool),
+            ShaderOption(graphics, "depth of field", "depthOfField", EventReflectionAdjustment.NumericType.Bool),
+            Option(graphics, "apply", "Use these settings.", () =>
+            {
+                GraphicsSettingsSystem.instance.ApplySettings();
+                confirm.EnterMenu();
+            })
+        };
+        MenuOption keep = Option(confirm, "keep", "Keep and save these settings.", () =>
+        {
+            GraphicsSettingsSystem.instance.SaveSettings();
+            confirm.ExitMenu();
+        });
+        MenuOption revert = Option(confirm, "revert", "Go back to the settings before (by itself in 10 seconds).", () =>
+        {
+            GraphicsSettingsSystem.instance.RevertSettings();
+            confirm.ExitMenu();
+        });
+        revert.gameObject.AddComponent<TimedMenuOption>().timer = 10;
+        confirm.options = new[] { keep, revert };
+
+        audio.options = new[] { Volume(audio, "master volume", "MasterVolume"), Volume(audio, "music volume", "MusicVolume"), Volume(audio, "sound volume", "SoundVolume") };
+
+        EventAdjustment invincibility = Option(game, "invincibility", "Never die.", null).gameObject.AddComponent<EventAdjustment>();
+        invincibility.leftEvent.AddListener(() => FindInactive<MarbleControl>().TurnOffInvincibility());
+        invincibility.rightEvent.AddListener(() => FindInactive<MarbleControl>().TurnOnInvincibility());
+        invincibility.valueEvent.AddListener(() => FindInactive<MarbleControl>().SendInvincibilityMessage());
+        game.options = new[]
+        {
+            Adjusted<TimescaleAdjustment>(game, "game speed", "How fast the game runs."),
+            Adjusted<TimestepAdjustment>(game, "physics steps", "Physics steps a second."),
+            invincibility.GetComponent<MenuOption>()
+        };
+
+        ControllerFXSystem fx = Object.FindObjectOfType<ControllerFXSystem>();
+        controller.options = new[]
+        {
+            Adjusted<DS4ControllerAdjustment>(controller, "controller", "The controller that lights up and rumbles."),
+            Reflected(controller, "rumble", "ControllerFXSystem", "vibrationPower", fx.SaveControllerFXSettings, fx.gameObject),
+            Reflected(controller, "keyboard lights", "ControllerFXSystem", "enableWooting", fx.SaveControllerFXSettings, fx.gameObject)
+        };
+
+        MenuCredits rollingCredits = credits.gameObject.AddComponent<MenuCredits>();
+        rollingCredits.pm = pauseMenu;
+        rollingCredits.credits = Child(credits.transform, "Credits").transform;
+        rollingCredits.credits.gameObject.AddComponent<Text>().text = "a marble game";
+        rollingCredits.credits.gameObject.SetActive(false);
+        credits.options = new[] { Option(credits, "back", "Back to the menu.", credits.ExitMenu) };
+
+        pauseObject.SetActive(false);
+        return pauseMenu;
+    }
+
+    public static Menu NewMenu(PauseMenu pauseMenu, string name)
+    {
+        GameObject menuObject = Child(pauseMenu.transform, name);
         Menu menu = menuObject.AddComponent<Menu>();
         menu.pauseMenu = pauseMenu;
         menu.selectSound = Clip("select", 0.1f);
@@ -187,27 +315,90 @@ public static class LevelScene
         menu.leftRightArrows = Child(menuObject.transform, "Arrows").transform;
         Child(menu.leftRightArrows, "Left Arrow").AddComponent<Image>();
         Child(menu.leftRightArrows, "Right Arrow").AddComponent<Image>();
-        menu.options = new[]
-        {
-            Option(menuObject.transform, 0, "resume", "Back to the game.", overlayCamera.Unpause),
-            Option(menuObject.transform, 1, "title screen", "Leave the level for the title screen.", () => SceneManager.LoadScene(Scenes.title)),
-            Option(menuObject.transform, 2, "quit", "Close the game.", QuitTheGame.QuitGameStatic)
-        };
         menuObject.SetActive(false);
-        pauseMenu.firstMenu = menu;
-        pauseObject.SetActive(false);
-        return pauseMenu;
+        return menu;
     }
 
-    private static MenuOption Option(Transform menu, int index, string text, string description, UnityEngine.Events.UnityAction call)
+    public static MenuOption Option(Menu menu, string text, string description, UnityEngine.Events.UnityAction call)
     {
-        GameObject optionObject = Child(menu, text);
+        int index = menu.GetComponentsInChildren<MenuOption>(true).Length;
+        GameObject optionObject = Child(menu.transform, text);
         optionObject.transform.localPosition = new Vector3(0, -525 - 250 * index, 0);
         optionObject.AddComponent<Text>().text = text;
         MenuOption option = optionObject.AddComponent<MenuOption>();
         option.description = description;
-        option.callback.AddListener(call);
+        if (call != null)
+        {
+            option.callback.AddListener(call);
+        }
         return option;
+    }
+
+    private static MenuOption Adjusted<T>(Menu menu, string text, string description) where T : Component
+    {
+        MenuOption option = Option(menu, text, description, null);
+        option.gameObject.AddComponent<T>();
+        return option;
+    }
+
+    //An option that steps a public field found by name: static on a type, or on a component of an object
+    private static MenuOption Reflected(Menu menu, string text, string type, string field, UnityEngine.Events.UnityAction call, GameObject owner = null)
+    {
+        MenuOption option = Option(menu, text, "Left and right change the " + text + ".", call);
+        ReflectionAdjustment adjustment = option.gameObject.AddComponent<ReflectionAdjustment>();
+        adjustment.componentIsGlobalType = owner == null;
+        adjustment.referenceObject = owner;
+        adjustment.componentName = type;
+        adjustment.fieldName = field;
+        bool isBool = field == "enableWooting";
+        adjustment.numericType = isBool ? ReflectionAdjustment.NumericType.Bool : ReflectionAdjustment.NumericType.Float;
+        adjustment.valueNames = isBool ? new[] { "off", "on" } : new string[0];
+        adjustment.increment = 0.25f;
+        adjustment.hasMinimum = adjustment.hasMaximum = true;
+        adjustment.maximumValue = 4;
+        return option;
+    }
+
+    //An option that steps one field of the shader settings GraphicsSettingsSystem sends
+    private static MenuOption ShaderOption(Menu menu, string text, string field, EventReflectionAdjustment.NumericType type)
+    {
+        MenuOption option = Option(menu, text, "Left and right change the " + text + ".", null);
+        EventReflectionAdjustment adjustment = option.gameObject.AddComponent<EventReflectionAdjustment>();
+        adjustment.getObjectEvent.AddListener(() => GraphicsSettingsSystem.instance.SendSettingsMessage());
+        adjustment.fieldName = field;
+        adjustment.numericType = type;
+        adjustment.valueNames = type == EventReflectionAdjustment.NumericType.Bool ? new[] { "off", "on" } : new string[0];
+        adjustment.increment = 0.25f;
+        adjustment.hasMinimum = adjustment.hasMaximum = true;
+        adjustment.maximumValue = 1;
+        return option;
+    }
+
+    private static MenuOption Volume(Menu menu, string text, string volume)
+    {
+        MenuOption option = Option(menu, text, "The loudness of " + text.Replace(" volume", "") + ".", null);
+        VolumeAdjustment adjustment = option.gameObject.AddComponent<VolumeAdjustment>();
+        adjustment.mixer = Object.FindObjectOfType<AudioSettingsSystem>().mixer;
+        adjustment.volumeName = volume;
+        return option;
+    }
+
+    //A graphics preset: effects from 0 (all off) to 1 (all on and strongest)
+    private static ShaderSettings Preset(string name, float effects)
+    {
+        bool on = effects > 0;
+        ShaderSettings preset = ScriptableObject.CreateInstance<ShaderSettings>();
+        preset.settingsName = name;
+        preset.renderingPath = on ? RenderingPath.DeferredShading : RenderingPath.Forward;
+        preset.shadows = on ? ShadowQuality.All : ShadowQuality.Disable;
+        preset.shadowResolution = on ? ShadowResolution.High : ShadowResolution.Low;
+        preset.shadowCascades = on ? 4 : 1;
+        preset.antiAliasing = preset.depthOfField = preset.vignette = on;
+        preset.reflections = effects >= 1 ? ShaderSettings.ReflectionQuality.High : on ? ShaderSettings.ReflectionQuality.Low : ShaderSettings.ReflectionQuality.None;
+        preset.motionBlur = effects;
+        preset.bloom = effects;
+        preset.chromaticAberration = preset.grain = effects >= 1;
+        return preset;
     }
 
     private static MarbleControl BuildMarble(MarbleCamera marbleCamera)

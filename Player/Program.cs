@@ -1,7 +1,8 @@
 // The start: builds the game's first scene in code, as Unity's scene file would, and runs the
 // frame loop of the engine stand-in at 60 frames a second, one step at a time. A step "KEY:N"
 // holds KEY (a Unity key name; "KEY+KEY:N" holds several) for N frames, a bare "N" runs N frames
-// with nothing held; after each step one line tells the frame, the scene and its state.
+// with nothing held; after each step one line tells the frame, the scene and its state. After the
+// last step the game quits as a closed player does.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -25,8 +26,10 @@ public static class Program
         }
 
         EngineHost.logFile = System.IO.Path.Combine(Application.persistentDataPath, "Player.log");
+        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.dataPath, "GamepadConfigs")); //the game's data has this folder
         System.IO.File.WriteAllText(EngineHost.logFile, "");
-        EngineHost.SetMousePosition(new Vector3(Screen.currentResolution.width / 2, Screen.currentResolution.height / 2, 0));
+        //There is no pointer: it rests above the window, over no menu item
+        EngineHost.SetMousePosition(new Vector3(Screen.currentResolution.width / 2, Screen.currentResolution.height * 3, 0));
         Scenes.Register();
         EngineHost.StartScene(Scenes.title);
         foreach (string step in steps)
@@ -46,6 +49,7 @@ public static class Program
                 break;
             }
         }
+        EngineHost.Quit();
         return 0;
     }
 }

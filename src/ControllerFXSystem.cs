@@ -54,6 +54,15 @@ public class ControllerFXSystem : MonoBehaviour
         cfxtd.shouldTerminate = true;
     }
 
+    private void OnDestroy()
+    {
+        //A scene change destroys this system: its thread must not go on sending stale light and rumble
+        if (cfxtd != null)
+        {
+            cfxtd.shouldTerminate = true;
+        }
+    }
+
     //Threadedly execute controller output
     void ControllerFXThread(object data)
     {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -16,12 +17,14 @@ public abstract class EngineTest : IDisposable
         EngineHost.persistentDataPath = Path.Combine(dataFolder, "persistent");
         EngineHost.dataPath = Path.Combine(dataFolder, "data");
         EngineHost.Reset();
+        typeof(InputConfigAdjustment).GetField("configFiles", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         SaveSystem.SetSaveNumber(0);
         EngineHost.StartScene("test");
     }
 
     public void Dispose()
     {
+        EngineHost.Quit();
         EngineHost.Reset();
         if (Directory.Exists(dataFolder))
         {

@@ -8,7 +8,7 @@ public abstract class LevelTest : EngineTest
 
     protected LevelTest()
     {
-        EngineHost.SetMousePosition(new Vector3(Screen.currentResolution.width / 2, Screen.currentResolution.height / 2, 0));
+        EngineHost.SetMousePosition(new Vector3(Screen.currentResolution.width / 2, Screen.currentResolution.height * 3, 0));
         Scenes.Register();
         EngineHost.StartScene(Scenes.firstLevel);
         marble = Object.FindObjectOfType<MarbleControl>();

@@ -22,7 +22,7 @@ public class PauseMenuTests : LevelTest
         Assert.Equal(0, menu.selectedIndex);
         Press(1, "w");
         EngineHost.Frame();
-        Assert.Equal(2, menu.selectedIndex);
+        Assert.Equal(menu.options.Length - 1, menu.selectedIndex);
         Press(1, "s");
         EngineHost.Frame();
         Assert.Equal(0, menu.selectedIndex);
