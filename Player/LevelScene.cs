@@ -48,6 +48,7 @@ public static class LevelScene
         OverlayCamera overlayCamera = BuildOverlay(cameraObject.transform, marbleCamera);
         MarbleControl marble = BuildMarble(marbleCamera);
         marbleCamera.marble = marble;
+        overlayCamera.GetComponentInChildren<GlueMeter>().mc = marble;
         overlayCamera.pauseMenu.marbleModel = marble.marbleModel;
 
         GameObject floor = new GameObject("Floor");
@@ -59,9 +60,28 @@ public static class LevelScene
         GameObject spawn = new GameObject("Spawn Point");
         spawn.transform.position = new Vector3(0, 0.3f, 0);
         spawn.AddComponent<DefaultSpawnPoint>();
+
+        //The modules of the level, left of the spawn
+        ModuleBall(new Vector3(-3, 0.5f, 0), "shoot", 2);
+        ModuleBall(new Vector3(-6, 0.5f, 0), "shadow", 3);
     }
 
-    /// <summary>The line Player prints: the marble, its temperature, the pause menu and the ion count.</summary>
+    private static void ModuleBall(Vector3 position, string moduleName, int panelIndex)
+    {
+        GameObject ballObject = new GameObject("Module Ball " + moduleName);
+        ballObject.transform.position = position;
+        ballObject.layer = 9;
+        SphereCollider trigger = ballObject.AddComponent<SphereCollider>();
+        trigger.isTrigger = true;
+        trigger.radius = 0.5f;
+        ModuleBall ball = ballObject.AddComponent<ModuleBall>();
+        ball.module = EngineHost.Prefab("Module " + moduleName, prefab => prefab.AddComponent<MeshRenderer>().sharedMaterial = Blank(moduleName));
+        ball.moduleName = moduleName;
+        ball.panelIndex = panelIndex;
+    }
+
+    /// <summary>The line Player prints: the marble, its temperature, the pause menu, the ion count, the modules in the
+    /// slots (left/centre/right), the module menu and the bullets in flight.</summary>
     public static string Describe()
     {
         MarbleControl marble = Object.FindObjectOfType<MarbleControl>();
@@ -72,8 +92,19 @@ public static class LevelScene
         Vector3 p = marble.transform.position;
         Vector3 v = marble.GetComponent<Rigidbody>().velocity;
         string menu = OverlayCamera.currentMenu == null ? "-" : OverlayCamera.currentMenu.options[OverlayCamera.currentMenu.selectedIndex].GetComponent<Text>().text;
-        return string.Format("marble ({0:0.00}, {1:0.00}, {2:0.00}) v ({3:0.00}, {4:0.00}, {5:0.00}) temp {6:0.00}  paused {7}  menu {8}  ions {9}",
-            p.x, p.y, p.z, v.x, v.y, v.z, MarbleTemperature.GetTemperature(), OverlayCamera.gameIsPaused ? "yes" : "no", menu, Object.FindObjectOfType<CellCounter>().total);
+        ModuleLists lists = Object.FindObjectOfType<ModuleLists>();
+        string slots = Slot(lists.GetLeftModule()) + "/" + Slot(lists.GetCenterModule()) + "/" + Slot(lists.GetRightModule());
+        ModuleMenu moduleMenu = Object.FindObjectOfType<ModuleMenu>();
+        string moduleMenuState = moduleMenu.moduleImage.enabled ? "open \"" + moduleMenu.moduleName.text + "\"" : "closed";
+        int bullets = Object.FindObjectsOfType<ShrinkDestroy>().Length + Object.FindObjectsOfType<GrappleBullet>().Length;
+        return string.Format("marble ({0:0.00}, {1:0.00}, {2:0.00}) v ({3:0.00}, {4:0.00}, {5:0.00}) temp {6:0.00}  paused {7}  menu {8}  ions {9}  slots {10}  module menu {11}  bullets {12}",
+            p.x, p.y, p.z, v.x, v.y, v.z, MarbleTemperature.GetTemperature(), OverlayCamera.gameIsPaused ? "yes" : "no", menu, Object.FindObjectOfType<CellCounter>().total,
+            slots, moduleMenuState, bullets);
+    }
+
+    private static string Slot(ModuleLists.ModuleData module)
+    {
+        return module.name == "" ? "-" : module.name;
     }
 
     private static T FindInactive<T>()
@@ -153,6 +184,20 @@ public static class LevelScene
         modules.moduleRightImage = Child(hud.transform, "Module Right").AddComponent<Image>();
         modules.moduleCenterLeftImage = Child(hud.transform, "Module Center Left").AddComponent<Image>();
         modules.moduleCenterRightImage = Child(hud.transform, "Module Center Right").AddComponent<Image>();
+
+        ModuleMenu moduleMenu = Child(hud.transform, "Module Menu").AddComponent<ModuleMenu>();
+        moduleMenu.lists = modules;
+        moduleMenu.moduleImage = Child(moduleMenu.transform, "Module Image").AddComponent<Image>();
+        moduleMenu.moduleName = Child(moduleMenu.transform, "Module Name").AddComponent<Text>();
+        moduleMenu.wedgePrefab = EngineHost.Prefab("Wedge", Wedge);
+        GameObject glueMeter = Child(hud.transform, "Glue Meter");
+        Wedge(glueMeter);
+        glueMeter.AddComponent<GlueMeter>();
+
+        LevelTitle title = Child(hud.transform, "Level Title").AddComponent<LevelTitle>();
+        title.levelLogo = Child(title.transform, "Level Logo").AddComponent<Image>();
+        title.levelName = Child(title.transform, "Level Name").AddComponent<Text>();
+        hud.AddComponent<SetInitialIonCounter>();
 
         GameObject gmaObject = Child(overlayObject.transform, "Get Module Animation");
         GetModuleAnimation gma = gmaObject.AddComponent<GetModuleAnimation>();
@@ -295,6 +340,7 @@ public static class LevelScene
         lightning.AddComponent<MeshFilter>();
         lightning.AddComponent<MeshRenderer>().sharedMaterial = Blank("Lightning");
         marble.teleLightning = lightning.AddComponent<LightningMeshGeneration>();
+        lightning.AddComponent<TimedDisable>();
         lightning.SetActive(false);
 
         MarbleColor color = marbleObject.AddComponent<MarbleColor>();
@@ -326,13 +372,68 @@ public static class LevelScene
             prefab.AddComponent<CharacterJoint>();
         });
 
+        ShootPower shoot = marbleObject.AddComponent<ShootPower>();
+        shoot.aimDotPrefab = EngineHost.Prefab("Aim Dot", prefab => prefab.AddComponent<MeshRenderer>());
+        shoot.crosshairPrefab = EngineHost.Prefab("Crosshair", prefab => prefab.AddComponent<MeshRenderer>());
+        shoot.bulletPrefab = Bullet("Bullet", prefab =>
+        {
+            prefab.AddComponent<ShrinkDestroy>();
+            prefab.AddComponent<BurningBullet>();
+            SphereCollider flame = prefab.AddComponent<SphereCollider>();
+            flame.isTrigger = true;
+            flame.radius = 0.3f;
+        });
+        shoot.bulletPrefab2 = Bullet("Grapple Bullet", prefab => prefab.AddComponent<GrappleBullet>().pivot = EngineHost.Prefab("Grapple Pivot", pivot =>
+        {
+            pivot.AddComponent<Rigidbody>().isKinematic = true;
+            pivot.AddComponent<CharacterJoint>();
+        }));
+        shoot.bulletPrefab3 = Bullet("Teleport Bullet", prefab =>
+        {
+            prefab.AddComponent<ShrinkDestroy>();
+            Source(prefab).loop = true;
+            prefab.AddComponent<TeleportBullet>().cage = Child(prefab.transform, "Cage").transform;
+        });
+        shoot.shootCH = shoot.shootAD = Blank("Shoot Aim");
+        shoot.grappleCH = shoot.grappleAD = Blank("Grapple Aim");
+        shoot.teleportCH = shoot.teleportAD = Blank("Teleport Aim");
+        shoot.gunSource = Source(sounds);
+        shoot.shootClip = Clip("shoot", 0.2f);
+
+        GlueDribble glue = marbleObject.AddComponent<GlueDribble>();
+        glue.marble = marble;
+        glue.marbleCC = marbleObject.GetComponent<CheckCollision>();
+        glue.glueMaterial = Blank("Glue");
+        glue.effectPlane = Child(marbleObject.transform, "Glue Effect").AddComponent<MeshRenderer>();
+        glue.dripParticles = Child(marbleObject.transform, "Glue Drips").AddComponent<ParticleSystem>();
+
         UpdateGlassPos glass = marbleObject.AddComponent<UpdateGlassPos>();
         glass.glassMaterial = Blank("Force Field");
         glass.clickSource = Source(sounds);
         glass.clickSound = Clip("click", 0.1f);
 
         marbleObject.AddComponent<IonInventory>();
+        marbleObject.AddComponent<CoreInventory>();
         return marble;
+    }
+
+    /// <summary>A bullet prefab: a small falling ball; extra sets what kind.</summary>
+    private static GameObject Bullet(string name, System.Action<GameObject> extra)
+    {
+        return EngineHost.Prefab(name, prefab =>
+        {
+            prefab.AddComponent<Rigidbody>();
+            prefab.AddComponent<SphereCollider>().radius = 0.1f;
+            prefab.AddComponent<MeshRenderer>().sharedMaterial = Blank(name);
+            extra(prefab);
+        });
+    }
+
+    private static void Wedge(GameObject wedge)
+    {
+        wedge.AddComponent<MeshFilter>();
+        wedge.AddComponent<MeshRenderer>().sharedMaterial = Blank("Wedge");
+        wedge.AddComponent<ModuleWedge>();
     }
 
     private static GameObject Child(Transform parent, string name)

@@ -11,6 +11,11 @@ public static class Program
 {
     public static int Main(string[] args)
     {
+        //Application.dataPath: the Data folder shipped beside the program, unless UNITY_DATA_PATH names another
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_DATA_PATH")))
+        {
+            EngineHost.dataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Data");
+        }
         List<string> steps = new List<string>();
         for (int i = 0; i < args.Length; i++)
         {

@@ -15,6 +15,8 @@ public static class Scenes
         //The project's script execution order: the save system loads the level once every other script
         //is awake (the Saveables set themselves up in Awake, then Load restores them)
         EngineHost.SetExecutionOrder(typeof(SaveSystem), 100);
+        //and the HUD's ion counter starts from the saved totals once they are loaded
+        EngineHost.SetExecutionOrder(typeof(SetInitialIonCounter), 200);
         EngineHost.RegisterScene(title, BuildTitle);
         EngineHost.RegisterScene(loading, BuildLoading);
         EngineHost.RegisterScene(firstLevel, LevelScene.Build);
