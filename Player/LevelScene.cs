@@ -462,7 +462,7 @@ public static class LevelScene
         return new Material(Shader.Find("Standard")) { name = name };
     }
 
-    private static SonicMaterial Surface(string name)
+    public static SonicMaterial Surface(string name)
     {
         SonicMaterial material = ScriptableObject.CreateInstance<SonicMaterial>();
         material.name = name;
