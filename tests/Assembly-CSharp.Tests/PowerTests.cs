@@ -24,6 +24,16 @@ public class PowerTests : LevelTest
         lists.SetModule(0, ModuleLists.GetModuleFromName(module).Value);
     }
 
+    //Aims with the alt control (mouse 1), fires with Triangle (mouse 0)
+    private static void Shoot()
+    {
+        EngineHost.Hold("mouse 1");
+        EngineHost.Frames(3);
+        EngineHost.Hold("mouse 1", "mouse 0");
+        EngineHost.Frames(2);
+        EngineHost.Hold();
+    }
+
     private static GameObject Bullet(string name)
     {
         return GameObject.Find(name + "(Clone)");
@@ -66,11 +76,7 @@ public class PowerTests : LevelTest
         Equip("teleport");
         Box("Ceiling", new Vector3(0, 17, 0), new Vector3(20, 4, 20));
         GameObject lightning = marble.teleLightning.gameObject;
-        EngineHost.Hold("mouse 1");
-        EngineHost.Frames(3);
-        EngineHost.Hold("mouse 1", "mouse 0");
-        EngineHost.Frames(2);
-        EngineHost.Hold();
+        Shoot();
         GameObject bullet = Bullet("Teleport Bullet");
         Assert.NotNull(bullet);
         EngineHost.Frames(10);
@@ -93,11 +99,7 @@ public class PowerTests : LevelTest
         GameObject wicker = Box("Wicker", new Vector3(0, 4, 0), new Vector3(6, 1, 6));
         WickerDissolve dissolve = wicker.AddComponent<WickerDissolve>();
         Material material = wicker.GetComponent<Renderer>().material;
-        EngineHost.Hold("mouse 1");
-        EngineHost.Frames(3);
-        EngineHost.Hold("mouse 1", "mouse 0");
-        EngineHost.Frames(2);
-        EngineHost.Hold();
+        Shoot();
         EngineHost.Frames(20);
         Assert.True(material.GetFloat("_FireOffset") > 0);
         Assert.NotEqual(Vector2.zero, material.GetTextureOffset("_Mask"));
