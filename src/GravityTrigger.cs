@@ -28,7 +28,8 @@ public class GravityTrigger : MonoBehaviour
 
     private void OnTriggerStay(Collider other)
     {
-        if (!enabled)
+        //A body is pulled once, through its solid collider
+        if (!enabled || other.isTrigger)
         {
             return;
         }

@@ -61,12 +61,15 @@ public class PowerTests : LevelTest
         EngineHost.Hold();
         Rigidbody bullet = Bullet("Bullet").GetComponent<Rigidbody>();
         Assert.Single(shoot.gunSource.oneShots);
-        EngineHost.Frames(30);
-        Assert.True(bullet.position.y > 5 && bullet.velocity.y > 20);
-        Assert.True(bullet.velocity.x > 2, "pulled sideways: " + bullet.velocity);
+        EngineHost.Frames(10);
+        Assert.True(bullet.position.y > 3 && bullet.velocity.y > 20);
+        Vector3 before = bullet.velocity;
+        EngineHost.Frames(12);
+        Assert.Equal(9.81f * 0.2f, bullet.velocity.x - before.x, 1);
+        Assert.Equal(0f, bullet.velocity.y - before.y, 1);
         Assert.Equal(Vector3.down, marble.gravityDirection);
 
-        EngineHost.Frames(220);
+        EngineHost.Frames(240);
         Assert.True(bullet == null);
     }
 
