@@ -1,7 +1,7 @@
 // The first level, "splitcomplex", as the game puts a level together: its managers first, then the
-// main camera, the overlay with the HUD and the
-// pause menu, the marble with its powers, and a floor to roll on. There is no art: renderers get
-// blank materials and sounds are silent clips of a set length.
+// main camera, the overlay with the HUD and the pause menu, the marble with its powers, a floor to
+// roll on and the music. There is no art: renderers get blank materials and sounds are silent clips
+// of a set length.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -20,6 +20,9 @@ public static class LevelScene
     {
         "jump", "blast", "glue", "pause", "shadow", "rocket", "bubble", "shoot", "grapple", "teleport", "glider", "ethereal"
     };
+
+    //The level music's layers, calm to hype, as VelocityBasedMusic picks them by the marble's speed
+    public static readonly string[] musicLayers = { "calm", "gentle", "intense", "hype" };
 
     public static void Build()
     {
@@ -61,6 +64,22 @@ public static class LevelScene
         spawn.transform.position = new Vector3(0, 0.3f, 0);
         spawn.AddComponent<DefaultSpawnPoint>();
 
+        GameObject music = new GameObject("Music");
+        VerticalMixingLoopPoints vmlp = music.AddComponent<VerticalMixingLoopPoints>();
+        vmlp.startSample = 44100 * 4;
+        vmlp.endSample = 44100 * 68;
+        vmlp.fadeTime = 2;
+        vmlp.sources = new AudioSource[musicLayers.Length];
+        for (int i = 0; i < musicLayers.Length; i++)
+        {
+            vmlp.sources[i] = Child(music.transform, musicLayers[i]).AddComponent<AudioSource>();
+            vmlp.sources[i].clip = Clip(musicLayers[i], 72);
+            vmlp.sources[i].loop = true;
+        }
+        VelocityBasedMusic velocityMusic = music.AddComponent<VelocityBasedMusic>();
+        velocityMusic.marble = marble.transform;
+        velocityMusic.vmlp = vmlp;
+
         //The modules of the level, left of the spawn
         ModuleBall(new Vector3(-3, 0.5f, 0), "shoot", 2);
         ModuleBall(new Vector3(-6, 0.5f, 0), "shadow", 3);
@@ -80,8 +99,8 @@ public static class LevelScene
         ball.panelIndex = panelIndex;
     }
 
-    /// <summary>The line Player prints: the marble, its temperature, the pause menu, the ion count, the modules in the
-    /// slots (left/centre/right), the module menu and the bullets in flight.</summary>
+    /// <summary>The line Player prints: the marble, its temperature, the pause menu, the ion count, the loudest music
+    /// layer, the modules in the slots (left/centre/right), the module menu and the bullets in flight.</summary>
     public static string Describe()
     {
         MarbleControl marble = Object.FindObjectOfType<MarbleControl>();
@@ -92,14 +111,22 @@ public static class LevelScene
         Vector3 p = marble.transform.position;
         Vector3 v = marble.GetComponent<Rigidbody>().velocity;
         string menu = OverlayCamera.currentMenu == null ? "-" : OverlayCamera.currentMenu.options[OverlayCamera.currentMenu.selectedIndex].GetComponent<Text>().text;
+        AudioSource loudest = null;
+        foreach (AudioSource layer in Object.FindObjectOfType<VerticalMixingLoopPoints>().sources)
+        {
+            if (loudest == null || layer.volume > loudest.volume)
+            {
+                loudest = layer;
+            }
+        }
         ModuleLists lists = Object.FindObjectOfType<ModuleLists>();
         string slots = Slot(lists.GetLeftModule()) + "/" + Slot(lists.GetCenterModule()) + "/" + Slot(lists.GetRightModule());
         ModuleMenu moduleMenu = Object.FindObjectOfType<ModuleMenu>();
         string moduleMenuState = moduleMenu.moduleImage.enabled ? "open \"" + moduleMenu.moduleName.text + "\"" : "closed";
         int bullets = Object.FindObjectsOfType<ShrinkDestroy>().Length + Object.FindObjectsOfType<GrappleBullet>().Length;
-        return string.Format("marble ({0:0.00}, {1:0.00}, {2:0.00}) v ({3:0.00}, {4:0.00}, {5:0.00}) temp {6:0.00}  paused {7}  menu {8}  ions {9}  slots {10}  module menu {11}  bullets {12}",
+        return string.Format("marble ({0:0.00}, {1:0.00}, {2:0.00}) v ({3:0.00}, {4:0.00}, {5:0.00}) temp {6:0.00}  paused {7}  menu {8}  ions {9}  music {10} {11:0.00} at {12:0.0}s  slots {13}  module menu {14}  bullets {15}",
             p.x, p.y, p.z, v.x, v.y, v.z, MarbleTemperature.GetTemperature(), OverlayCamera.gameIsPaused ? "yes" : "no", menu, Object.FindObjectOfType<CellCounter>().total,
-            slots, moduleMenuState, bullets);
+            loudest.name, loudest.volume, loudest.time, slots, moduleMenuState, bullets);
     }
 
     private static string Slot(ModuleLists.ModuleData module)
