@@ -20,7 +20,7 @@ public class OktossTrigger : MonoBehaviour
     {
         if (other.tag == "Player"
             && oktoss != null
-            && oktoss.GetState() == Oktoss.OktossState.WAITING)
+            && oktoss.GetState() == Oktoss.OktossState.IDLE)
         {
             oktoss.SetState(Oktoss.OktossState.INTRO);
             t = 0;
