@@ -126,4 +126,29 @@ public class MinecartTests : LevelTest
         Assert.Equal(1.0, cart.GetPercentage());
         Near(new Vector3(13, -1.3f, 40), cart.transform.position);
     }
+
+    [Fact]
+    public void OffTheEndOfABossTrackTheCartFliesWithTheMarbleUntilItIsPutBackOnTheTrack()
+    {
+        SplineComputer track = Track(new Vector3(0, -1.3f, 5), new Vector3(0, -1.3f, 25));
+        track.gameObject.AddComponent<BossMinecartTrack>();
+        Minecart cart = Cart(track);
+        Collider trigger = cart.GetComponentInChildren<Collider>();
+        EngineHost.Frames(130);
+
+        body.position = new Vector3(0, 0.2f, 5);
+        Bosses.Until(() => cart.GetPercentage() < 0, 120);
+        Near(new Vector3(0, 0, 20), body.velocity, 0.5f);
+        Assert.Equal(11, trigger.gameObject.layer);
+        EngineHost.Frames(10);
+        Assert.True(body.position.z > 27);
+        Near(body.position - cart.cartBase.up * 1.21f, cart.cartBase.position, 0.5f);
+
+        cart.ResetOnTrack();
+        Assert.Equal(0.0, cart.GetPercentage());
+        Assert.Equal(0, trigger.gameObject.layer);
+        EngineHost.Frames(20);
+        Assert.True(cart.GetJumpHeight() > 1f);
+        Assert.True(cart.HasMarble());
+    }
 }
