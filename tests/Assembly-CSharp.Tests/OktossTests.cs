@@ -2,11 +2,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using State = Oktoss.OktossState;
 
 public class OktossTests : LevelTest
 {
     private const float R = 80;
-    private readonly HashSet<Oktoss.OktossState> seen = new HashSet<Oktoss.OktossState>();
+    private readonly HashSet<State> seen = new HashSet<State>();
 
     private static GameObject Part(Transform parent, string name, Vector3 localPosition)
     {
@@ -84,7 +85,7 @@ public class OktossTests : LevelTest
         return oktoss;
     }
 
-    private void Run(Oktoss oktoss, Oktoss.OktossState state, int frames)
+    private void Run(Oktoss oktoss, State state, int frames)
     {
         Bosses.Until(() =>
         {
@@ -109,46 +110,46 @@ public class OktossTests : LevelTest
         trigger.oktossMusic.clip = LevelScene.Clip("oktoss", 120);
         musicObject.AddComponent<OktossMusic>().oktoss = oktoss;
         EngineHost.Frames(20);
-        Assert.Equal(Oktoss.OktossState.IDLE, oktoss.GetState());
+        Assert.Equal(State.IDLE, oktoss.GetState());
 
         body.position = new Vector3(0, -R + 0.2f, -6);
         EngineHost.Frames(2);
-        Assert.Equal(Oktoss.OktossState.INTRO, oktoss.GetState());
+        Assert.Equal(State.INTRO, oktoss.GetState());
         Assert.False(marble.enabled);
         Assert.Equal("Oktoss", title.text);
-        Run(oktoss, Oktoss.OktossState.CHASING, 250);
+        Run(oktoss, State.CHASING, 250);
         Assert.True(oktoss.topLight.enabled && oktoss.frontLight.enabled && trigger.oktossMusic.isPlaying);
         Assert.True(marble.enabled);
 
         for (int level = 0; level < 3; level++)
         {
-            Run(oktoss, Oktoss.OktossState.THROWING, 3600);
+            Run(oktoss, State.THROWING, 3600);
             Assert.True(oktoss.levels[level].level.activeSelf);
-            Run(oktoss, Oktoss.OktossState.TILTING, 150);
+            Run(oktoss, State.TILTING, 150);
             Assert.True(Vector3.Dot(body.velocity, oktoss.body.up) > 20);
             EngineHost.Frames(60);
-            Assert.Equal(Oktoss.OktossState.TILTING, oktoss.GetState());
+            Assert.Equal(State.TILTING, oktoss.GetState());
             Assert.InRange(trigger.oktossMusic.timeSamples / 81415.38f, 27, 36);
 
             OktossButton button = oktoss.levels[level].buttons[0];
             body.position = button.transform.position + oktoss.body.up * 0.5f;
             body.velocity = -2 * oktoss.body.up;
-            Run(oktoss, Oktoss.OktossState.TILTBACK, 30);
+            Run(oktoss, State.TILTBACK, 30);
             Assert.True(button.IsPressed());
             body.position = new Vector3(0, -R + 0.2f, 0);
             body.velocity = Vector3.zero;
             EngineHost.Frames(2);
             if (level < 2)
             {
-                Assert.Equal(Oktoss.OktossState.LASERING, oktoss.GetState());
-                Run(oktoss, Oktoss.OktossState.SHOOTING, 660);
+                Assert.Equal(State.LASERING, oktoss.GetState());
+                Run(oktoss, State.SHOOTING, 660);
                 EngineHost.Frames(300);
                 Assert.Equal(5 * (level + 1), Bosses.Count<Rigidbody>(b => b.name == "Bullet(Clone)"));
             }
         }
-        Assert.Equal(Oktoss.OktossState.DYING, oktoss.GetState());
-        Assert.Superset(new HashSet<Oktoss.OktossState> { Oktoss.OktossState.CHASING, Oktoss.OktossState.BITING, Oktoss.OktossState.THROWING,
-            Oktoss.OktossState.TILTING, Oktoss.OktossState.TILTBACK, Oktoss.OktossState.LASERING, Oktoss.OktossState.SHOOTING }, seen);
+        Assert.Equal(State.DYING, oktoss.GetState());
+        Assert.Superset(new HashSet<State> { State.CHASING, State.BITING, State.THROWING,
+            State.TILTING, State.TILTBACK, State.LASERING, State.SHOOTING }, seen);
         Assert.True(marble.respawnCount > 0);
         EngineHost.Frames(2);
         Assert.False(trigger.oktossMusic.isPlaying);
@@ -180,7 +181,7 @@ public class OktossTests : LevelTest
         BossFlagSaving.SetBossIons(150);
         Oktoss oktoss = Arena();
         EngineHost.Frames(2);
-        oktoss.SetState(Oktoss.OktossState.DYING);
+        oktoss.SetState(State.DYING);
         Bosses.Until(() => oktoss == null, 320);
         Assert.Equal(0, Bosses.Count<IonCell>(cell => true));
         Assert.NotNull(GameObject.Find("Power Core(Clone)"));
