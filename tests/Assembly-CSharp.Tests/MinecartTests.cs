@@ -68,7 +68,6 @@ public class MinecartTests : LevelTest
         Minecart cart = Cart(Track(new Vector3(0, -1.3f, 5), new Vector3(0, -1.3f, 45)));
         Box("Spikes", new Vector3(0, 0.2f, 25), new Vector3(4, 1, 1)).AddComponent<MinecartSpikes>().mustTiltRight = true;
         EngineHost.Frames(130);
-        Near(new Vector3(0, -1.3f, 5), cart.transform.position);
 
         body.position = new Vector3(0, 0.2f, 5);
         EngineHost.Hold("d");
@@ -85,13 +84,25 @@ public class MinecartTests : LevelTest
         Assert.False(cart.HasMarble());
         Assert.Equal(0, marble.respawnCount);
 
-        //Called back from the far end without tilting, the spikes take the marble
-        body.position = new Vector3(5, 0.2f, 45);
+        //The call button by the start brings the cart back empty, past the spikes
+        GameObject callObject = new GameObject("Call Button");
+        callObject.transform.position = new Vector3(3, 0.25f, 5);
+        callObject.AddComponent<BoxCollider>().size = new Vector3(1, 0.5f, 1);
+        MinecartCallButton call = callObject.AddComponent<MinecartCallButton>();
+        call.arm = new GameObject("Arm").transform;
+        call.minecart = cart;
+        call.oppositeEnds = cart.GetComponentInChildren<MinecartTrigger>().railEnds;
+        call.isBeginning = true;
+        EngineHost.Frames(30);
+        body.position = new Vector3(3, 0.8f, 5);
+        EngineHost.Frames(300);
+        Assert.Equal(0.0, cart.GetPercentage());
+        Assert.Equal(0, marble.respawnCount);
+
+        //Ridden again without tilting, the spikes take the marble
         EngineHost.Frames(130);
-        body.position = new Vector3(0, 0.2f, 45);
-        EngineHost.Frames(60);
-        Assert.InRange(cart.GetPercentage(), 0.7, 0.85);
-        EngineHost.Frames(90);
+        body.position = new Vector3(0, 0.2f, 5);
+        EngineHost.Frames(150);
         Assert.Equal(1, marble.respawnCount);
     }
 

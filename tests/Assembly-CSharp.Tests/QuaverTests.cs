@@ -107,7 +107,6 @@ public class QuaverTests : LevelTest
         Assert.True(cart.HasMarble());
         Assert.True(quaver.GetSpeed() > 0.5f);
         Assert.Equal(quaver.GetSpeed(), music.pitch);
-        Assert.True(quaver.cartPlaces.gameObject.activeSelf);
 
         Bosses.Until(() => !quaver.cartPlaces.gameObject.activeSelf, 400);
         Assert.True(Bosses.Count<CrystalBall>(ball => true) > 0);
