@@ -9,15 +9,15 @@ public class BelfryTests : MachineTest
     }
 
     [Fact]
-    public void ABlastOrTheMalletDingsTheBellAndItsRippleMakesPlatformsSolidForThreeSeconds()
+    public void ADingRipplesThroughTheBellPlatforms()
     {
-        Part<BellFadeManager>("Bell Fades", Vector3.zero);
+        Part<BellFadeManager>("Bell Fades");
         BellFadePlatform near = Part<BellFadePlatform>("Near", new Vector3(0, 3, 66), new Vector3(2, 0.2f, 2));
         BellFadePlatform far = Part<BellFadePlatform>("Far", new Vector3(0, 3, 84), new Vector3(2, 0.2f, 2));
         near.gameObject.AddComponent<MeshRenderer>().sharedMaterial = far.gameObject.AddComponent<MeshRenderer>().sharedMaterial = off;
         BelfryPlatformBell bell = Part<BelfryPlatformBell>("Bell", new Vector3(0, 1, 62));
         bell.bell = bell.transform;
-        bell.mallet = Part<Transform>("Mallet", Vector3.zero);
+        bell.mallet = Part<Transform>("Mallet");
         bell.ding = bell.GetComponent<AudioSource>();
         Object.FindObjectOfType<ModuleLists>().SetModule(1, ModuleLists.GetModuleFromName("blast").Value);
         Put(new Vector3(0, 0.2f, 60));
@@ -36,21 +36,21 @@ public class BelfryTests : MachineTest
     }
 
     [Fact]
-    public void ButtonsAWheelASliderALiftPistonsATreadmillAndTheCannonMoveAsTheirCodeSays()
+    public void SwitchesAndLiftsMoveAsTheirCodeSays()
     {
         BelfrySlider slider = Part<BelfrySlider>("Slider", new Vector3(50, 0, 0));
         BelfryButton button = Part<BelfryButton>("Button", new Vector3(5, 0, 0), new Vector3(1, 0.4f, 1));
         button.callback.AddListener(slider.IncreasePosition);
         Part<BelfryButton2>("Button Rim", new Vector3(8, 0, 0), new Vector3(1, 0.4f, 1)).button = button;
         BelfryWheelButton wheel = Part<BelfryWheelButton>("Wheel Button", new Vector3(11, 0, 0), new Vector3(1, 0.4f, 1));
-        wheel.wheel = Part<Transform>("Wheel", Vector3.zero);
-        wheel.wheel2 = Part<Transform>("Wheel 2", Vector3.zero);
+        wheel.wheel = Child(wheel);
+        wheel.wheel2 = Child(wheel);
         BelfryElevator lift = Part<BelfryElevator>("Lift", new Vector3(20, 0, 0), new Vector3(3, 0.2f, 3));
         lift.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         lift.height = 10;
-        Part<BelfryCannon>("Cannon", new Vector3(30, 0.5f, 0), Vector3.one).GetComponent<Collider>().isTrigger = true;
-        BelfryPiston piston = Part<BelfryPiston>("Piston", Vector3.zero);
-        BelfryPistonLR pistonLR = Part<BelfryPistonLR>("Piston LR", Vector3.zero);
+        Trigger<BelfryCannon>("Cannon", new Vector3(30, 0.5f, 0), Vector3.one);
+        BelfryPiston piston = Part<BelfryPiston>("Piston");
+        BelfryPistonLR pistonLR = Part<BelfryPistonLR>("Piston LR");
         piston.startT = pistonLR.startT = 1;
         BelfryTreadmill tread = Part<BelfryTreadmill>("Tread", new Vector3(0, 0, -19));
         EngineHost.Frames(30);
@@ -85,5 +85,56 @@ public class BelfryTests : MachineTest
         Put(new Vector3(30, 0.5f, 0));
         EngineHost.Frame();
         Assert.InRange(body.velocity.y, 29.5f, 30);
+    }
+
+    [Fact]
+    public void TheCrankOpensTheShuttersAndBrightensTheLight()
+    {
+        Part<BelfryAmbientLight>("Ambient Light");
+        BelfryShutter shutter = Part<BelfryShutter>("Shutter", new Vector3(0, 5, 20));
+        shutter.music = Part<VerticalMixingSynced>("Belfry Music");
+        shutter.music.musics = new[] { shutter.music.GetComponent<AudioSource>() };
+        shutter.slats = new Transform[24];
+        for (int i = 0; i < 24; i++)
+        {
+            shutter.slats[i] = Child(shutter);
+        }
+        int opened = 0;
+        shutter.callback.AddListener(() => opened++);
+        BelfryWindowCrank crank = Part<BelfryWindowCrank>("Crank");
+        crank.wheel = Part<Rigidbody>("Crank Wheel", new Vector3(5, 1, 5), Vector3.one);
+        crank.wheel.transform.rotation = Quaternion.Euler(-90, 0, 0);
+        crank.wheel.useGravity = false;
+        crank.wheel.angularDrag = 0;
+        crank.shutter = shutter;
+        crank.light = new GameObject("Window Light").AddComponent<Light>();
+        crank.color = Color.white;
+        crank.lightRenderers = new[] { Glass("Window") };
+        crank.lightRenderers[0].sharedMaterial = off;
+        crank.bigPortal = Part<BigPortalManager>("Big Portal");
+        crank.bigPortal.chime = crank.bigPortal.GetComponent<AudioSource>();
+        crank.bigPortal.portal = new GameObject("Portal");
+        crank.bigPortal.portalColor = Part<BigPortalColor>("Portal Colour");
+        crank.bigPortal.portalColor.light = crank.bigPortal.portalColor.gameObject.AddComponent<Light>();
+        EngineHost.Frames(2);
+        crank.wheel.angularVelocity = new Vector3(0, 7, 0);
+        crank.wheel.position += Vector3.right;
+        EngineHost.Frames(30);
+        Assert.Equal(new Vector3(5, 1, 5), crank.wheel.position);
+        Assert.Equal(-11.5f, shutter.slats[23].localPosition.y);
+        Assert.Equal(0f, shutter.music.musics[0].volume);
+        Assert.False(crank.bigPortal.chime.isPlaying);
+
+        crank.wheel.angularVelocity = new Vector3(0, -7, 0);
+        EngineHost.Frames(30);
+        Assert.True(crank.bigPortal.chime.isPlaying);
+        Assert.InRange(shutter.slats[23].localPosition.y, -11f, -6f);
+        EngineHost.Frames(120);
+        Assert.Equal(1, opened);
+        Assert.Equal(0.5f, shutter.slats[23].localPosition.y);
+        Assert.Equal(3f, crank.light.intensity);
+        Assert.Equal(1f, crank.lightRenderers[0].material.GetFloat("_PortionY"));
+        Assert.Equal(new Color(0.1f, 0.1f, 0.1f, 0.2f), RenderSettings.ambientLight);
+        Assert.True(shutter.music.musics[0].volume > 0.5f);
     }
 }

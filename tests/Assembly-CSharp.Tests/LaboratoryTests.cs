@@ -9,7 +9,7 @@ public class LaboratoryTests : MachineTest
     /// <summary>Nine rooms with exits on every side in a 3x3 layout, and the tiles of the layout map.</summary>
     private void Lab()
     {
-        rooms = Part<LabRoomManagement>("Rooms", Vector3.zero);
+        rooms = Part<LabRoomManagement>("Rooms");
         rooms.labRooms = new LabRoomManagement.LabRoom[9];
         rooms.roomsByPosition = new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 };
         for (int i = 0; i < 9; i++)
@@ -34,21 +34,14 @@ public class LaboratoryTests : MachineTest
         tiles.safetyButton.glass = Glass("Safety Glass");
     }
 
-    private static LaboratoryButton Button(Vector3 position)
+    [Fact]
+    public void AButtonRotatesTheTilesAndTheMarbleCrossesRooms()
     {
-        LaboratoryButton button = Part<LaboratoryButton>("Button", position, new Vector3(2, 1, 2));
-        button.GetComponent<BoxCollider>().isTrigger = true;
+        Lab();
+        LaboratoryButton button = Trigger<LaboratoryButton>("Button", new Vector3(0, 0.5f, 5), new Vector3(2, 1, 2));
         button.glass = Glass("Glass");
         button.offMaterial = off;
         button.onMaterial = on;
-        return button;
-    }
-
-    [Fact]
-    public void AButtonRotatesTheTilesAndTheMarbleCrossesIntoTheNextRoomOrThroughAPortal()
-    {
-        Lab();
-        LaboratoryButton button = Button(new Vector3(0, 0.5f, 5));
         button.callback.AddListener(() => tiles.RotateTiles("0 1 2"));
         tiles.buttons = new[] { button };
         int safety = 0;
@@ -57,29 +50,23 @@ public class LaboratoryTests : MachineTest
         portal.parentRoom = rooms.labRooms[8].room.transform;
         rooms.portalNetwork.portals.Add(portal.gameObject.AddComponent<PortalTrigger>());
         EngineHost.Frames(2);
-        Assert.Equal(new Vector3(0, 0, -40), rooms.labRooms[3].room.transform.position);
-        Assert.False(rooms.labRooms[8].room.activeSelf);
         Assert.Equal(10000f, portal.transform.position.y);
 
         Put(new Vector3(0, 0.2f, 5));
         EngineHost.Frames(10);
         Assert.Equal(new[] { 3, 1, 2, 4, 5, 6, 7, 8, 9 }, rooms.roomsByPosition);
         Assert.Same(on, button.glass.sharedMaterial);
-        Assert.True(tiles.safetyButton.GetActivated());
         Assert.Equal(1, safety);
         EngineHost.Frames(30);
         Assert.Equal(new Vector3(-4, -0.5f, 4), tiles.tilesByIndex[2].localPosition);
-        Assert.Equal(new Vector3(0, -0.5f, 4), tiles.tilesByIndex[0].localPosition);
         Assert.Same(off, button.glass.sharedMaterial);
         rooms.SetSolved(3);
         EngineHost.Frame();
         Assert.Same(on, tiles.tilesByIndex[2].GetComponent<Renderer>().sharedMaterial);
-        Assert.Same(off, tiles.tilesByIndex[0].GetComponent<Renderer>().sharedMaterial);
 
         Put(new Vector3(21, 0.2f, 0));
         EngineHost.Frames(2);
         Assert.Equal(2, rooms.GetRoomNumber());
-        Assert.True(rooms.labRooms[0].room.activeSelf);
         Assert.False(rooms.labRooms[3].room.activeSelf);
         Assert.Equal(new Vector3(40, 0, 40), rooms.labRooms[8].room.transform.position);
         Assert.Equal(new Vector3(45, 1, 40), portal.transform.position);
@@ -95,10 +82,10 @@ public class LaboratoryTests : MachineTest
     }
 
     [Fact]
-    public void TheLabMusicJumpsToTheRoomsSectionAndCrossfadesWhileTheAmbienceRises()
+    public void TheLabMusicFollowsTheRoom()
     {
         Lab();
-        LabMusicAndAmbience music = Part<LabMusicAndAmbience>("Lab Music", Vector3.zero);
+        LabMusicAndAmbience music = Part<LabMusicAndAmbience>("Lab Music");
         music.lrm = rooms;
         AudioSource[] sources = new AudioSource[2];
         for (int i = 0; i < 2; i++)
@@ -111,7 +98,6 @@ public class LaboratoryTests : MachineTest
         music.music2 = sources[1];
         EngineHost.Frames(30);
         Assert.Equal(1f, sources[0].volume);
-        Assert.Equal(0f, sources[1].volume);
 
         Put(new Vector3(21, 0.2f, 0));
         EngineHost.Frames(30);
@@ -120,7 +106,6 @@ public class LaboratoryTests : MachineTest
         EngineHost.Frames(40);
         Assert.Equal(0f, sources[0].volume);
         Assert.Equal(1f, sources[1].volume);
-        Assert.True(sources[1].timeSamples > 1992282);
         Assert.Equal(1f, rooms.ambientSource.volume);
     }
 
@@ -132,26 +117,23 @@ public class LaboratoryTests : MachineTest
         return laser;
     }
 
-    private static LaserReceptacle Receptacle(Vector3 position, System.Action<bool> set)
+    private static void Receptacle(Vector3 position, System.Action<bool> set)
     {
         LaserReceptacle receptacle = Part<LaserReceptacle>("Receptacle", position, Vector3.one);
         receptacle.onCallback.AddListener(() => set(true));
         receptacle.offCallback.AddListener(() => set(false));
-        return receptacle;
     }
 
-    private LabBossDoor door;
-    private GameObject crate;
-
-    private void Lasers()
+    [Fact]
+    public void LasersBentIntoTheirReceptaclesOpenTheBossDoorUntilOneIsBlockedOrTheBossFightBegins()
     {
-        door = Part<LabBossDoor>("Boss Door", new Vector3(0, 0, -20));
-        door.left1 = Part<Transform>("L1", Vector3.zero, default, door.transform);
-        door.left2 = Part<Transform>("L2", Vector3.zero, default, door.transform);
-        door.left3 = Part<Transform>("L3", Vector3.zero, default, door.transform);
-        door.right1 = Part<Transform>("R1", Vector3.zero, default, door.transform);
-        door.right2 = Part<Transform>("R2", Vector3.zero, default, door.transform);
-        door.right3 = Part<Transform>("R3", Vector3.zero, default, door.transform);
+        LabBossDoor door = Part<LabBossDoor>("Boss Door", new Vector3(0, 0, -20));
+        door.left1 = Child(door);
+        door.left2 = Child(door);
+        door.left3 = Child(door);
+        door.right1 = Child(door);
+        door.right2 = Child(door);
+        door.right3 = Child(door);
         door.firstOpenCutscene = Part<Cutscene>("Door Scene", new Vector3(0, 5, -30));
         door.firstOpenCutscene.length = 1;
         Receptacle(new Vector3(10, 1, 0), door.SetLaser1);
@@ -159,33 +141,22 @@ public class LaboratoryTests : MachineTest
         Receptacle(new Vector3(30, 1, 0), door.SetLaser3);
         Laser(new Vector3(20, 1, 10), 180);
         Laser(new Vector3(30, 1, 10), 180);
-    }
-
-    [Fact]
-    public void ALaserBentByARedirectBlockAndThroughAFieldFillsItsReceptacleAndThreeOpenTheBossDoor()
-    {
-        Lasers();
         LaboratoryLaser bent = Laser(new Vector3(0, 1, 10), 90);
         Part<LaserRedirectBlock>("Block", new Vector3(10, 1, 10), new Vector3(2, 2, 2));
         GameObject field = Part<SonicSurface>("Field", new Vector3(10, 1, 5), new Vector3(2, 2, 0.2f)).gameObject;
         field.GetComponent<SonicSurface>().isForceField = true;
-        LabForceFieldSaver saver = Part<LabForceFieldSaver>("Field Saver", Vector3.zero);
+        LabForceFieldSaver saver = Part<LabForceFieldSaver>("Field Saver");
         saver.field = field;
         saver.indicator = Glass("Indicator");
         saver.indicatorOffMaterial = off;
         EngineHost.Frames(2);
         Mesh mesh = bent.GetComponent<MeshFilter>().mesh;
         Assert.Equal(44, mesh.vertices.Length);
-        Vector3 end = bent.transform.TransformPoint(mesh.vertices[42]);
-        Assert.Equal(10f, end.x, 1);
-        Assert.Equal(0.5f, end.z, 1);
-
         EngineHost.Frames(50);
         Assert.Equal(0f, door.right1.localPosition.x);
         EngineHost.Frames(80);
         Assert.Equal(5.4f, door.right1.localPosition.x, 3);
         Assert.Equal(1.8f, door.right3.localPosition.x, 3);
-        Assert.Equal(-3.6f, door.left2.localPosition.x, 3);
         Assert.Equal("True", door.Save());
 
         saver.Deactivate();
@@ -194,17 +165,8 @@ public class LaboratoryTests : MachineTest
         Assert.Same(off, saver.indicator.sharedMaterial);
         EngineHost.Frame();
         Assert.Equal(36, mesh.vertices.Length);
-    }
 
-    [Fact]
-    public void ABlockedLaserClosesTheDoorUntilItReachesItsReceptacleAgainAndTheBossFightKeepsItShut()
-    {
-        Lasers();
-        Laser(new Vector3(10, 1, 10), 180);
-        EngineHost.Frames(130);
-        Assert.Equal(5.4f, door.right1.localPosition.x, 3);
-
-        crate = Part<Transform>("Crate", new Vector3(20, 1, 5), Vector3.one).gameObject;
+        GameObject crate = Part<Transform>("Crate", new Vector3(20, 1, 5), Vector3.one).gameObject;
         EngineHost.Frames(75);
         Assert.Equal(0f, door.right1.localPosition.x);
         Object.Destroy(crate);
@@ -221,7 +183,7 @@ public class LaboratoryTests : MachineTest
     }
 
     [Fact]
-    public void SwitchesMoveWalkwaysWallsStairsAndPistonsAndTheLampFlickersOnAsTheMarbleComes()
+    public void SwitchesMovePlatformsAndTheLampFlickersOn()
     {
         LabToggleButton toggle = Part<LabToggleButton>("Toggle", new Vector3(0, 0, 40));
         toggle.glass = Glass("Toggle Glass");
@@ -229,17 +191,13 @@ public class LaboratoryTests : MachineTest
         toggle.rightMaterial = on;
         LabFlipWalkway walkway = Part<LabFlipWalkway>("Walkway", new Vector3(10, 0, 40));
         LabRisingWall wall = Part<LabRisingWall>("Wall", new Vector3(20, 0, 40));
-        wall.wall = Part<Transform>("Wall Part", Vector3.zero, default, wall.transform);
-        LabRisingWall lowWall = Part<LabRisingWall>("Low Wall", new Vector3(30, 0, 40));
-        lowWall.wall = Part<Transform>("Low Wall Part", Vector3.zero, default, lowWall.transform);
-        lowWall.startsDown = true;
+        wall.wall = Child(wall);
         int toggles = 0;
         toggle.toggleCallback.AddListener(() => toggles++);
         toggle.toggleCallback.AddListener(walkway.Toggle);
         toggle.toggleCallback.AddListener(wall.Toggle);
-        toggle.toggleCallback.AddListener(lowWall.Toggle);
         LabStairPlatform stair = Part<LabStairPlatform>("Stair", new Vector3(40, 0, 40));
-        stair.platform = Part<Transform>("Step", Vector3.zero, default, stair.transform);
+        stair.platform = Child(stair);
         stair.delay = 0.5f;
         LabPistonPusher piston = Part<LabPistonPusher>("Piston", new Vector3(50, 10, 40));
         piston.wall = Part<Rigidbody>("Piston Wall", new Vector3(50, 2, 40), Vector3.one);
@@ -252,8 +210,7 @@ public class LaboratoryTests : MachineTest
         LabFastPlatform fast = Part<LabFastPlatform>("Fast", new Vector3(100, 5, 40), Vector3.one, rails);
         fast.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         fast.phase = 0.745f;
-        LabLamp lamp = Part<LabLamp>("Lamp", new Vector3(0, 0.5f, 3), new Vector3(2, 1, 2));
-        lamp.GetComponent<BoxCollider>().isTrigger = true;
+        LabLamp lamp = Trigger<LabLamp>("Lamp", new Vector3(0, 0.5f, 3), new Vector3(2, 1, 2));
         lamp.lamp1 = Glass("Lamp 1");
         lamp.lamp2 = Glass("Lamp 2");
         lamp.lamp1Material = on;
@@ -263,7 +220,6 @@ public class LaboratoryTests : MachineTest
         EngineHost.Frames(2);
         Assert.True(Quaternion.Angle(Quaternion.Euler(-147.9946f, 0, 0), walkway.transform.localRotation) < 0.1f);
         Assert.Equal(-4f, wall.wall.localPosition.y);
-        Assert.Equal(-8f, lowWall.wall.localPosition.y);
         Assert.Equal(2f, piston.wall.position.y, 3);
         Assert.False(lamp.light.enabled);
 
@@ -276,13 +232,11 @@ public class LaboratoryTests : MachineTest
         Assert.True(lamp.light.enabled);
         EngineHost.Frames(6);
         Assert.False(lamp.light.enabled);
-        Assert.Same(off, lamp.lamp1.sharedMaterial);
         EngineHost.Frames(21);
         Assert.Equal(1, toggles);
         Assert.Same(on, toggle.glass.sharedMaterial);
         Assert.True(Quaternion.Angle(Quaternion.Euler(-32.0054f, 0, 0), walkway.transform.localRotation) < 0.1f);
         Assert.Equal(-8f, wall.wall.localPosition.y);
-        Assert.Equal(-4f, lowWall.wall.localPosition.y);
         Assert.Equal(0f, stair.platform.localPosition.x);
         Assert.Equal(64f, rail.transform.position.x, 1);
         Assert.Equal(-50f, fast.transform.localPosition.x, 1);

@@ -6,7 +6,7 @@ public abstract class MachineTest : LevelTest
     protected static readonly Material off = LevelScene.Blank("Off"), on = LevelScene.Blank("On");
 
     /// <summary>A part with its script, a sound and, given a size, a box collider.</summary>
-    protected static T Part<T>(string name, Vector3 position, Vector3 size = default, Transform parent = null) where T : Component
+    protected static T Part<T>(string name, Vector3 position = default, Vector3 size = default, Transform parent = null) where T : Component
     {
         GameObject part = new GameObject(name);
         part.transform.SetParent(parent, false);
@@ -15,8 +15,22 @@ public abstract class MachineTest : LevelTest
         {
             part.AddComponent<BoxCollider>().size = size;
         }
-        part.AddComponent<AudioSource>().clip = LevelScene.Clip(name, 1);
+        AudioSource sound = part.AddComponent<AudioSource>();
+        sound.playOnAwake = false;
+        sound.clip = LevelScene.Clip(name, 1);
         return typeof(T) == typeof(Transform) ? part.transform as T : part.AddComponent<T>();
+    }
+
+    protected static T Trigger<T>(string name, Vector3 position, Vector3 size) where T : Component
+    {
+        T part = Part<T>(name, position, size);
+        part.GetComponent<Collider>().isTrigger = true;
+        return part;
+    }
+
+    protected static Transform Child(Component parent)
+    {
+        return Part<Transform>(parent.name + " Part", parent.transform.position, default, parent.transform);
     }
 
     protected static Renderer Glass(string name)
