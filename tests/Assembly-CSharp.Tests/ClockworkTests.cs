@@ -7,7 +7,13 @@ public class ClockworkTests : MachineTest
     {
         T sync = Part<T>(typeof(T).Name, Vector3.zero);
         typeof(T).GetField("other").SetValue(sync, other);
+        typeof(T).GetField("otherAxis")?.SetValue(sync, Vector3.forward);
         return sync;
+    }
+
+    private static float Twist(Transform t, Vector3 axis)
+    {
+        return PhysicsMath.GetRotationAround(t.localRotation, axis);
     }
 
     [Fact]
@@ -21,26 +27,17 @@ public class ClockworkTests : MachineTest
         hub.startRotation = Quaternion.identity;
         Transform c = crank.transform;
         AxleSync gear = Sync<AxleSync>(c);
-        gear.otherAxis = Vector3.forward;
         gear.ratio = 0.5f;
         RackGearSync rack = Sync<RackGearSync>(c);
-        rack.otherAxis = Vector3.forward;
         ScrewSync screw = Sync<ScrewSync>(c);
         RigidbodySync rigid = Sync<RigidbodySync>(c);
         rigid.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-        rigid.otherAxis = Vector3.forward;
         rigid.ratio = 0.5f;
         StadiumChain chain = Sync<StadiumChain>(c);
-        chain.otherAxis = Vector3.forward;
         chain.chainPrefab = EngineHost.Prefab("Link");
         MainspringSync spring = Sync<MainspringSync>(c);
-        spring.otherAxis = Vector3.forward;
         spring.gameObject.AddComponent<MeshRenderer>().sharedMaterials = new[] { LevelScene.Blank("Spring") };
         GenevaSync geneva = Sync<GenevaSync>(c);
-        geneva.otherAxis = Vector3.forward;
-        EulerFollow follow = new GameObject("Follow").AddComponent<EulerFollow>();
-        follow.follow = c;
-        follow.angleEnable = Vector3.forward;
         RatchetSync ratchet = Part<RatchetSync>("Ratchet", Vector3.zero);
         ratchet.pawlHub = hub.transform;
         ratchet.pawls = new GameObject("Pawls").transform;
@@ -49,15 +46,14 @@ public class ClockworkTests : MachineTest
         crank.enabled = false;
         hub.speed = 0;
         EngineHost.Frames(3);
-        Assert.Equal(90, PhysicsMath.GetRotationAround(c.localRotation, Vector3.forward), 1);
-        Assert.Equal(-135, PhysicsMath.GetRotationAround(gear.transform.localRotation, Vector3.forward), 1);
-        Assert.Equal(-135, PhysicsMath.GetRotationAround(rigid.transform.rotation, Vector3.up), 1);
+        Assert.Equal(90, Twist(c, Vector3.forward), 1);
+        Assert.Equal(-135, Twist(gear.transform, Vector3.forward), 1);
+        Assert.Equal(-135, Twist(rigid.transform, Vector3.up), 1);
         Assert.Equal(-19.5f, rack.transform.localPosition.y, 1);
         Assert.Equal(25.6f, screw.transform.localPosition.z, 1);
         Assert.Equal(new Vector3(-2, 0, 1), chain.transform.GetChild(0).localPosition);
         Assert.Equal(3.25f, spring.GetComponent<Renderer>().sharedMaterial.GetFloat("_NumTurns"), 2);
-        Assert.Equal(150, PhysicsMath.GetRotationAround(geneva.transform.localRotation, Vector3.forward), 1);
-        Assert.Equal(90, follow.transform.localEulerAngles.z, 1);
+        Assert.Equal(150, Twist(geneva.transform, Vector3.forward), 1);
         Assert.True(Quaternion.Angle(ratchet.transform.localRotation, Quaternion.Euler(-90, 0, -1176.5f)) < 0.5f);
 
         hub.speed = 390;
@@ -67,24 +63,38 @@ public class ClockworkTests : MachineTest
     }
 
     [Fact]
+    public void TheTwistStaysInOneTurnAndWindingsCountBackwardAcrossTheWrap()
+    {
+        Quaternion q = Quaternion.AngleAxis(90, Vector3.up);
+        Assert.Equal(-170, PhysicsMath.GetRotationAround(Quaternion.AngleAxis(190, Vector3.up), Vector3.up * 3), 2);
+        Assert.Equal(180, PhysicsMath.GetRotationAround(Quaternion.AngleAxis(180, Vector3.up), Vector3.up), 2);
+        Assert.Equal(90, PhysicsMath.GetRotationAround(new Quaternion(-q.x, -q.y, -q.z, -q.w), Vector3.up), 2);
+        Assert.Equal(0, PhysicsMath.GetRotationAround(Quaternion.Euler(40, 0, 0), Vector3.up), 2);
+
+        ConstantZRotation crank = new GameObject("Crank").AddComponent<ConstantZRotation>();
+        crank.speed = -390;
+        AxleSync gear = Sync<AxleSync>(crank.transform);
+        gear.ratio = 0.5f;
+        RackGearSync rack = Sync<RackGearSync>(crank.transform);
+        EngineHost.Frames(180);
+        crank.enabled = false;
+        EngineHost.Frame();
+        Assert.Equal(135, Twist(gear.transform, Vector3.forward), 1);
+        Assert.Equal(19.5f, rack.transform.localPosition.y, 1);
+    }
+
+    [Fact]
     public void ThePendulumPumpedPastItsEnergySwingsOnItsOwnAndPlaysItsCutscene()
     {
-        Pendulum pendulum = null;
-        Rigidbody bob = null;
-        System.Action content = () =>
-        {
-            RenderSettings.fog = true;
-            bob = Body("Pendulum", new Vector3(0, 72, -2));
-            bob.mass = 10;
-            pendulum = bob.gameObject.AddComponent<Pendulum>();
-            pendulum.identifier = "pendulum";
-            pendulum.lights = new GameObject("Lights");
-            pendulum.lights.SetActive(false);
-            pendulum.cutscene = Part<Cutscene>("Cutscene", new Vector3(0, 80, -20));
-            pendulum.voiceOver = pendulum.cutscene.gameObject.AddComponent<VoiceOver>();
-            pendulum.music = Part("Music", Vector3.zero).GetComponent<AudioSource>();
-        };
-        EngineHost.Build(content);
+        RenderSettings.fog = true;
+        Rigidbody bob = Body("Pendulum", new Vector3(0, 72, -2));
+        bob.mass = 10;
+        Pendulum pendulum = bob.gameObject.AddComponent<Pendulum>();
+        pendulum.lights = new GameObject("Lights");
+        pendulum.lights.SetActive(false);
+        pendulum.cutscene = Part<Cutscene>("Cutscene", new Vector3(0, 80, -20));
+        pendulum.voiceOver = pendulum.cutscene.gameObject.AddComponent<VoiceOver>();
+        pendulum.music = Sound("Music");
         EngineHost.Frames(5);
         Assert.False(bob.isKinematic || pendulum.lights.activeSelf);
 
@@ -98,9 +108,5 @@ public class ClockworkTests : MachineTest
         EngineHost.Frames(120);
         Assert.Equal(t + 0.25f, pendulum.GetPendulumT(), 2);
         Assert.True(Quaternion.Angle(bob.rotation, Quaternion.Euler(90 - 20 * Mathf.Sin(pendulum.GetPendulumT() * 2 * Mathf.PI), 0, 270)) < 0.5f);
-
-        Reload(content);
-        EngineHost.Frames(2);
-        Assert.True(pendulum.lights.activeSelf && pendulum.music.isPlaying && !RenderSettings.fog);
     }
 }

@@ -19,16 +19,15 @@ public class KronkarTests : MachineTest
     public void KronkarWalksZappingItsCellsAndPaysItsRewardWhenAllAreLoose()
     {
         Kronkar boss = Part<Kronkar>("Kronkar", new Vector3(0, 0, 10));
-        boss.identifier = "kronkar";
         boss.gameObject.AddComponent<DelayShowTitle>().title = "Kronkar";
         Transform t = boss.transform;
-        boss.body = Part("Body", Vector3.zero, t).transform;
-        boss.leftArm = Part("Left Arm", Vector3.zero, boss.body).transform;
-        boss.rightArm = Part("Right Arm", Vector3.zero, boss.body).transform;
-        boss.leftClaw = Part("Left Claw", Vector3.zero, boss.leftArm).transform;
-        boss.rightClaw = Part("Right Claw", Vector3.zero, boss.rightArm).transform;
-        boss.gunDome = Part("Gun Dome", Vector3.up, boss.body).transform;
-        boss.gunBarrel = Part("Gun Barrel", Vector3.zero, boss.gunDome).transform;
+        boss.body = In(t);
+        boss.leftArm = In(boss.body);
+        boss.rightArm = In(boss.body);
+        boss.leftClaw = In(boss.leftArm);
+        boss.rightClaw = In(boss.rightArm);
+        boss.gunDome = In(boss.body);
+        boss.gunBarrel = In(boss.gunDome);
         boss.bulletPrefab = EngineHost.Prefab("Bullet", prefab => prefab.AddComponent<Rigidbody>());
         boss.cells = new System.Collections.Generic.List<Rigidbody>();
         for (int i = 0; i < 3; i++)
@@ -44,9 +43,8 @@ public class KronkarTests : MachineTest
         boss.lava.gameObject.SetActive(false);
         boss.forceField = new GameObject("Force Field");
         boss.forceField.SetActive(false);
-        boss.cutscene = Part<Cutscene>("Cutscene", new Vector3(0, 20, 0));
-        boss.deathCutscene = Part<Cutscene>("Death Cutscene", new Vector3(0, 20, 0));
-        boss.bossMusic = Part("Music", Vector3.zero).GetComponent<AudioSource>();
+        boss.cutscene = boss.deathCutscene = Part<Cutscene>("Cutscene", new Vector3(0, 20, 0));
+        boss.bossMusic = Sound("Music");
         boss.bossMusic.loop = true;
         boss.ionCellPrefab = Ion();
         boss.corePrefab = EngineHost.Prefab("Core", prefab => new GameObject("Model").transform.SetParent(prefab.transform, false));
@@ -74,7 +72,7 @@ public class KronkarTests : MachineTest
         Assert.Equal("200", SaveSystem.GetString(":BossIons_splitcomplex"));
         Assert.Equal(8, Object.FindObjectsOfType<IonCell>().Length);
         Assert.Equal(9, Object.FindObjectsOfType<FlyToPoint>().Length);
-        Assert.Equal("kronkar", Object.FindObjectOfType<DummyEnemySaver>().identifier);
+        Assert.Equal("Kronkar", Object.FindObjectOfType<DummyEnemySaver>().identifier);
     }
 
     [Fact]
@@ -86,8 +84,8 @@ public class KronkarTests : MachineTest
         turret.gun = Part("Gun", Vector3.up, turret.transform).transform;
         turret.bulletPrefab = EngineHost.Prefab("Bullet", prefab => prefab.AddComponent<Rigidbody>());
         turret.explosionPrefab = EngineHost.Prefab("Explosion");
-        turret.shootSource = Part("Shoot", Vector3.zero).GetComponent<AudioSource>();
-        turret.exploder = Part("Exploder", Vector3.zero).GetComponent<AudioSource>();
+        turret.shootSource = Sound("Shoot");
+        turret.exploder = Sound("Exploder");
         turret.gameObject.AddComponent<GivesIon>().ionPrefab = Ion();
         Rigidbody rb = turret.GetComponent<Rigidbody>();
         for (int i = 0; i < 50; i++)

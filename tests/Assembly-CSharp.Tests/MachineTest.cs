@@ -18,12 +18,27 @@ public abstract class MachineTest : LevelTest
 
     protected static T Part<T>(string name, Vector3 position, Transform parent = null) where T : Component
     {
-        return Part(name, position, parent).AddComponent<T>();
+        T part = Part(name, position, parent).AddComponent<T>();
+        if (part is Saveable saveable)
+        {
+            saveable.identifier = name;
+        }
+        return part;
     }
 
-    protected static Renderer Shown(string name, Vector3 position, Transform parent = null)
+    protected static Transform In(Transform parent, float x = 0)
     {
-        Renderer renderer = Part<MeshRenderer>(name, position, parent);
+        return Part("Part", new Vector3(x, 0, 0), parent).transform;
+    }
+
+    protected static AudioSource Sound(string name)
+    {
+        return Part(name, Vector3.zero).GetComponent<AudioSource>();
+    }
+
+    protected static Renderer Shown(string name, Transform parent = null)
+    {
+        Renderer renderer = Part<MeshRenderer>(name, Vector3.zero, parent);
         renderer.sharedMaterial = LevelScene.Blank(name);
         return renderer;
     }
@@ -36,7 +51,7 @@ public abstract class MachineTest : LevelTest
         return body;
     }
 
-    /// <summary>Saves, then loads the level again with the content its scene holds, built before the save system loads.</summary>
+    /// <summary>Saves, then loads the level again with the content its scene holds.</summary>
     protected static void Reload(Action content)
     {
         SaveSystem.SaveGame();
@@ -46,6 +61,11 @@ public abstract class MachineTest : LevelTest
             content();
         });
         EngineHost.StartScene(Scenes.firstLevel);
+    }
+
+    protected static bool Near(Transform t, float x, float y, float z)
+    {
+        return Quaternion.Angle(t.localRotation, Quaternion.Euler(x, y, z)) < 1.5f;
     }
 
     protected static bool Playing(Component part)

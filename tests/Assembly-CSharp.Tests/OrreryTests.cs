@@ -29,9 +29,7 @@ public class OrreryTests : MachineTest
             cutscene.gameObject.AddComponent<VoiceOver>();
             cutscene.length = 1;
             sunDoor = Part<SunDoor>("Sun Door", new Vector3(0, 5, 20));
-            sunDoor.identifier = "sun door";
             central = Part<CentralDoor>("Central Door", new Vector3(0, 5, -20));
-            central.identifier = "central door";
             sunDoor.activators = central.activators = new[] { a, b };
             sunDoor.cutscene = central.cutscene = cutscene;
         };

@@ -12,11 +12,6 @@ public class PlatformTests : MachineTest
         return platform.gameObject.AddComponent<T>();
     }
 
-    private static bool Near(Transform t, Quaternion rotation)
-    {
-        return Quaternion.Angle(t.rotation, rotation) < 1.5f;
-    }
-
     [Fact]
     public void PlatformsMoveAlongTheirPathsAndTheMushroomBouncesTheMarble()
     {
@@ -39,20 +34,20 @@ public class PlatformTests : MachineTest
         EngineHost.Frames(30);
 
         Assert.Equal(7, slider.transform.position.y, 0);
-        Assert.True(Near(turner.transform, Quaternion.Euler(0, 45, 0)));
-        Assert.True(Near(wiggler.transform, Quaternion.Euler(-60, 0, 0)));
+        Assert.True(Near(turner.transform, 0, 45, 0));
+        Assert.True(Near(wiggler.transform, -60, 0, 0));
         Assert.Equal(10, pusher.transform.position.y, 0);
         Assert.Equal(1, pusher.GetComponent<AudioSource>().volume);
         Assert.Equal(3.175f, rocker.GetComponent<AudioSource>().pitch);
 
         EngineHost.Frames(30);
-        Assert.True(Near(rocker.transform, Quaternion.Euler(90, 0, 30)));
+        Assert.True(Near(rocker.transform, 90, 0, 30));
         Assert.Equal(0, rocker.GetComponent<AudioSource>().volume, 3);
         Assert.Equal(6, pusher.transform.position.y, 0);
         EngineHost.Frames(240);
         Assert.Equal(17, slider.transform.position.y, 0);
-        Assert.True(Near(turner.transform, Quaternion.Euler(0, 90, 0)));
-        Assert.True(Near(wiggler.transform, Quaternion.identity));
+        Assert.True(Near(turner.transform, 0, 90, 0));
+        Assert.True(Near(wiggler.transform, 0, 0, 0));
         Assert.Equal(0, pusher.GetComponent<AudioSource>().volume);
 
         body.position = new Vector3(0, 3, 8);

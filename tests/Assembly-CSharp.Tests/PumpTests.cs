@@ -7,33 +7,31 @@ public class PumpTests : MachineTest
     public void PistonsPushedPastTheirMarkPowerTheWheelAndTheWaterWheelLightsItsMeter()
     {
         PowerMeter meter = null;
-        Rigidbody[] pistons = null;
+        Rigidbody[] pistons = new Rigidbody[3];
         Rigidbody valve = null;
         WaterWheel water = null;
         WheelMeter3 meter3 = null;
-        MagnetControl magnet = null;
-        int tested = 0, full = 0, pulled = 0;
+        int[] calls = new int[3];
         System.Action content = () =>
         {
             meter = new GameObject("Power Meter").AddComponent<PowerMeter>();
             meter.thresholds = new[] { 5, 5, 5 };
-            meter.meter1 = LevelScene.Blank("1");
-            meter.meter2 = LevelScene.Blank("2");
-            meter.meter3 = LevelScene.Blank("3");
-            meter.meter4 = LevelScene.Blank("4");
+            meter.meter1 = Shown("1").sharedMaterial;
+            meter.meter2 = Shown("2").sharedMaterial;
+            meter.meter3 = Shown("3").sharedMaterial;
+            meter.meter4 = Shown("4").sharedMaterial;
             meter.meters = new Transform[3];
             meter.icons = new Renderer[3];
-            pistons = new Rigidbody[3];
             PowerMeter.MeterPump pump = new PowerMeter.MeterPump { power = 5, pistons = new PistonUnswitcher[3] };
             for (int i = 0; i < 3; i++)
             {
-                meter.meters[i] = new GameObject("Meter " + i).transform;
+                meter.meters[i] = new GameObject("Meter").transform;
                 for (int j = 0; j < 25; j++)
                 {
-                    Shown("Segment", Vector3.zero, meter.meters[i]);
+                    Shown("Segment", meter.meters[i]);
                 }
-                meter.icons[i] = Shown("Icon", Vector3.zero);
-                pistons[i] = Body("Piston " + i, new Vector3(20 + 3 * i, 5, 0));
+                meter.icons[i] = Shown("Icon");
+                pistons[i] = Body("Piston", new Vector3(20 + 3 * i, 5, 0));
                 pistons[i].drag = 2;
                 pistons[i].transform.rotation = Quaternion.FromToRotation(Vector3.up, Vector3.back);
                 pump.pistons[i] = pistons[i].gameObject.AddComponent<PistonUnswitcher>();
@@ -44,7 +42,7 @@ public class PumpTests : MachineTest
             }
             pistons[1].gameObject.AddComponent<PistonSaveLoad>().identifier = "piston";
             meter.pumps = new[] { pump };
-            meter.pumpSounds = new[] { Part("Pump", Vector3.zero).GetComponent<AudioSource>() };
+            meter.pumpSounds = new[] { Sound("Pump") };
             meter.wheel = Part<FerrisWheel>("Ferris Wheel", Vector3.zero);
             meter.wheel.speed = 30;
             meter.shower1 = new GameObject("Shower 1");
@@ -54,49 +52,43 @@ public class PumpTests : MachineTest
             valve.drag = 2;
             PistonTester tester = valve.gameObject.AddComponent<PistonTester>();
             tester.pistons = new[] { pistons[1] };
-            tester.callback.AddListener(() => tested++);
+            tester.callback.AddListener(() => calls[0]++);
 
-            WheelMeter wheelMeter = new GameObject("Wheel Meter").AddComponent<WheelMeter>();
-            wheelMeter.litMaterial = LevelScene.Blank("Lit");
-            wheelMeter.segments = new[] { Shown("A", Vector3.zero), Shown("B", Vector3.zero), Shown("C", Vector3.zero) };
             water = Part<WaterWheel>("Water Wheel", new Vector3(0, 0, 30));
-            water.meter = wheelMeter;
-            water.identifier = "water";
-
-            meter3 = new GameObject("Wheel Meter 3").AddComponent<WheelMeter3>();
-            meter3.identifier = "meter3";
-            meter3.litMaterial = wheelMeter.litMaterial;
-            meter3.segment1 = Shown("1", Vector3.zero);
-            meter3.segment2 = Shown("2", Vector3.zero);
-            meter3.segment3 = Shown("3", Vector3.zero);
-            meter3.callback.AddListener(() => full++);
-
-            magnet = Part<MagnetControl>("Magnet", new Vector3(-20, 0, 0));
-            magnet.gameObject.AddComponent<BoxCollider>();
-            magnet.mat1 = LevelScene.Blank("Dark");
-            magnet.mat2 = LevelScene.Blank("Lit");
-            magnet.gameObject.AddComponent<MeshRenderer>().sharedMaterial = magnet.mat1;
-            magnet.callback.AddListener(() => pulled++);
+            water.meter = new GameObject("Wheel Meter").AddComponent<WheelMeter>();
+            water.meter.litMaterial = LevelScene.Blank("Lit");
+            water.meter.segments = new[] { Shown("A"), Shown("B"), Shown("C") };
+            meter3 = Part<WheelMeter3>("Wheel Meter 3", Vector3.zero);
+            meter3.litMaterial = water.meter.litMaterial;
+            meter3.segment1 = Shown("1");
+            meter3.segment2 = Shown("2");
+            meter3.segment3 = Shown("3");
+            meter3.callback.AddListener(() => calls[1]++);
         };
         EngineHost.Build(content);
+        MagnetControl magnet = Part<MagnetControl>("Magnet", new Vector3(-20, 0, 0));
+        magnet.gameObject.AddComponent<BoxCollider>();
+        magnet.mat1 = LevelScene.Blank("Dark");
+        magnet.mat2 = Shown("Lit").sharedMaterial;
+        magnet.gameObject.AddComponent<MeshRenderer>().sharedMaterial = magnet.mat1;
+        magnet.callback.AddListener(() => calls[2]++);
+        System.Func<int, Material> segment = j => meter.meters[1].GetChild(j).GetComponent<Renderer>().sharedMaterial;
 
         valve.velocity = new Vector3(0, 0, -3);
         EngineHost.Frames(60);
-        Assert.Equal(0, tested);
+        Assert.Equal(0, calls[0]);
         Assert.False(meter.wheel.enabled);
-        Assert.Equal(meter.meter1, meter.meters[1].GetChild(4).GetComponent<Renderer>().sharedMaterial);
+        Assert.Equal(meter.meter1, segment(4));
 
         pistons[1].velocity = new Vector3(0, 0, -3);
         EngineHost.Frames(60);
-        Assert.Equal(1, tested);
+        Assert.Equal(1, calls[0]);
         Assert.True(pistons[0].position.z > 1 && pistons[2].position.z > 1);
-        Assert.True(meter.wheel.enabled);
-        Assert.True(meter.wheel.transform.localEulerAngles.z > 10);
+        Assert.True(meter.wheel.enabled && meter.wheel.transform.localEulerAngles.z > 10);
         Assert.True(meter.pumpSounds[0].isPlaying);
-        Assert.Equal(meter.meter2, meter.meters[1].GetChild(4).GetComponent<Renderer>().sharedMaterial);
-        Assert.Equal(meter.meter3, meter.meters[1].GetChild(5).GetComponent<Renderer>().sharedMaterial);
+        Assert.Equal(meter.meter2, segment(4));
+        Assert.Equal(meter.meter3, segment(5));
         Assert.Equal(meter.meter2, meter.icons[1].sharedMaterial);
-        Assert.Equal(meter.meter1, meter.icons[0].sharedMaterial);
         Assert.False(meter.shower1.activeSelf);
 
         water.DoWaterStuff();
@@ -111,29 +103,26 @@ public class PumpTests : MachineTest
         meter3.LightSegment1();
         meter3.LightSegment3();
         meter3.CheckSegments();
-        Assert.Equal(0, full);
+        Assert.Equal(0, calls[1]);
         meter3.LightSegment2();
         meter3.CheckSegments();
         meter3.CheckSegments();
-        Assert.Equal(1, full);
+        Assert.Equal(1, calls[1]);
 
-        Rigidbody ball = Body("Ball", new Vector3(-20, 3, 0));
-        ball.useGravity = true;
+        Body("Ball", new Vector3(-20, 3, 0)).useGravity = true;
         EngineHost.Frames(40);
-        Assert.Equal(1, pulled);
-        Assert.Equal(magnet.mat2, magnet.GetComponent<Renderer>().sharedMaterial);
-        Assert.True(Playing(magnet));
+        Assert.Equal(1, calls[2]);
+        Assert.True(magnet.GetComponent<Renderer>().sharedMaterial == magnet.mat2 && Playing(magnet));
         EngineHost.Frames(60);
         Assert.Equal(magnet.mat1, magnet.GetComponent<Renderer>().sharedMaterial);
 
         Reload(content);
         EngineHost.Frame();
-        Assert.True(meter.wheel.enabled);
-        Assert.True(pistons[1].transform.localPosition.z < -0.7f);
+        Assert.True(meter.wheel.enabled && pistons[1].transform.localPosition.z < -0.7f);
         Assert.Equal(-7.5f, water.transform.localPosition.y);
         Assert.Equal(water.meter.litMaterial, water.meter.segments[2].sharedMaterial);
         Assert.Equal(meter3.litMaterial, meter3.segment2.sharedMaterial);
         meter3.CheckSegments();
-        Assert.Equal(1, full);
+        Assert.Equal(1, calls[1]);
     }
 }

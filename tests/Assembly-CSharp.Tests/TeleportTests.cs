@@ -26,8 +26,7 @@ public class TeleportTests : MachineTest
         camera.AddComponent<SphereCollider>().isTrigger = true;
         DisableExterior inside = Zone<DisableExterior>(Vector3.zero, 10);
         inside.exterior = new GameObject("Exterior");
-        Zone<WarpTile>(new Vector3(20, 0.5f, 0)).destination = new GameObject("Destination").transform;
-        GameObject.Find("Destination").transform.position = new Vector3(20, 0.5f, 40);
+        Zone<WarpTile>(new Vector3(20, 0.5f, 0)).destination = Part("Destination", new Vector3(20, 0.5f, 40)).transform;
         StealthTeleportControl control = new GameObject("Control").AddComponent<StealthTeleportControl>();
         control.rightOffset = new Vector3(0, 0, 30);
         control.leftOffset = new Vector3(0, 0, -30);
