@@ -11,13 +11,13 @@ public class BelfryTests : MachineTest
     [Fact]
     public void ADingRipplesThroughTheBellPlatforms()
     {
-        Part<BellFadeManager>("Bell Fades");
-        BellFadePlatform near = Part<BellFadePlatform>("Near", new Vector3(0, 3, 66), new Vector3(2, 0.2f, 2));
-        BellFadePlatform far = Part<BellFadePlatform>("Far", new Vector3(0, 3, 84), new Vector3(2, 0.2f, 2));
+        Part<BellFadeManager>("Bell Fades", Vector3.zero);
+        BellFadePlatform near = Box<BellFadePlatform>("Near", new Vector3(0, 3, 66), new Vector3(2, 0.2f, 2));
+        BellFadePlatform far = Box<BellFadePlatform>("Far", new Vector3(0, 3, 84), new Vector3(2, 0.2f, 2));
         near.gameObject.AddComponent<MeshRenderer>().sharedMaterial = far.gameObject.AddComponent<MeshRenderer>().sharedMaterial = off;
         BelfryPlatformBell bell = Part<BelfryPlatformBell>("Bell", new Vector3(0, 1, 62));
         bell.bell = bell.transform;
-        bell.mallet = Part<Transform>("Mallet");
+        bell.mallet = Part("Mallet", Vector3.zero).transform;
         bell.ding = bell.GetComponent<AudioSource>();
         Object.FindObjectOfType<ModuleLists>().SetModule(1, ModuleLists.GetModuleFromName("blast").Value);
         Put(new Vector3(0, 0.2f, 60));
@@ -39,18 +39,18 @@ public class BelfryTests : MachineTest
     public void SwitchesAndLiftsMoveAsTheirCodeSays()
     {
         BelfrySlider slider = Part<BelfrySlider>("Slider", new Vector3(50, 0, 0));
-        BelfryButton button = Part<BelfryButton>("Button", new Vector3(5, 0, 0), new Vector3(1, 0.4f, 1));
+        BelfryButton button = Box<BelfryButton>("Button", new Vector3(5, 0, 0), new Vector3(1, 0.4f, 1));
         button.callback.AddListener(slider.IncreasePosition);
-        Part<BelfryButton2>("Button Rim", new Vector3(8, 0, 0), new Vector3(1, 0.4f, 1)).button = button;
-        BelfryWheelButton wheel = Part<BelfryWheelButton>("Wheel Button", new Vector3(11, 0, 0), new Vector3(1, 0.4f, 1));
-        wheel.wheel = Child(wheel);
-        wheel.wheel2 = Child(wheel);
-        BelfryElevator lift = Part<BelfryElevator>("Lift", new Vector3(20, 0, 0), new Vector3(3, 0.2f, 3));
+        Box<BelfryButton2>("Button Rim", new Vector3(8, 0, 0), new Vector3(1, 0.4f, 1)).button = button;
+        BelfryWheelButton wheel = Box<BelfryWheelButton>("Wheel Button", new Vector3(11, 0, 0), new Vector3(1, 0.4f, 1));
+        wheel.wheel = In(wheel.transform);
+        wheel.wheel2 = In(wheel.transform);
+        BelfryElevator lift = Box<BelfryElevator>("Lift", new Vector3(20, 0, 0), new Vector3(3, 0.2f, 3));
         lift.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         lift.height = 10;
-        Trigger<BelfryCannon>("Cannon", new Vector3(30, 0.5f, 0), Vector3.one);
-        BelfryPiston piston = Part<BelfryPiston>("Piston");
-        BelfryPistonLR pistonLR = Part<BelfryPistonLR>("Piston LR");
+        Box<BelfryCannon>("Cannon", new Vector3(30, 0.5f, 0), Vector3.one).GetComponent<Collider>().isTrigger = true;
+        BelfryPiston piston = Part<BelfryPiston>("Piston", Vector3.zero);
+        BelfryPistonLR pistonLR = Part<BelfryPistonLR>("Piston LR", Vector3.zero);
         piston.startT = pistonLR.startT = 1;
         BelfryTreadmill tread = Part<BelfryTreadmill>("Tread", new Vector3(0, 0, -19));
         EngineHost.Frames(30);
@@ -90,31 +90,31 @@ public class BelfryTests : MachineTest
     [Fact]
     public void TheCrankOpensTheShuttersAndBrightensTheLight()
     {
-        Part<BelfryAmbientLight>("Ambient Light");
+        Part<BelfryAmbientLight>("Ambient Light", Vector3.zero);
         BelfryShutter shutter = Part<BelfryShutter>("Shutter", new Vector3(0, 5, 20));
-        shutter.music = Part<VerticalMixingSynced>("Belfry Music");
+        shutter.music = Part<VerticalMixingSynced>("Belfry Music", Vector3.zero);
         shutter.music.musics = new[] { shutter.music.GetComponent<AudioSource>() };
         shutter.slats = new Transform[24];
         for (int i = 0; i < 24; i++)
         {
-            shutter.slats[i] = Child(shutter);
+            shutter.slats[i] = In(shutter.transform);
         }
         int opened = 0;
         shutter.callback.AddListener(() => opened++);
-        BelfryWindowCrank crank = Part<BelfryWindowCrank>("Crank");
-        crank.wheel = Part<Rigidbody>("Crank Wheel", new Vector3(5, 1, 5), Vector3.one);
+        BelfryWindowCrank crank = Part<BelfryWindowCrank>("Crank", Vector3.zero);
+        crank.wheel = Box<Rigidbody>("Crank Wheel", new Vector3(5, 1, 5), Vector3.one);
         crank.wheel.transform.rotation = Quaternion.Euler(-90, 0, 0);
         crank.wheel.useGravity = false;
         crank.wheel.angularDrag = 0;
         crank.shutter = shutter;
         crank.light = new GameObject("Window Light").AddComponent<Light>();
         crank.color = Color.white;
-        crank.lightRenderers = new[] { Glass("Window") };
+        crank.lightRenderers = new[] { Shown("Window") };
         crank.lightRenderers[0].sharedMaterial = off;
-        crank.bigPortal = Part<BigPortalManager>("Big Portal");
+        crank.bigPortal = Part<BigPortalManager>("Big Portal", Vector3.zero);
         crank.bigPortal.chime = crank.bigPortal.GetComponent<AudioSource>();
         crank.bigPortal.portal = new GameObject("Portal");
-        crank.bigPortal.portalColor = Part<BigPortalColor>("Portal Colour");
+        crank.bigPortal.portalColor = Part<BigPortalColor>("Portal Colour", Vector3.zero);
         crank.bigPortal.portalColor.light = crank.bigPortal.portalColor.gameObject.AddComponent<Light>();
         EngineHost.Frames(2);
         crank.wheel.angularVelocity = new Vector3(0, 7, 0);

@@ -9,7 +9,7 @@ public class LaboratoryTests : MachineTest
     /// <summary>Nine rooms with exits on every side in a 3x3 layout, and the tiles of the layout map.</summary>
     private void Lab()
     {
-        rooms = Part<LabRoomManagement>("Rooms");
+        rooms = Part<LabRoomManagement>("Rooms", Vector3.zero);
         rooms.labRooms = new LabRoomManagement.LabRoom[9];
         rooms.roomsByPosition = new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 };
         for (int i = 0; i < 9; i++)
@@ -24,29 +24,30 @@ public class LaboratoryTests : MachineTest
         tiles.tilesByIndex = new Transform[9];
         for (int i = 0; i < 9; i++)
         {
-            tiles.tilesByIndex[i] = Part<MeshRenderer>("Tile " + (i + 1), Vector3.zero, default, tiles.transform).transform;
+            tiles.tilesByIndex[i] = Part<MeshRenderer>("Tile " + (i + 1), Vector3.zero, tiles.transform).transform;
         }
         tiles.tileReadingOrder = new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 };
         tiles.management = rooms;
         tiles.offMaterial = off;
         tiles.onMaterial = on;
         tiles.safetyButton = Part<PortalButton>("Safety", new Vector3(0, 0, 80));
-        tiles.safetyButton.glass = Glass("Safety Glass");
+        tiles.safetyButton.glass = Shown("Safety Glass");
     }
 
     [Fact]
     public void AButtonRotatesTheTilesAndTheMarbleCrossesRooms()
     {
         Lab();
-        LaboratoryButton button = Trigger<LaboratoryButton>("Button", new Vector3(0, 0.5f, 5), new Vector3(2, 1, 2));
-        button.glass = Glass("Glass");
+        LaboratoryButton button = Box<LaboratoryButton>("Button", new Vector3(0, 0.5f, 5), new Vector3(2, 1, 2));
+        button.GetComponent<Collider>().isTrigger = true;
+        button.glass = Shown("Glass");
         button.offMaterial = off;
         button.onMaterial = on;
         button.callback.AddListener(() => tiles.RotateTiles("0 1 2"));
         tiles.buttons = new[] { button };
         int safety = 0;
         tiles.safetyButton.callback.AddListener(() => safety++);
-        LabPortalParenting portal = Part<LabPortalParenting>("Portal", new Vector3(5, 1, 0), new Vector3(1, 1, 1));
+        LabPortalParenting portal = Box<LabPortalParenting>("Portal", new Vector3(5, 1, 0), new Vector3(1, 1, 1));
         portal.parentRoom = rooms.labRooms[8].room.transform;
         rooms.portalNetwork.portals.Add(portal.gameObject.AddComponent<PortalTrigger>());
         EngineHost.Frames(2);
@@ -85,7 +86,7 @@ public class LaboratoryTests : MachineTest
     public void TheLabMusicFollowsTheRoom()
     {
         Lab();
-        LabMusicAndAmbience music = Part<LabMusicAndAmbience>("Lab Music");
+        LabMusicAndAmbience music = Part<LabMusicAndAmbience>("Lab Music", Vector3.zero);
         music.lrm = rooms;
         AudioSource[] sources = new AudioSource[2];
         for (int i = 0; i < 2; i++)
@@ -119,7 +120,7 @@ public class LaboratoryTests : MachineTest
 
     private static void Receptacle(Vector3 position, System.Action<bool> set)
     {
-        LaserReceptacle receptacle = Part<LaserReceptacle>("Receptacle", position, Vector3.one);
+        LaserReceptacle receptacle = Box<LaserReceptacle>("Receptacle", position, Vector3.one);
         receptacle.onCallback.AddListener(() => set(true));
         receptacle.offCallback.AddListener(() => set(false));
     }
@@ -128,12 +129,12 @@ public class LaboratoryTests : MachineTest
     public void LasersBentIntoTheirReceptaclesOpenTheBossDoorUntilOneIsBlockedOrTheBossFightBegins()
     {
         LabBossDoor door = Part<LabBossDoor>("Boss Door", new Vector3(0, 0, -20));
-        door.left1 = Child(door);
-        door.left2 = Child(door);
-        door.left3 = Child(door);
-        door.right1 = Child(door);
-        door.right2 = Child(door);
-        door.right3 = Child(door);
+        door.left1 = In(door.transform);
+        door.left2 = In(door.transform);
+        door.left3 = In(door.transform);
+        door.right1 = In(door.transform);
+        door.right2 = In(door.transform);
+        door.right3 = In(door.transform);
         door.firstOpenCutscene = Part<Cutscene>("Door Scene", new Vector3(0, 5, -30));
         door.firstOpenCutscene.length = 1;
         Receptacle(new Vector3(10, 1, 0), door.SetLaser1);
@@ -142,12 +143,12 @@ public class LaboratoryTests : MachineTest
         Laser(new Vector3(20, 1, 10), 180);
         Laser(new Vector3(30, 1, 10), 180);
         LaboratoryLaser bent = Laser(new Vector3(0, 1, 10), 90);
-        Part<LaserRedirectBlock>("Block", new Vector3(10, 1, 10), new Vector3(2, 2, 2));
-        GameObject field = Part<SonicSurface>("Field", new Vector3(10, 1, 5), new Vector3(2, 2, 0.2f)).gameObject;
+        Box<LaserRedirectBlock>("Block", new Vector3(10, 1, 10), new Vector3(2, 2, 2));
+        GameObject field = Box<SonicSurface>("Field", new Vector3(10, 1, 5), new Vector3(2, 2, 0.2f)).gameObject;
         field.GetComponent<SonicSurface>().isForceField = true;
-        LabForceFieldSaver saver = Part<LabForceFieldSaver>("Field Saver");
+        LabForceFieldSaver saver = Part<LabForceFieldSaver>("Field Saver", Vector3.zero);
         saver.field = field;
-        saver.indicator = Glass("Indicator");
+        saver.indicator = Shown("Indicator");
         saver.indicatorOffMaterial = off;
         EngineHost.Frames(2);
         Mesh mesh = bent.GetComponent<MeshFilter>().mesh;
@@ -166,7 +167,7 @@ public class LaboratoryTests : MachineTest
         EngineHost.Frame();
         Assert.Equal(36, mesh.vertices.Length);
 
-        GameObject crate = Part<Transform>("Crate", new Vector3(20, 1, 5), Vector3.one).gameObject;
+        GameObject crate = Box<Transform>("Crate", new Vector3(20, 1, 5), Vector3.one).gameObject;
         EngineHost.Frames(75);
         Assert.Equal(0f, door.right1.localPosition.x);
         Object.Destroy(crate);
@@ -186,33 +187,34 @@ public class LaboratoryTests : MachineTest
     public void SwitchesMovePlatformsAndTheLampFlickersOn()
     {
         LabToggleButton toggle = Part<LabToggleButton>("Toggle", new Vector3(0, 0, 40));
-        toggle.glass = Glass("Toggle Glass");
+        toggle.glass = Shown("Toggle Glass");
         toggle.leftMaterial = off;
         toggle.rightMaterial = on;
         LabFlipWalkway walkway = Part<LabFlipWalkway>("Walkway", new Vector3(10, 0, 40));
         LabRisingWall wall = Part<LabRisingWall>("Wall", new Vector3(20, 0, 40));
-        wall.wall = Child(wall);
+        wall.wall = In(wall.transform);
         int toggles = 0;
         toggle.toggleCallback.AddListener(() => toggles++);
         toggle.toggleCallback.AddListener(walkway.Toggle);
         toggle.toggleCallback.AddListener(wall.Toggle);
         LabStairPlatform stair = Part<LabStairPlatform>("Stair", new Vector3(40, 0, 40));
-        stair.platform = Child(stair);
+        stair.platform = In(stair.transform);
         stair.delay = 0.5f;
         LabPistonPusher piston = Part<LabPistonPusher>("Piston", new Vector3(50, 10, 40));
-        piston.wall = Part<Rigidbody>("Piston Wall", new Vector3(50, 2, 40), Vector3.one);
+        piston.wall = Box<Rigidbody>("Piston Wall", new Vector3(50, 2, 40), Vector3.one);
         piston.wall.isKinematic = true;
-        Transform rails = Part<Transform>("Rails", new Vector3(60, 5, 40));
-        LabRailPlatform rail = Part<LabRailPlatform>("Rail", new Vector3(60, 5, 40), Vector3.one, rails);
+        Transform rails = Part("Rails", new Vector3(60, 5, 40)).transform;
+        LabRailPlatform rail = Part<LabRailPlatform>("Rail", Vector3.zero, rails);
         rail.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         rail.magnitude = 4;
         rail.period = 2;
-        LabFastPlatform fast = Part<LabFastPlatform>("Fast", new Vector3(100, 5, 40), Vector3.one, rails);
+        LabFastPlatform fast = Part<LabFastPlatform>("Fast", Vector3.zero, rails);
         fast.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         fast.phase = 0.745f;
-        LabLamp lamp = Trigger<LabLamp>("Lamp", new Vector3(0, 0.5f, 3), new Vector3(2, 1, 2));
-        lamp.lamp1 = Glass("Lamp 1");
-        lamp.lamp2 = Glass("Lamp 2");
+        LabLamp lamp = Box<LabLamp>("Lamp", new Vector3(0, 0.5f, 3), new Vector3(2, 1, 2));
+        lamp.GetComponent<Collider>().isTrigger = true;
+        lamp.lamp1 = Shown("Lamp 1");
+        lamp.lamp2 = Shown("Lamp 2");
         lamp.lamp1Material = on;
         lamp.lamp2Material = on;
         lamp.offMaterial = off;

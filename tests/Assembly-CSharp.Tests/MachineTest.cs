@@ -1,41 +1,39 @@
+using System;
 using UnityEngine;
 
-/// <summary>Level machinery in the first level: parts built in code the way a scene holds them.</summary>
+/// <summary>Level machinery in the first level: parts built in code as a scene holds them, and a reload through the save file.</summary>
 public abstract class MachineTest : LevelTest
 {
-    protected static readonly Material off = LevelScene.Blank("Off"), on = LevelScene.Blank("On");
-
-    /// <summary>A part with its script, a sound and, given a size, a box collider.</summary>
-    protected static T Part<T>(string name, Vector3 position = default, Vector3 size = default, Transform parent = null) where T : Component
+    /// <summary>A part with a silent one-second sound, at a local position under the parent.</summary>
+    protected static GameObject Part(string name, Vector3 position, Transform parent = null)
     {
         GameObject part = new GameObject(name);
         part.transform.SetParent(parent, false);
-        part.transform.position = position;
-        if (size != Vector3.zero)
-        {
-            part.AddComponent<BoxCollider>().size = size;
-        }
-        AudioSource sound = part.AddComponent<AudioSource>();
-        sound.playOnAwake = false;
-        sound.clip = LevelScene.Clip(name, 1);
-        return typeof(T) == typeof(Transform) ? part.transform as T : part.AddComponent<T>();
-    }
-
-    protected static T Trigger<T>(string name, Vector3 position, Vector3 size) where T : Component
-    {
-        T part = Part<T>(name, position, size);
-        part.GetComponent<Collider>().isTrigger = true;
+        part.transform.localPosition = position;
+        AudioSource source = part.AddComponent<AudioSource>();
+        source.playOnAwake = false;
+        source.clip = LevelScene.Clip(name, 1);
         return part;
     }
 
-    protected static Transform Child(Component parent)
+    protected static T Part<T>(string name, Vector3 position, Transform parent = null) where T : Component
     {
-        return Part<Transform>(parent.name + " Part", parent.transform.position, default, parent.transform);
+        T part = Part(name, position, parent).AddComponent<T>();
+        if (part is Saveable saveable)
+        {
+            saveable.identifier = name;
+        }
+        return part;
     }
 
-    protected static Renderer Glass(string name)
+    protected static readonly Material off = LevelScene.Blank("Off"), on = LevelScene.Blank("On");
+
+    /// <summary>A part with its script and a box collider of that size.</summary>
+    protected static T Box<T>(string name, Vector3 position, Vector3 size, Transform parent = null) where T : Component
     {
-        return new GameObject(name).AddComponent<MeshRenderer>();
+        GameObject part = Part(name, position, parent);
+        part.AddComponent<BoxCollider>().size = size;
+        return part.GetComponent<T>() ?? part.AddComponent<T>();
     }
 
     /// <summary>Puts the marble there at rest.</summary>
@@ -43,5 +41,52 @@ public abstract class MachineTest : LevelTest
     {
         body.position = position;
         body.velocity = Vector3.zero;
+    }
+
+    protected static Transform In(Transform parent, float x = 0)
+    {
+        return Part("Part", new Vector3(x, 0, 0), parent).transform;
+    }
+
+    protected static AudioSource Sound(string name)
+    {
+        return Part(name, Vector3.zero).GetComponent<AudioSource>();
+    }
+
+    protected static Renderer Shown(string name, Transform parent = null)
+    {
+        Renderer renderer = Part<MeshRenderer>(name, Vector3.zero, parent);
+        renderer.sharedMaterial = LevelScene.Blank(name);
+        return renderer;
+    }
+
+    protected static Rigidbody Body(string name, Vector3 position, Transform parent = null)
+    {
+        Rigidbody body = Part<Rigidbody>(name, position, parent);
+        body.gameObject.AddComponent<BoxCollider>();
+        body.useGravity = false;
+        return body;
+    }
+
+    /// <summary>Saves, then loads the level again with the content its scene holds.</summary>
+    protected static void Reload(Action content)
+    {
+        SaveSystem.SaveGame();
+        EngineHost.RegisterScene(Scenes.firstLevel, () =>
+        {
+            LevelScene.Build();
+            content();
+        });
+        EngineHost.StartScene(Scenes.firstLevel);
+    }
+
+    protected static bool Near(Transform t, float x, float y, float z)
+    {
+        return Quaternion.Angle(t.localRotation, Quaternion.Euler(x, y, z)) < 1.5f;
+    }
+
+    protected static bool Playing(Component part)
+    {
+        return part.GetComponent<AudioSource>().isPlaying;
     }
 }

@@ -6,13 +6,13 @@ public class MachineryTests : MachineTest
     [Fact]
     public void TheEtherealPlatformIsSolidWhereTheScanIsBright()
     {
-        Part<Transform>("Pillar", new Vector3(0, 3, 20), new Vector3(4, 9, 4));
-        EtherealScanner scanner = Part<EtherealScanner>("Scanner");
-        scanner.viewBasis = Part<Transform>("Eye", new Vector3(0, 4.5f, 10));
-        EtherealTelevision tv = Part<EtherealTelevision>("Television");
+        Box<Transform>("Pillar", new Vector3(0, 3, 20), new Vector3(4, 9, 4));
+        EtherealScanner scanner = Part<EtherealScanner>("Scanner", Vector3.zero);
+        scanner.viewBasis = Part("Eye", new Vector3(0, 4.5f, 10)).transform;
+        EtherealTelevision tv = Part<EtherealTelevision>("Television", Vector3.zero);
         tv.gameObject.AddComponent<MeshRenderer>().sharedMaterial = off;
         tv.scanner = scanner;
-        EtherealPlatform platform = Part<EtherealPlatform>("Platform", new Vector3(30, 5, 0), new Vector3(1, 1, 0.1f));
+        EtherealPlatform platform = Box<EtherealPlatform>("Platform", new Vector3(30, 5, 0), new Vector3(1, 1, 0.1f));
         platform.transform.rotation = Quaternion.Euler(90, 0, 0);
         platform.transform.localScale = new Vector3(10, 10, 1);
         platform.maskTexture = new RenderTexture(192, 128, 0);
@@ -39,7 +39,7 @@ public class MachineryTests : MachineTest
 
     private UpdateHyperShader Hyper(Transform observer, Transform geometry)
     {
-        UpdateHyperShader hyper = Part<UpdateHyperShader>("Hyper");
+        UpdateHyperShader hyper = Part<UpdateHyperShader>("Hyper", Vector3.zero);
         hyper.observer = observer;
         hyper.geometryBase = geometry;
         hyper.marbleBody = body;
@@ -55,8 +55,8 @@ public class MachineryTests : MachineTest
         wall.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh();
         MeshRenderer plain = Part<MeshRenderer>("Plain", new Vector3(-5, 0, 50));
         plain.sharedMaterial = off;
-        Transform observer = Part<Transform>("Observer");
-        Transform geometry = Part<Transform>("Geometry", new Vector3(10, 0, 0));
+        Transform observer = Part("Observer", Vector3.zero).transform;
+        Transform geometry = Part("Geometry", new Vector3(10, 0, 0)).transform;
         UpdateHyperShader hyper = Hyper(observer, geometry);
         hyper.shaders.Add(warp);
         hyper.gameObject.AddComponent<AddShaderUpdate>().MakeShaderComponents();
@@ -84,14 +84,14 @@ public class MachineryTests : MachineTest
     [Fact]
     public void TheResizerScalesWithHorizontalUntilAJump()
     {
-        UpdateHyperShader hyper = Hyper(marble.transform, Part<Transform>("Geometry"));
+        UpdateHyperShader hyper = Hyper(marble.transform, Part("Geometry", Vector3.zero).transform);
         Resizer resizer = Part<Resizer>("Resizer", new Vector3(0, 0, 10));
-        resizer.marbleSnap = Part<Transform>("Snap", new Vector3(0, 0.2f, 10));
-        resizer.cage = Part<Transform>("Cage", new Vector3(0, 0, 10));
+        resizer.marbleSnap = Part("Snap", new Vector3(0, 0.2f, 10)).transform;
+        resizer.cage = Part("Cage", new Vector3(0, 0, 10)).transform;
         resizer.twistSource = resizer.cage.GetComponent<AudioSource>();
         resizer.biggerClip = LevelScene.Clip("bigger", 1);
         resizer.smallerClip = LevelScene.Clip("smaller", 1);
-        Part<ResizerMesh>("Resizer Mesh", new Vector3(0, 0, 3), Vector3.one).resizer = resizer;
+        Box<ResizerMesh>("Resizer Mesh", new Vector3(0, 0, 3), Vector3.one).resizer = resizer;
         EngineHost.Frames(2);
         Assert.Equal(0.2f, resizer.cage.localScale.x, 3);
 
@@ -116,13 +116,13 @@ public class MachineryTests : MachineTest
     [Fact]
     public void TowerButtonsRaiseTheElevator()
     {
-        TowerElevator elevator = Part<TowerElevator>("Elevator", new Vector3(10, 0, 0), new Vector3(2, 0.2f, 2));
+        TowerElevator elevator = Box<TowerElevator>("Elevator", new Vector3(10, 0, 0), new Vector3(2, 0.2f, 2));
         elevator.gameObject.AddComponent<Rigidbody>().isKinematic = true;
         elevator.oneShotSource = elevator.GetComponent<AudioSource>();
         elevator.b1 = LevelScene.Clip("b1", 1);
         elevator.b4 = LevelScene.Clip("b4", 1);
-        HoroForcePane pane = Part<HoroForcePane>("Pane");
-        pane.forcePane = Part<Transform>("Force Field", new Vector3(10, 40, 0));
+        HoroForcePane pane = Part<HoroForcePane>("Pane", Vector3.zero);
+        pane.forcePane = Part("Force Field", new Vector3(10, 40, 0)).transform;
         EngineHost.Frames(2);
         Put(new Vector3(10, 0.5f, 0));
         EngineHost.Frames(200);
@@ -131,8 +131,8 @@ public class MachineryTests : MachineTest
 
         for (int i = 0; i < 5; i++)
         {
-            HoroTowerButton button = Part<HoroTowerButton>("Tower Button");
-            button.renderer = Glass("Tower Glass");
+            HoroTowerButton button = Part<HoroTowerButton>("Tower Button", Vector3.zero);
+            button.renderer = Shown("Tower Glass");
             button.onMaterial = on;
             button.elevator = elevator;
             button.Activate();
@@ -150,11 +150,11 @@ public class MachineryTests : MachineTest
     private static TurnThing Crank(float x)
     {
         TurnThing crank = Part<TurnThing>("Crank", new Vector3(x, 0, 40));
-        crank.turnyBit = Part<Rigidbody>("Handle", new Vector3(x, 2, 40), Vector3.one);
+        crank.turnyBit = Box<Rigidbody>("Handle", new Vector3(x, 2, 40), Vector3.one);
         crank.turnyBit.useGravity = false;
         crank.turnyBit.angularDrag = 0;
         crank.turnyBit.maxAngularVelocity = 50;
-        crank.telescopes = new[] { Child(crank) };
+        crank.telescopes = new[] { In(crank.transform) };
         crank.wind = crank.finish = LevelScene.Clip("wind", 1);
         return crank;
     }
@@ -164,9 +164,9 @@ public class MachineryTests : MachineTest
         WirePuzzlePieces wires = null;
         EngineHost.Build(() =>
         {
-            wires = Part<WirePuzzlePieces>("Wires");
+            wires = Part<WirePuzzlePieces>("Wires", Vector3.zero);
             wires.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-            wires.pieces = System.Array.ConvertAll(pieces, at => Part<Transform>("Piece", at, new Vector3(2, 0.2f, 2), wires.transform));
+            wires.pieces = System.Array.ConvertAll(pieces, at => Box<Transform>("Piece", at, new Vector3(2, 0.2f, 2), wires.transform));
             wires.solvedTurns = new[] { 1, 2 };
         });
         return wires;
@@ -175,17 +175,17 @@ public class MachineryTests : MachineTest
     [Fact]
     public void SolvedCranksAndWiresLightTheDatacenterMap()
     {
-        DatacenterMap map = Part<DatacenterMap>("Map");
+        DatacenterMap map = Part<DatacenterMap>("Map", Vector3.zero);
         map.offMaterial = off;
         map.onMaterial = on;
-        map.ramps = Glass("Ramps");
-        map.fans = Glass("Fans");
-        map.whirl1 = Glass("Whirl 1");
-        map.whirl2 = Glass("Whirl 2");
-        map.boss = Glass("Boss");
+        map.ramps = Shown("Ramps");
+        map.fans = Shown("Fans");
+        map.whirl1 = Shown("Whirl 1");
+        map.whirl2 = Shown("Whirl 2");
+        map.boss = Shown("Boss");
         map.rampPuzzle = Wires(new Vector3(20, 0.1f, 0), new Vector3(30, 0.1f, 0));
         map.fanPuzzle = Wires();
-        DatacenterWhirlwind whirlwind = Part<DatacenterWhirlwind>("Whirlwind");
+        DatacenterWhirlwind whirlwind = Part<DatacenterWhirlwind>("Whirlwind", Vector3.zero);
         whirlwind.parts = new GameObject("Whirl Parts");
         whirlwind.trig = new GameObject("Whirl Trigger");
         map.northTT = whirlwind.northTT = Crank(0);
@@ -233,9 +233,9 @@ public class MachineryTests : MachineTest
     [Fact]
     public void FansServersAndTheCeiling()
     {
-        DatacenterFanBlades fan = Part<DatacenterFanBlades>("Fan", new Vector3(10, 0.5f, 0), new Vector3(3, 3, 0.5f));
+        DatacenterFanBlades fan = Box<DatacenterFanBlades>("Fan", new Vector3(10, 0.5f, 0), new Vector3(3, 3, 0.5f));
         fan.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-        Part<ServerCabinet>("Server", new Vector3(20, 0.5f, 0), Vector3.one);
+        Box<ServerCabinet>("Server", new Vector3(20, 0.5f, 0), Vector3.one);
         CeilingExplode ceiling = Part<CeilingExplode>("Ceiling", new Vector3(0, 10, 30));
         ceiling.repeatX = ceiling.repeatZ = 1;
         ceiling.tilePrefab = EngineHost.Prefab("Ceiling Tile", tile =>
