@@ -1,0 +1,77 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The first level with the HUD's level title, and the parts every boss arena is made of.</summary>
+public abstract class BossTest : LevelTest
+{
+    protected BossTest()
+    {
+        LevelTitle title = Part("Level Title").AddComponent<LevelTitle>();
+        title.levelLogo = Part("Logo", title.transform).AddComponent<Image>();
+        title.levelName = Part("Name", title.transform).AddComponent<Text>();
+        EngineHost.Frame();
+    }
+
+    protected static GameObject Part(string name, Transform parent = null, Vector3 position = default(Vector3))
+    {
+        GameObject part = new GameObject(name);
+        part.transform.SetParent(parent, false);
+        part.transform.localPosition = position;
+        return part;
+    }
+
+    /// <summary>An AudioSource with a silent clip, not playing.</summary>
+    protected static AudioSource Sound(GameObject owner, float seconds = 1)
+    {
+        AudioSource source = owner.AddComponent<AudioSource>();
+        source.playOnAwake = false;
+        source.clip = LevelScene.Clip(owner.name, seconds);
+        return source;
+    }
+
+    protected static Cutscene Shot(string name)
+    {
+        Cutscene cutscene = Part(name, null, new Vector3(0, 20, -20)).AddComponent<Cutscene>();
+        cutscene.length = 2;
+        return cutscene;
+    }
+
+    protected static void Title(GameObject boss, string title)
+    {
+        boss.AddComponent<DelayShowTitle>().title = title;
+    }
+
+    /// <summary>What a boss drops: ion cells (cell inside a holder, as FlyToPoint and the bosses expect), its core, its explosion.</summary>
+    protected static GameObject IonPrefab()
+    {
+        return EngineHost.Prefab("Boss Ion", holder =>
+        {
+            GameObject cell = Part("Cell", holder.transform);
+            Sound(cell);
+            cell.AddComponent<SphereCollider>().isTrigger = true;
+            Part("Model", cell.transform).AddComponent<MeshRenderer>();
+            cell.AddComponent<IonCell>().value = 10;
+        });
+    }
+
+    protected static GameObject CorePrefab()
+    {
+        return EngineHost.Prefab("Core", core => Part("Model", core.transform));
+    }
+
+    protected static int Count<T>() where T : Component
+    {
+        return Object.FindObjectsOfType<T>().Length;
+    }
+
+    protected static int Count(string name)
+    {
+        return System.Array.FindAll(Object.FindObjectsOfType<Transform>(), t => t.name == name).Length;
+    }
+
+    protected static void NoErrors()
+    {
+        Assert.DoesNotContain(EngineHost.log, line => line.StartsWith("exception"));
+    }
+}
