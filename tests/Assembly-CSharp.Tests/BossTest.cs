@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The first level with the HUD's level title, and the parts every boss arena is made of.</summary>
+//The first level with the HUD's level title, and the parts every boss arena is made of
 public abstract class BossTest : LevelTest
 {
     protected BossTest()
@@ -21,7 +21,12 @@ public abstract class BossTest : LevelTest
         return part;
     }
 
-    /// <summary>An AudioSource with a silent clip, not playing.</summary>
+    protected static Transform Bone(string name, Transform parent, Vector3 position = default(Vector3))
+    {
+        return Part(name, parent, position).transform;
+    }
+
+    //An AudioSource with a silent clip, not playing
     protected static AudioSource Sound(GameObject owner, float seconds = 1)
     {
         AudioSource source = owner.AddComponent<AudioSource>();
@@ -42,7 +47,7 @@ public abstract class BossTest : LevelTest
         boss.AddComponent<DelayShowTitle>().title = title;
     }
 
-    /// <summary>What a boss drops: ion cells (cell inside a holder, as FlyToPoint and the bosses expect), its core, its explosion.</summary>
+    //What a boss drops: ion cells (the cell inside a holder, as FlyToPoint and the bosses expect) and its core
     protected static GameObject IonPrefab()
     {
         return EngineHost.Prefab("Boss Ion", holder =>
@@ -50,8 +55,7 @@ public abstract class BossTest : LevelTest
             GameObject cell = Part("Cell", holder.transform);
             Sound(cell);
             cell.AddComponent<SphereCollider>().isTrigger = true;
-            Part("Model", cell.transform).AddComponent<MeshRenderer>();
-            cell.AddComponent<IonCell>().value = 10;
+            cell.AddComponent<IonCell>();
         });
     }
 

@@ -9,21 +9,22 @@ public class FactoryTests : BossTest
     {
         Sound(factory, 2);
         TheFactory boss = factory.AddComponent<TheFactory>();
-        boss.waist = Part("Waist", factory.transform).transform;
-        boss.torso = Part("Torso", boss.waist).transform;
-        boss.head = Part("Head", boss.torso, new Vector3(0, 0, 3)).transform;
-        boss.lUArm = Part("L Upper Arm", boss.torso, new Vector3(-2, 0, 2)).transform;
-        boss.lForearm = Part("L Forearm", boss.lUArm, new Vector3(0, 0, -2)).transform;
-        boss.lHand = Part("L Hand", boss.lForearm, new Vector3(0, 0, -2)).transform;
-        boss.rUArm = Part("R Upper Arm", boss.torso, new Vector3(2, 0, 2)).transform;
-        boss.rForearm = Part("R Forearm", boss.rUArm, new Vector3(0, 0, -2)).transform;
-        boss.rHand = Part("R Hand", boss.rForearm, new Vector3(0, 0, -2)).transform;
-        boss.lThigh = Part("L Thigh", boss.waist, new Vector3(-1, 0, 0)).transform;
-        boss.lCalf = Part("L Calf", boss.lThigh, new Vector3(0, 0, -2)).transform;
-        boss.lFoot = Part("L Foot", boss.lCalf, new Vector3(0, 0, -2)).transform;
-        boss.rThigh = Part("R Thigh", boss.waist, new Vector3(1, 0, 0)).transform;
-        boss.rCalf = Part("R Calf", boss.rThigh, new Vector3(0, 0, -2)).transform;
-        boss.rFoot = Part("R Foot", boss.rCalf, new Vector3(0, 0, -2)).transform;
+        Vector3 down = new Vector3(0, 0, -2);
+        boss.waist = Bone("Waist", factory.transform);
+        boss.torso = Bone("Torso", boss.waist);
+        boss.head = Bone("Head", boss.torso, -down);
+        boss.lUArm = Bone("L Upper Arm", boss.torso, new Vector3(-2, 0, 2));
+        boss.lForearm = Bone("L Forearm", boss.lUArm, down);
+        boss.lHand = Bone("L Hand", boss.lForearm, down);
+        boss.rUArm = Bone("R Upper Arm", boss.torso, new Vector3(2, 0, 2));
+        boss.rForearm = Bone("R Forearm", boss.rUArm, down);
+        boss.rHand = Bone("R Hand", boss.rForearm, down);
+        boss.lThigh = Bone("L Thigh", boss.waist, Vector3.left);
+        boss.lCalf = Bone("L Calf", boss.lThigh, down);
+        boss.lFoot = Bone("L Foot", boss.lCalf, down);
+        boss.rThigh = Bone("R Thigh", boss.waist, Vector3.right);
+        boss.rCalf = Bone("R Calf", boss.rThigh, down);
+        boss.rFoot = Bone("R Foot", boss.rCalf, down);
 
         GameObject death = Part("Death", factory.transform);
         Sound(death, 3);
@@ -86,6 +87,7 @@ public class FactoryTests : BossTest
         Assert.Equal(Vector3.zero, fresh.waist.localPosition);
 
         TheFactoryDeathAndFinalCutsceneManager ending = fresh.GetComponentInChildren<TheFactoryDeathAndFinalCutsceneManager>(true);
+        Assert.True(ending.src.isPlaying);
         ending.gameObject.SetActive(true);
         EngineHost.Frame();
         Assert.Equal(250, IonInventory.instance.GetScore());

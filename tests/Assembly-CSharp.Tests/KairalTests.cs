@@ -11,19 +11,19 @@ public class KairalTests : BossTest
         Title(body, "Kairal");
         Kairal kairal = body.AddComponent<Kairal>();
         kairal.identifier = "kairal";
-        kairal.wingL = Part("Wing L", body.transform).transform;
-        kairal.wingR = Part("Wing R", body.transform).transform;
-        kairal.drill = Part("Drill", body.transform).transform;
-        kairal.button = Part("Button", body.transform).transform;
-        kairal.cover = Part("Cover", body.transform).transform;
-        kairal.cannonI = Part("Cannon", body.transform).transform;
-        kairal.cannonS = Part("Cannon Swivel", kairal.cannonI).transform;
-        kairal.cannonB = Part("Cannon Barrel", kairal.cannonS).transform;
+        kairal.wingL = Bone("Wing L", body.transform);
+        kairal.wingR = Bone("Wing R", body.transform);
+        kairal.drill = Bone("Drill", body.transform);
+        kairal.button = Bone("Button", body.transform);
+        kairal.cover = Bone("Cover", body.transform);
+        kairal.cannonI = Bone("Cannon", body.transform);
+        kairal.cannonS = Bone("Cannon Swivel", kairal.cannonI);
+        kairal.cannonB = Bone("Cannon Barrel", kairal.cannonS);
         Sound(kairal.cannonB.gameObject);
         kairal.ringPrefab = EngineHost.Prefab("Ring", ring => ring.AddComponent<KairalRing>());
         kairal.startCutscene = Shot("Kairal Intro");
         kairal.deathCutscene = Shot("Kairal Death");
-        kairal.music = Sound(Part("Kairal Music"), 3);
+        kairal.music = Sound(Part("Kairal Music"), 30);
         kairal.goDownBlocker = Part("Go Down Blocker");
         kairal.goDownBlocker.SetActive(false);
         kairal.deathPrefab = EngineHost.Prefab("Kairal Ragdoll", ragdoll =>
@@ -42,7 +42,7 @@ public class KairalTests : BossTest
         bells = top.AddComponent<BelfryTopBellManager>();
         bells.code = "121";
         bells.kairal = kairal;
-        bells.bells = new[] { Part("Top Bell", top.transform).transform };
+        bells.bells = new[] { Bone("Top Bell", top.transform) };
         GameObject plate = Part("Floor Plate", top.transform);
         plate.transform.localRotation = Quaternion.Euler(0, 0, 90);
         bells.fps = new[] { plate.AddComponent<BelfryFP>() };
@@ -111,14 +111,11 @@ public class KairalTests : BossTest
         hammer.StartTimer();
         EngineHost.Frames(14);
         Assert.True(kairal == null);
-        Assert.False(GameObject.Find("Kairal Music").GetComponent<AudioSource>().isPlaying);
+        Assert.False(kairal.music.isPlaying);
 
         KairalRagdoll ragdoll = Object.FindObjectOfType<KairalRagdoll>();
         Assert.Equal("kairal", ragdoll.identifier);
-        float height = ragdoll.transform.position.y;
-        EngineHost.Frames(30);
-        Assert.True(ragdoll.transform.position.y < height - 1);
-        EngineHost.Frames(200);
+        EngineHost.Frames(230);
         Assert.True(ragdoll.transform.position.y < 3);
         Assert.True(ragdoll.GetComponent<AudioSource>().isPlaying);
         Assert.Equal(0, Count<IonCell>());

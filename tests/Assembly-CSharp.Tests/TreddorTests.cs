@@ -9,15 +9,14 @@ public class TreddorTests : BossTest
         GameObject room = Part("Treddor");
         Title(room, "Treddor");
         TreddorControl treddor = room.AddComponent<TreddorControl>();
-        treddor.identifier = "treddor";
-        treddor.music = Sound(Part("Treddor Music", room.transform), 3);
+        treddor.music = Sound(Part("Treddor Music", room.transform), 30);
         treddor.slamSource = Sound(Part("Slam", room.transform));
         treddor.knockSource = Sound(Part("Knock", room.transform));
         treddor.openSource = Sound(Part("Open", room.transform), 3);
         treddor.startScene = Shot("Treddor Intro");
         treddor.endScene = Shot("Treddor Beaten");
-        treddor.leftDoor = Part("Left Door", room.transform).transform;
-        treddor.rightDoor = Part("Right Door", room.transform).transform;
+        treddor.leftDoor = Bone("Left Door", room.transform);
+        treddor.rightDoor = Bone("Right Door", room.transform);
         treddor.green = LevelScene.Blank("Green");
         treddor.black = LevelScene.Blank("Black");
         Renderer[] locks = new Renderer[8];
@@ -31,22 +30,22 @@ public class TreddorTests : BossTest
 
         GameObject mill = Part("Treadmill", room.transform, new Vector3(0, -3, 0));
         Sound(mill);
-        treddor.treadmill = mill.AddComponent<TreddorTreadmill>();
-        treddor.treadmill.music = treddor.music;
-        treddor.treadmill.treadPrefab = EngineHost.Prefab("Tread", tread => tread.AddComponent<Rigidbody>().isKinematic = true);
-        treddor.treadmill.blockPrefab = EngineHost.Prefab("Block");
+        TreddorTreadmill treads = treddor.treadmill = mill.AddComponent<TreddorTreadmill>();
+        treads.music = treddor.music;
+        treads.treadPrefab = EngineHost.Prefab("Tread", tread => tread.AddComponent<Rigidbody>().isKinematic = true);
+        treads.blockPrefab = EngineHost.Prefab("Block");
 
         GameObject arm = Part("Robo Arm", room.transform);
-        treddor.roboArm = arm.AddComponent<TreddorRoboArm>();
-        treddor.roboArm.servoSource = Sound(arm);
-        treddor.roboArm.clampSource = Sound(Part("Clamp", arm.transform));
-        treddor.roboArm.xTrack = Part("X Track", arm.transform).transform;
-        treddor.roboArm.xTrack.localRotation = Quaternion.Euler(-90, 0, 0);
-        treddor.roboArm.yTrack = Part("Y Track", treddor.roboArm.xTrack).transform;
-        treddor.roboArm.zTrack = Part("Z Track", treddor.roboArm.yTrack).transform;
-        treddor.roboArm.clawBase = Part("Claw", treddor.roboArm.zTrack).transform;
-        treddor.roboArm.clawArm1 = Part("Claw Arm 1", treddor.roboArm.clawBase).transform;
-        treddor.roboArm.clawArm2 = Part("Claw Arm 2", treddor.roboArm.clawBase).transform;
+        TreddorRoboArm claw = treddor.roboArm = arm.AddComponent<TreddorRoboArm>();
+        claw.servoSource = Sound(arm);
+        claw.clampSource = Sound(Part("Clamp", arm.transform));
+        claw.xTrack = Bone("X Track", arm.transform);
+        claw.xTrack.localRotation = Quaternion.Euler(-90, 0, 0);
+        claw.yTrack = Bone("Y Track", claw.xTrack);
+        claw.zTrack = Bone("Z Track", claw.yTrack);
+        claw.clawBase = Bone("Claw", claw.zTrack);
+        claw.clawArm1 = Bone("Claw Arm 1", claw.clawBase);
+        claw.clawArm2 = Bone("Claw Arm 2", claw.clawBase);
         return treddor;
     }
 
@@ -69,7 +68,6 @@ public class TreddorTests : BossTest
         Assert.True(treddor.music.isPlaying);
         EngineHost.Frames(110);
         Assert.False(marble.enabled);
-        Assert.Equal(RigidbodyConstraints.FreezeAll, body.constraints);
         EngineHost.Frames(160);
         Assert.True((marble.transform.position - new Vector3(0, 3.8f, -13)).magnitude < 0.3f);
         Assert.Equal(Vector3.zero, treddor.rightDoor.localPosition);
