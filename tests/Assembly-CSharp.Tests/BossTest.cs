@@ -1,18 +1,9 @@
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
-//The first level with the HUD's level title, and the parts every boss arena is made of
+//The first level, and the parts every boss arena is made of
 public abstract class BossTest : LevelTest
 {
-    protected BossTest()
-    {
-        LevelTitle title = Part("Level Title").AddComponent<LevelTitle>();
-        title.levelLogo = Part("Logo", title.transform).AddComponent<Image>();
-        title.levelName = Part("Name", title.transform).AddComponent<Text>();
-        EngineHost.Frame();
-    }
-
     protected static GameObject Part(string name, Transform parent = null, Vector3 position = default(Vector3))
     {
         GameObject part = new GameObject(name);
