@@ -38,23 +38,6 @@ public abstract class BossTest : LevelTest
         boss.AddComponent<DelayShowTitle>().title = title;
     }
 
-    //What a boss drops: ion cells (the cell inside a holder, as FlyToPoint and the bosses expect) and its core
-    protected static GameObject IonPrefab()
-    {
-        return EngineHost.Prefab("Boss Ion", holder =>
-        {
-            GameObject cell = Part("Cell", holder.transform);
-            Sound(cell);
-            cell.AddComponent<SphereCollider>().isTrigger = true;
-            cell.AddComponent<IonCell>();
-        });
-    }
-
-    protected static GameObject CorePrefab()
-    {
-        return EngineHost.Prefab("Core", core => Part("Model", core.transform));
-    }
-
     protected static int Count<T>() where T : Component
     {
         return Object.FindObjectsOfType<T>().Length;

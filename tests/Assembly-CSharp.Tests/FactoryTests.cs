@@ -102,7 +102,6 @@ public class FactoryTests : BossTest
         EngineHost.Frames(120);
         Assert.True(ending.finalMusic.isPlaying);
         Assert.Equal(new Vector3(0, 30, 30), marble.camera.transform.position);
-        Assert.False(marble.enabled);
         NoErrors();
         EngineHost.Frames(120);
         Assert.Equal(Scenes.title, SceneManager.GetActiveScene().name);

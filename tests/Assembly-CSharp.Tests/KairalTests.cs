@@ -33,8 +33,8 @@ public class KairalTests : BossTest
             Sound(ragdoll, 3);
             KairalRagdoll parts = ragdoll.AddComponent<KairalRagdoll>();
             parts.explosion = EngineHost.Prefab("Explosion");
-            parts.ionCellPrefab = IonPrefab();
-            parts.corePrefab = CorePrefab();
+            parts.ionCellPrefab = Bosses.Ion();
+            parts.corePrefab = Bosses.Model("Core");
         });
 
         GameObject top = Part("Top Bells");

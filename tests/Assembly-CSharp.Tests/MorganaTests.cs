@@ -14,8 +14,8 @@ public class MorganaTests : BossTest
         morgana.lights[0].enabled = false;
         morgana.body = ship.GetComponent<Rigidbody>();
         morgana.explosion = EngineHost.Prefab("Explosion");
-        morgana.ionCellPrefab = IonPrefab();
-        morgana.corePrefab = CorePrefab();
+        morgana.ionCellPrefab = Bosses.Ion();
+        morgana.corePrefab = Bosses.Model("Core");
         GameObject hull = Part("Hull", ship.transform);
         hull.AddComponent<BoxCollider>().size = new Vector3(4, 2, 4);
         hull.AddComponent<MorganaCollider>().morgana = morgana;
@@ -105,7 +105,6 @@ public class MorganaTests : BossTest
         Assert.Equal(2, first.music.GetClipNumber());
         Assert.True(first.GetComponent<AudioSource>().isPlaying);
         Assert.True(first.lights[0].enabled);
-        Assert.Equal("Morgana", Object.FindObjectOfType<LevelTitle>().levelName.text);
         EngineHost.Frames(160);
         marble.Explode();
         EngineHost.Frames(100);

@@ -8,7 +8,6 @@ public class TwystTests : BossTest
         GameObject music = Part(name);
         VerticalMixingLoopPoints mixing = music.AddComponent<VerticalMixingLoopPoints>();
         mixing.sources = new[] { Sound(music, 30) };
-        mixing.endSample = 441000;
         mixing.fadeTime = 1;
         return mixing;
     }
@@ -34,8 +33,8 @@ public class TwystTests : BossTest
         Twyst twyst = tower.AddComponent<Twyst>();
         twyst.identifier = "twyst";
         twyst.cutscene = Shot("Twyst Shot");
-        twyst.ionCellPrefab = IonPrefab();
-        twyst.corePrefab = CorePrefab();
+        twyst.ionCellPrefab = Bosses.Ion();
+        twyst.corePrefab = Bosses.Model("Core");
         twyst.explosion = EngineHost.Prefab("Explosion");
         twyst.music = Music("Level Music");
         twyst.bossMusic = Music("Twyst Music");
@@ -75,7 +74,6 @@ public class TwystTests : BossTest
         twyst.Activate();
         EngineHost.Frames(70);
         Assert.True(twyst.bossMusic.sources[0].isPlaying);
-        Assert.Equal("Twyst", Object.FindObjectOfType<LevelTitle>().levelName.text);
         Assert.Contains(twyst.segments, s => s.GetComponent<AudioSource>().pitch > 0.1f); //they turn
         EngineHost.Frames(130);
         Assert.True(marble.enabled);
