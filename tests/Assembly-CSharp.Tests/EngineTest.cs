@@ -18,6 +18,7 @@ public abstract class EngineTest : IDisposable
         EngineHost.dataPath = Path.Combine(dataFolder, "data");
         EngineHost.Reset();
         typeof(InputConfigAdjustment).GetField("configFiles", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        Menu.clickDelay = 0;
         SaveSystem.SetSaveNumber(0);
         EngineHost.StartScene("test");
     }
