@@ -23,7 +23,7 @@ namespace Dreamteck.Splines
     {
         public Vector3 position;
         public Vector3 forward = Vector3.forward;
-        public Vector3 up = Vector3.up;
+        internal Vector3 up = Vector3.up;
 
         public Vector3 right { get { return Vector3.Cross(up, forward).normalized; } }
 
@@ -37,7 +37,7 @@ namespace Dreamteck.Splines
         /// <summary>The control points in the transform's local space, as the inspector sets them.</summary>
         public Vector3[] points = new Vector3[0];
         /// <summary>Whether the curve runs on from the last point back to the first.</summary>
-        public bool closed;
+        internal bool closed;
 
         [NonSerialized] private Vector3[] tablePoints;
         [NonSerialized] private bool tableClosed;

@@ -8,5 +8,4 @@ public class Outline : MonoBehaviour
     private float outlineWidth = 2f;
 
     public Color OutlineColor { get { return outlineColor; } set { outlineColor = value; } }
-    public float OutlineWidth { get { return outlineWidth; } set { outlineWidth = value; } }
 }

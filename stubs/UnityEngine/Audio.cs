@@ -305,17 +305,5 @@ namespace UnityEngine.Audio
 
     public class AudioMixerGroup : Object
     {
-        private readonly AudioMixer mixer;
-
-        public AudioMixerGroup()
-        {
-        }
-
-        public AudioMixerGroup(AudioMixer mixer)
-        {
-            this.mixer = mixer;
-        }
-
-        public AudioMixer audioMixer { get { return mixer; } }
     }
 }

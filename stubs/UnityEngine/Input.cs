@@ -48,7 +48,7 @@ namespace UnityEngine
             return held.Contains(name) && !previousHeld.Contains(name);
         }
 
-        public static bool GetKeyUp(string name)
+        internal static bool GetKeyUp(string name)
         {
             return !held.Contains(name) && previousHeld.Contains(name);
         }

@@ -18,7 +18,7 @@ namespace UnityEngine
         {
         }
 
-        public bool isDone { get; internal set; }
+        internal bool isDone { get; set; }
     }
 }
 
@@ -49,9 +49,6 @@ namespace UnityEngine.Networking
         internal DownloadHandler()
         {
         }
-
-        /// <summary>The body received, as UTF-8 text.</summary>
-        public string text { get { return Encoding.UTF8.GetString(data); } }
     }
 
     public sealed class DownloadHandlerBuffer : DownloadHandler

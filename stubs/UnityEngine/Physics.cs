@@ -18,8 +18,6 @@ namespace UnityEngine
     {
         private int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 
         public static implicit operator LayerMask(int value) { return new LayerMask { m_Mask = value }; }
@@ -47,16 +45,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
 
         public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-
-        /// <summary>The hit rigidbody's transform, else the collider's.</summary>
-        public Transform transform
-        {
-            get
-            {
-                Rigidbody body = rigidbody;
-                return body != null ? body.transform : collider != null ? collider.transform : null;
-            }
-        }
     }
 
     public struct ContactPoint
@@ -66,8 +54,8 @@ namespace UnityEngine
         /// <summary>Points away from the other collider, toward this one.</summary>
         public Vector3 normal { get; internal set; }
         public Collider thisCollider { get; internal set; }
-        public Collider otherCollider { get; internal set; }
-        public float separation { get; internal set; }
+        internal Collider otherCollider { get; set; }
+        internal float separation { get; set; }
     }
 
     /// <summary>What OnCollisionEnter/Stay/Exit receive: the other collider and the contacts, seen from this side.</summary>
@@ -82,7 +70,7 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
 
         /// <summary>The other body's velocity minus this one's, before the contact was solved.</summary>
-        public Vector3 relativeVelocity { get; internal set; }
+        internal Vector3 relativeVelocity { get; set; }
 
         /// <summary>The normal impulse applied to this pair during the step.</summary>
         public Vector3 impulse { get; internal set; }

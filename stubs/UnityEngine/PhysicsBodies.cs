@@ -30,7 +30,7 @@ namespace UnityEngine
 
     public class PhysicMaterial : Object
     {
-        public float bounciness { get; set; }
+        internal float bounciness { get; set; }
         public float dynamicFriction { get; set; } = 0.6f;
     }
 
@@ -419,12 +419,12 @@ namespace UnityEngine
 
     public class CapsuleCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
+        internal Vector3 center { get; set; }
+        internal float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2;
 
         /// <summary>The axis of the capsule: 0 = X, 1 = Y, 2 = Z.</summary>
-        public int direction { get; set; } = 1;
+        internal int direction { get; set; } = 1;
 
         internal override bool TryGetShape(out Shape shape)
         {
@@ -470,7 +470,7 @@ namespace UnityEngine
     /// <summary>Collides as a sphere of its radius; the torques are only held.</summary>
     public class WheelCollider : Collider
     {
-        public float radius { get; set; } = 0.5f;
+        internal float radius { get; set; } = 0.5f;
         public float motorTorque { get; set; }
 
         internal override bool TryGetShape(out Shape shape)
@@ -484,7 +484,6 @@ namespace UnityEngine
     public struct SoftJointLimit
     {
         public float limit { get; set; }
-        public float bounciness { get; set; }
     }
 
     /// <summary>Holds its settings only; nothing is constrained.</summary>
@@ -492,7 +491,6 @@ namespace UnityEngine
     {
         public Rigidbody connectedBody { get; set; }
         public Vector3 anchor { get; set; }
-        public Vector3 connectedAnchor { get; set; }
     }
 
     public class FixedJoint : Joint
@@ -503,7 +501,5 @@ namespace UnityEngine
     {
         public SoftJointLimit swing1Limit { get; set; }
         public SoftJointLimit swing2Limit { get; set; }
-        public SoftJointLimit lowTwistLimit { get; set; }
-        public SoftJointLimit highTwistLimit { get; set; }
     }
 }

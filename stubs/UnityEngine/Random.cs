@@ -38,26 +38,5 @@ namespace UnityEngine
         {
             get { return onUnitSphere * (float)Math.Cbrt(s_Rng.NextDouble()); }
         }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double phi = s_Rng.NextDouble() * 2.0 * Math.PI;
-                double r = Math.Sqrt(s_Rng.NextDouble());
-                return new Vector2((float)(r * Math.Cos(phi)), (float)(r * Math.Sin(phi)));
-            }
-        }
-
-        // Uniformly distributed unit quaternion.
-        public static Quaternion rotation
-        {
-            get
-            {
-                double u1 = s_Rng.NextDouble(), u2 = s_Rng.NextDouble() * 2.0 * Math.PI, u3 = s_Rng.NextDouble() * 2.0 * Math.PI;
-                double a = Math.Sqrt(1.0 - u1), b = Math.Sqrt(u1);
-                return new Quaternion((float)(a * Math.Sin(u2)), (float)(a * Math.Cos(u2)), (float)(b * Math.Sin(u3)), (float)(b * Math.Cos(u3)));
-            }
-        }
     }
 }

@@ -59,7 +59,7 @@ namespace UnityEngine
             set { fov = value; }
         }
 
-        public float nearClipPlane
+        internal float nearClipPlane
         {
             get { return near; }
             set { near = value; }

@@ -62,7 +62,7 @@ namespace UnityEngine
             materialShader = shader;
         }
 
-        public Material(Material source)
+        internal Material(Material source)
         {
             materialShader = source.materialShader;
             name = source.name;
@@ -197,12 +197,6 @@ namespace UnityEngine
         public void SetFloatArray(string name, float[] values)
         {
             floatArrays[Id(name)] = (float[])values.Clone();
-        }
-
-        public float[] GetFloatArray(string name)
-        {
-            float[] values = Get(floatArrays, name, null);
-            return values != null ? (float[])values.Clone() : null;
         }
 
         public void SetVectorArray(string name, Vector4[] values)
