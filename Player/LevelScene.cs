@@ -567,6 +567,8 @@ public static class LevelScene
         color.outline = outline;
         marble.colorControl = color;
 
+        marbleObject.AddComponent<MarbleVibration>().camera = marbleCamera.transform;
+
         MarbleTemperature temperature = marbleObject.AddComponent<MarbleTemperature>();
         temperature.source = Source(sounds);
         temperature.beep = Clip("beep", 0.2f);

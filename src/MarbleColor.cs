@@ -39,5 +39,6 @@ public class MarbleColor : MonoBehaviour
         light.color = currentColor;
         outline.OutlineColor = currentColor;
         GSISystem.SetMarbleColor(currentColor);
+        ControllerFXSystem.SetControllerColor(currentColor);
     }
 }

@@ -42,6 +42,7 @@ public class MarbleVibration : MonoBehaviour
 
         float leftVibration = Mathf.Clamp01(leftVibrationTotal + backVibrationTotal);
         float rightVibration = Mathf.Clamp01((rightVibrationTotal + backVibrationTotal) * 3f);
+        ControllerFXSystem.SetControllerVibration(leftVibration, rightVibration);
 
         previousVelocity = rigidbody.velocity;
     }

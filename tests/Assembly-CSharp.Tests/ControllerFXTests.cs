@@ -45,16 +45,25 @@ public class ControllerFXTests : SettingsTest
         Assert.Equal(0.5f, PlayerPrefs.GetFloat("VibrationPower", 0));
         Assert.Equal(1, PlayerPrefs.GetInt("EnableWooting", 0));
 
-        ControllerFXSystem.SetControllerColor(new Color(1, 0.5f, 0.25f));
-        ControllerFXSystem.SetControllerVibration(1, 0.5f);
-        WaitFor(() => DS4Stub_Sent(1) == 0.5f && DS4Stub_Sent(4) == 0.25f && wooting_stub_key(5, 20) == 0xFF7F3F);
-        Assert.Equal(1f, DS4Stub_Sent(0));
-        Assert.Equal(0.25f, DS4Stub_Sent(2));
-        Assert.Equal(0.5f, DS4Stub_Sent(3));
+        //Back in the game, the marble's colour lights the pad and the keys, and a landing rumbles it
+        Tap("escape");
+        EngineHost.Frames(60);
+        Color marbleColor = marble.colorControl.currentColor;
+        WaitFor(() => Mathf.Abs(DS4Stub_Sent(2) - marbleColor.b) < 0.01f && Mathf.Abs((wooting_stub_key(5, 20) & 0xFF) - 255 * marbleColor.b) <= 1);
+        Assert.Equal(marbleColor.r, DS4Stub_Sent(0), 2);
+        Assert.Equal(marbleColor.g, DS4Stub_Sent(1), 2);
+        Assert.True(DS4Stub_Sent(3) < 0.05f);
+        body.position = new Vector3(0, 3, 0);
+        EngineHost.Frames(10);
+        for (int i = 0; i < 60 && body.velocity.y < -1; i++)
+        {
+            EngineHost.Frame();
+        }
+        WaitFor(() => DS4Stub_Sent(3) > 0.05f);
+        Assert.True(DS4Stub_Sent(3) <= 0.5f);
 
         Thread.Sleep(200);
         int resets = wooting_stub_resets();
-        Tap("escape");
         Tap("escape");
         Select("quit");
         Tap("space");
