@@ -144,21 +144,26 @@ public class MarbleTests : LevelTest
             GameObject portalObject = new GameObject("Portal " + i);
             portalObject.transform.position = new Vector3(10 * i - 5, 1, 10);
             portalObject.AddComponent<BoxCollider>().isTrigger = true;
+            portalObject.AddComponent<MeshRenderer>().sharedMaterial = LevelScene.Blank("Portal");
+            portalObject.AddComponent<PortalShaderInput>();
             PortalTrigger portal = portalObject.AddComponent<PortalTrigger>();
             portal.enabled = false;
             network.portals.Add(portal);
         }
+        Material portalMaterial = network.portals[0].GetComponent<Renderer>().material;
 
         body.position = new Vector3(-5, 1, 10);
         EngineHost.Frames(2);
         Assert.True(network.portals[0].enabled);
         Assert.False(network.portals[1].enabled);
+        Assert.True(portalMaterial.GetFloat("_PortalRadius") > 1.5f);
 
         marble.Explode();
         EngineHost.Frames(100);
         Assert.True(network.IsPortaling());
         Assert.True(network.portals[0].IsTransporting());
         Assert.False(marble.gameObject.activeSelf);
+        Assert.Equal(-0.5f, portalMaterial.GetFloat("_PortalRadius"));
 
         Press(2, "space");
         Assert.False(network.IsPortaling());
