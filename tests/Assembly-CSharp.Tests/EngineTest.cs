@@ -33,6 +33,14 @@ public abstract class EngineTest : IDisposable
         }
     }
 
+    /// <summary>A mesh renderer with a blank material of its own.</summary>
+    protected static Renderer Painted(GameObject owner)
+    {
+        MeshRenderer renderer = owner.AddComponent<MeshRenderer>();
+        renderer.sharedMaterial = LevelScene.Blank(owner.name);
+        return renderer;
+    }
+
     protected string SaveFile(int number = 0)
     {
         return Path.Combine(EngineHost.persistentDataPath, "saveData" + number + ".dat");

@@ -3,13 +3,6 @@ using Xunit;
 
 public class MarbleLookTests : LevelTest
 {
-    private static Renderer Painted(GameObject owner)
-    {
-        MeshRenderer renderer = owner.AddComponent<MeshRenderer>();
-        renderer.sharedMaterial = LevelScene.Blank(owner.name);
-        return renderer;
-    }
-
     [Fact]
     public void AJumpFlashesAndKicksTheShellAndAimingOpensTheGun()
     {
