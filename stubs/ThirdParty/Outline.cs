@@ -1,4 +1,4 @@
-// Stand-in for the Quick Outline asset (not here): the outline component holds its colour and width;
+// Stand-in for the Quick Outline asset (not here): the outline component holds its colour;
 // nothing is drawn.
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Application, Debug, Cursor, Screen and ScreenCapture (the Unity engine
+// Stand-in for UnityEngine's Application, Debug, Cursor and Screen (the Unity engine
 // is not here). The data paths are folders a host can point elsewhere (EngineHost); Quit ends the
 // loop after OnApplicationQuit; Debug writes to EngineHost.log and the host's log file.
 using System;
