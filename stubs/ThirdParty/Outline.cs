@@ -5,7 +5,6 @@ using UnityEngine;
 public class Outline : MonoBehaviour
 {
     private Color outlineColor = Color.white;
-    private float outlineWidth = 2f;
 
     public Color OutlineColor { get { return outlineColor; } set { outlineColor = value; } }
 }
