@@ -58,7 +58,7 @@ public class TwystTests : BossTest
     }
 
     //Rolls the marble into the segment's button from outside
-    private static void Ram(TwystSegment segment, Rigidbody body)
+    internal static void Ram(TwystSegment segment, Rigidbody body)
     {
         Vector3 outward = Vector3.ProjectOnPlane(segment.button.position - segment.transform.position, Vector3.up).normalized;
         body.position = new Vector3(segment.button.position.x, 0.2f, segment.button.position.z) + outward * 1.2f;
