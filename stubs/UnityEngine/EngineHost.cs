@@ -372,11 +372,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool HasMessage(MonoBehaviour target, string message)
-        {
-            return FindMessage(target.GetType(), message) != null;
-        }
-
         private static MethodInfo FindMessage(Type type, string message)
         {
             if (messageCache.TryGetValue((type, message), out MethodInfo cached))
