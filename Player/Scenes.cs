@@ -17,6 +17,8 @@ public static class Scenes
         EngineHost.SetExecutionOrder(typeof(SaveSystem), 100);
         //and the HUD's ion counter starts from the saved totals once they are loaded
         EngineHost.SetExecutionOrder(typeof(SetInitialIonCounter), 200);
+        //the pause overlay resets the game's state before InputSystem reads the saved game speed into it
+        EngineHost.SetExecutionOrder(typeof(OverlayCamera), -100);
         EngineHost.RegisterScene(title, BuildTitle);
         EngineHost.RegisterScene(loading, BuildLoading);
         EngineHost.RegisterScene(firstLevel, LevelScene.Build);

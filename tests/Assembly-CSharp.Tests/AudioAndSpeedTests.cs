@@ -77,6 +77,7 @@ public class AudioAndSpeedTests : SettingsTest
         EngineHost.StartScene(Scenes.firstLevel);
         EngineHost.Frame();
         Assert.Equal(0.002f, Time.fixedDeltaTime);
+        Assert.Equal(1.25f, Time.timeScale);
     }
 
     [Fact]
