@@ -181,6 +181,11 @@ public static class LevelScene
         marbleCamera.portalOverlay = Child(hud.transform, "Portal Overlay");
         marbleCamera.portalSwitchText = Child(marbleCamera.portalOverlay.transform, "Portal Switch");
         marbleCamera.portalText = Child(marbleCamera.portalOverlay.transform, "Portal Name").AddComponent<Text>();
+        CorrectPortalPrompts prompts = marbleCamera.portalOverlay.AddComponent<CorrectPortalPrompts>();
+        prompts.aux1 = Child(marbleCamera.portalOverlay.transform, "Auxiliary 1 Prompt").AddComponent<Text>();
+        prompts.aux2 = Child(marbleCamera.portalOverlay.transform, "Auxiliary 2 Prompt").AddComponent<Text>();
+        prompts.aux3 = Child(marbleCamera.portalOverlay.transform, "Auxiliary 3 Prompt").AddComponent<Text>();
+        prompts.aux4 = Child(marbleCamera.portalOverlay.transform, "Auxiliary 4 Prompt").AddComponent<Text>();
         marbleCamera.levelCompleteName = Child(hud.transform, "Level Complete Name").AddComponent<Text>();
         marbleCamera.levelCompleteInfo = Child(hud.transform, "Level Complete Info").AddComponent<Text>();
 

@@ -8,16 +8,7 @@ public class KeyBindingTests : SettingsTest
     [Fact]
     public void ABindingEditorTakesTheNextKeyAndTheControlAnswersToIt()
     {
-        CorrectPortalPrompts prompts = null;
-        EngineHost.Build(() =>
-        {
-            prompts = new GameObject("Portal Prompts").AddComponent<CorrectPortalPrompts>();
-            prompts.aux1 = new GameObject("Aux 1").AddComponent<Text>();
-            prompts.aux2 = new GameObject("Aux 2").AddComponent<Text>();
-            prompts.aux3 = new GameObject("Aux 3").AddComponent<Text>();
-            prompts.aux4 = new GameObject("Aux 4").AddComponent<Text>();
-        });
-        EngineHost.Frame();
+        CorrectPortalPrompts prompts = ShowPortalPrompts();
         Assert.Equal(" = space", prompts.aux1.text);
         Assert.Equal(" = left click", prompts.aux3.text);
 
@@ -30,8 +21,6 @@ public class KeyBindingTests : SettingsTest
         Tap("j");
         Assert.Equal("j", Value());
         Assert.Contains("\"bindingIdentifier\":\"auxiliary 1\",\"controlName\":\"Cross\",\"isAxis\":false,\"inputName\":\"j\"", PlayerPrefs.GetString("KeyboardBindings", ""));
-        prompts.UpdatePrompts();
-        Assert.Equal(" = j", prompts.aux1.text);
 
         Tap("escape");
         EngineHost.Frames(20);
@@ -44,6 +33,16 @@ public class KeyBindingTests : SettingsTest
         EngineHost.Frame();
         Assert.Equal("j", InputSystem.GetKeyboardBinding("auxiliary 1"));
         Assert.Equal("w", InputSystem.GetKeyboardBinding("move forward"));
+        Assert.Equal(" = j", ShowPortalPrompts().aux1.text);
+    }
+
+    /// <summary>Shows the level's portal overlay, as a portal does, and returns its prompts.</summary>
+    private static CorrectPortalPrompts ShowPortalPrompts()
+    {
+        MarbleCamera camera = Object.FindObjectOfType<MarbleCamera>();
+        camera.SetPortalOverlay(true);
+        EngineHost.Frame();
+        return camera.portalOverlay.GetComponent<CorrectPortalPrompts>();
     }
 
     [Fact]
