@@ -73,7 +73,7 @@ public class ModuleMenu : MonoBehaviour
 			wedges = new List<ModuleWedge>();
 		}
 
-		if ((!wasActive && isActive) || (lcr != lastLcr))
+		if ((!wasActive && isActive) || (isActive && lcr != lastLcr))
 		{
 			CreateWedges();
 		}

@@ -89,6 +89,7 @@ public class ModuleTests : LevelTest
         Assert.False(OverlayCamera.gameIsPaused);
         Assert.False(menu.moduleImage.enabled);
         Assert.True(wedges[0] == null);
+        Assert.Empty(menu.GetComponentsInChildren<ModuleWedge>(true));
 
         EngineHost.Hold("space");
         EngineHost.Frame();
