@@ -121,11 +121,26 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        private bool playing;
+        [System.NonSerialized] private bool playing, live;
 
         public bool isPlaying
         {
-            get { return playing; }
+            get
+            {
+                Wake();
+                return playing;
+            }
+        }
+
+        /// <summary>Follows the system's object becoming active (it plays, Unity's play on awake by default) or inactive (it stops).</summary>
+        private void Wake()
+        {
+            bool now = !destroyed && owner != null && owner.scene != null && owner.activeInHierarchy;
+            if (now != live)
+            {
+                live = now;
+                playing = now;
+            }
         }
 
         public void Play()
@@ -138,6 +153,7 @@ namespace UnityEngine
         {
             foreach (ParticleSystem system in Systems(withChildren))
             {
+                system.Wake();
                 system.playing = true;
             }
         }
@@ -151,6 +167,7 @@ namespace UnityEngine
         {
             foreach (ParticleSystem system in Systems(withChildren))
             {
+                system.Wake();
                 system.playing = false;
             }
         }

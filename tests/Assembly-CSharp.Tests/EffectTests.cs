@@ -11,7 +11,7 @@ public class EffectTests : EngineTest
         EngineHost.Build(() =>
         {
             flash = new GameObject("Flash");
-            flash.AddComponent<ParticleSystem>().Play();
+            flash.AddComponent<ParticleSystem>();
             flash.AddComponent<CFX_AutoStopLoopedEffect>().effectDuration = 0.5f;
             CFX_Demo_Translate translate = flash.AddComponent<CFX_Demo_Translate>();
             translate.speed = 6;
@@ -34,6 +34,7 @@ public class EffectTests : EngineTest
         Assert.InRange(yaw, 89.9f, 180.1f);
 
         EngineHost.Frames(15);
+        Assert.True(flash.GetComponent<ParticleSystem>().isPlaying);
         Assert.Equal(1.5f, flash.transform.position.z, 1);
         Assert.Equal(0.25f, beam.transform.localScale.z, 1);
         EngineHost.Frames(30);
