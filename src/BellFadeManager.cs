@@ -17,7 +17,7 @@ public class BellFadeManager : MonoBehaviour
         instance = this;
         platforms = new List<BellFadePlatform>();
 
-        rippleDistance = new float[5];
+        rippleDistance = new float[] { 50f, 50f, 50f, 50f, 50f };
         ripplePosition = new Vector4[5];
         rippleI = 0;
     }

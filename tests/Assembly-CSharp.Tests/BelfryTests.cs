@@ -15,6 +15,8 @@ public class BelfryTests : MachineTest
         BellFadePlatform near = Box<BellFadePlatform>("Near", new Vector3(0, 3, 66), new Vector3(2, 0.2f, 2));
         BellFadePlatform far = Box<BellFadePlatform>("Far", new Vector3(0, 3, 84), new Vector3(2, 0.2f, 2));
         near.gameObject.AddComponent<MeshRenderer>().sharedMaterial = far.gameObject.AddComponent<MeshRenderer>().sharedMaterial = off;
+        BellFadePlatform close = Box<BellFadePlatform>("Close", new Vector3(0, 3, 10), new Vector3(2, 0.2f, 2));
+        close.gameObject.AddComponent<MeshRenderer>().sharedMaterial = off;
         BelfryPlatformBell bell = Part<BelfryPlatformBell>("Bell", new Vector3(0, 1, 62));
         bell.bell = bell.transform;
         bell.mallet = Part("Mallet", Vector3.zero).transform;
@@ -30,7 +32,7 @@ public class BelfryTests : MachineTest
         Assert.True(Solid(near) && !Solid(far));
         Assert.InRange(near.GetComponent<Renderer>().material.GetFloat("_FadeT"), 0, 0.1f);
         EngineHost.Frames(187);
-        Assert.False(Solid(near) || Solid(far));
+        Assert.False(Solid(near) || Solid(far) || Solid(close));
         EngineHost.Frames(66);
         Assert.True(Solid(near) && Solid(far));
     }
