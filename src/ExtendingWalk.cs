@@ -8,7 +8,7 @@ public class ExtendingWalk : Saveable
 
     private void Update()
     {
-        t += Time.deltaTime * dir;
+        t = Mathf.Clamp(t + Time.deltaTime * dir, 0, 94.4f / 30);
         float ht = t * 30;
 
         w1.localPosition = -Vector3.forward * (Mathf.Clamp(ht, 0, 23.6f) + 0.4f);

@@ -146,5 +146,8 @@ public class SwitchTests : MachineTest
         Assert.Equal(-96, walk.w4.localPosition.z, 3);
         Assert.Equal(-6, poster.bar.localPosition.y, 3);
         Assert.Equal(35, ramp.transform.position.x, 2);
+        walk.Deactivate();
+        EngineHost.Frames(30);
+        Assert.True(walk.w4.localPosition.z > -90);
     }
 }
