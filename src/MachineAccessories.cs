@@ -279,7 +279,7 @@ public class GenevaSync: MonoBehaviour {
             sig = 30;
         } else {
             float p = Mathf.Tan(x * Mathf.PI / 180 * 3);
-            sig = -(360 / Mathf.PI) * Mathf.Atan((3 * p + 1 / p * (1 - Mathf.Sqrt((9 * p * p + 1) * (p * p + 1)))) * 0.5f);
+            sig = p == 0 ? 0 : -(360 / Mathf.PI) * Mathf.Atan((3 * p + 1 / p * (1 - Mathf.Sqrt((9 * p * p + 1) * (p * p + 1)))) * 0.5f);
         }
 
         return sig + rev * 60;

@@ -76,11 +76,13 @@ public class ClockworkTests : MachineTest
         AxleSync gear = Sync<AxleSync>(crank.transform);
         gear.ratio = 0.5f;
         RackGearSync rack = Sync<RackGearSync>(crank.transform);
+        GenevaSync still = Sync<GenevaSync>(new GameObject("Still").transform);
         EngineHost.Frames(180);
         crank.enabled = false;
         EngineHost.Frame();
         Assert.Equal(135, Twist(gear.transform, Vector3.forward), 1);
         Assert.Equal(19.5f, rack.transform.localPosition.y, 1);
+        Assert.True(Near(still.transform, 0, 0, 0));
     }
 
     [Fact]
