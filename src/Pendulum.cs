@@ -114,6 +114,7 @@ public class Pendulum : Saveable
             music.Play();
 
             dynamicMode = false;
+            GetComponent<Rigidbody>().isKinematic = true;
         }
     }
 

@@ -89,14 +89,21 @@ public class ClockworkTests : MachineTest
     public void ThePendulumPumpedPastItsEnergySwingsOnItsOwnAndPlaysItsCutscene()
     {
         RenderSettings.fog = true;
-        Rigidbody bob = Body("Pendulum", new Vector3(0, 72, -2));
-        bob.mass = 10;
-        Pendulum pendulum = bob.gameObject.AddComponent<Pendulum>();
-        pendulum.lights = new GameObject("Lights");
-        pendulum.lights.SetActive(false);
-        pendulum.cutscene = Part<Cutscene>("Cutscene", new Vector3(0, 80, -20));
-        pendulum.voiceOver = pendulum.cutscene.gameObject.AddComponent<VoiceOver>();
-        pendulum.music = Sound("Music");
+        Rigidbody bob = null;
+        Pendulum pendulum = null;
+        System.Action content = () =>
+        {
+            bob = Body("Pendulum", new Vector3(0, 72, -2));
+            bob.mass = 10;
+            pendulum = bob.gameObject.AddComponent<Pendulum>();
+            pendulum.identifier = "Pendulum";
+            pendulum.lights = new GameObject("Lights");
+            pendulum.lights.SetActive(false);
+            pendulum.cutscene = Part<Cutscene>("Cutscene", new Vector3(0, 80, -20));
+            pendulum.voiceOver = pendulum.cutscene.gameObject.AddComponent<VoiceOver>();
+            pendulum.music = Sound("Music");
+        };
+        EngineHost.Build(content);
         EngineHost.Frames(5);
         Assert.False(bob.isKinematic || pendulum.lights.activeSelf);
 
@@ -110,5 +117,9 @@ public class ClockworkTests : MachineTest
         EngineHost.Frames(120);
         Assert.Equal(t + 0.25f, pendulum.GetPendulumT(), 2);
         Assert.True(Quaternion.Angle(bob.rotation, Quaternion.Euler(90 - 20 * Mathf.Sin(pendulum.GetPendulumT() * 2 * Mathf.PI), 0, 270)) < 0.5f);
+
+        Reload(content);
+        EngineHost.Frames(5);
+        Assert.True(bob.isKinematic && pendulum.lights.activeSelf);
     }
 }
