@@ -80,7 +80,7 @@ public class PushBlock : Saveable
     public void MoveInDirection(Vector3 dir)
     {
         startPos = transform.localPosition;
-        endPos = transform.parent.TransformDirection(dir) * 2 + startPos;
+        endPos = dir * 2 + startPos;
 
         t = 0;
 
