@@ -51,7 +51,7 @@ public class RetractingRamp : Saveable
             ramp = 0f;
         }
 
-        rb.MovePosition(Vector3.Slerp(firstPosition, secondPosition, ramp));
+        rb.MovePosition(Vector3.Lerp(firstPosition, secondPosition, ramp));
     }
 
     public void Activate()
