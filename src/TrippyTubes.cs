@@ -46,6 +46,7 @@ public class TrippyTubes : MonoBehaviour
             backCap.SetActive(true);
             controlRoom.transform.localPosition = new Vector3(0, 0, 40);
         }
+        marbDiff = transform.InverseTransformPoint(cam.marble.transform.position);
 
         if(marbDiff.z > 20)
         {
