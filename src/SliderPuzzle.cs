@@ -460,9 +460,11 @@ public class SliderPuzzle : Saveable
 		}
 		
 		// Process 2: If multiple barrels move to the same spot, make them all stop moving
+		// Scan the grid once per barrel: a barrel stopped here can block one aimed at a cell already scanned
 		
-		for (int i = 0; i < this.height; i++)
+		for (int scan = 0; scan < this.height * barrels.Count; scan++)
 		{
+			int i = scan % this.height;
 			for (int j = 0; j < this.width; j++)
 			{
 				BarrelState barrelOnPosition = null;
@@ -473,6 +475,25 @@ public class SliderPuzzle : Saveable
 					{
 						if (barrelOnPosition == null)
 							barrelOnPosition = bs;
+						
+						// A barrel that isn't moving keeps its spot, so stop the one moving into it
+						
+						else if (barrelOnPosition.dirX == 0 && barrelOnPosition.dirZ == 0)
+						{
+							bs.dirX = 0;
+							bs.dirZ = 0;
+							bs.nextColumn = bs.column;
+							bs.nextRow = bs.row;
+						}
+						else if (bs.dirX == 0 && bs.dirZ == 0)
+						{
+							barrelOnPosition.dirX = 0;
+							barrelOnPosition.dirZ = 0;
+							barrelOnPosition.nextColumn = barrelOnPosition.column;
+							barrelOnPosition.nextRow = barrelOnPosition.row;
+							
+							barrelOnPosition = bs;
+						}
 						
 						// Stop the barrel that comes from the greater row
 						

@@ -76,6 +76,42 @@ public class PuzzleTests : EngineTest
         Assert.Equal("True", puzzle.Save());
     }
 
+    [Fact]
+    public void ABarrelStoppedWhereTwoMeetHoldsItsCellAgainstTheBarrelBehindIt()
+    {
+        GameObject barrel = EngineHost.Prefab("Barrel", p =>
+        {
+            Sound(p);
+            Part("Model", p.transform);
+            Sound(Part("Stop", p.transform));
+        });
+        SliderPuzzle puzzle = null;
+        EngineHost.Build(() =>
+        {
+            puzzle = new GameObject("Slider").AddComponent<SliderPuzzle>();
+            Sound(puzzle.gameObject);
+            puzzle.barrelPrefab = barrel;
+            puzzle.cubePrefab = EngineHost.Prefab("Cube");
+            puzzle.floorPrefab = EngineHost.Prefab("Floor");
+            puzzle.padPrefab = EngineHost.Prefab("Pad");
+            puzzle.turnPrefab = EngineHost.Prefab("Turn");
+            // Left: a barrel turned right meets one coming down; right: two turned barrels meet head on
+            puzzle.puzzleToLoad = new TextAsset("##############\n#  O  ##     #\n#O    ##   O #\n#O    ## O O #\n#L    ## L J #\n##############");
+        });
+        EngineHost.Frame();
+        puzzle.PressDownButton();
+        EngineHost.Frames(240);
+        HashSet<Vector3> places = new HashSet<Vector3>();
+        foreach (Transform child in puzzle.transform)
+        {
+            if (child.name.StartsWith("Barrel"))
+            {
+                Assert.True(places.Add(child.position), "two barrels share " + child.position);
+            }
+        }
+        Assert.Equal(6, places.Count);
+    }
+
     static Renderer[] Renderers(string name, int count, Transform parent = null)
     {
         Renderer[] renderers = new Renderer[count];
