@@ -44,7 +44,10 @@ public class LaserReceptacle : Saveable
 
     public void DelayedOn()
     {
-        onCallback.Invoke();
+        if (laserlessTime <= 0.1f)
+        {
+            onCallback.Invoke();
+        }
     }
 
     public override string Save()

@@ -184,6 +184,18 @@ public class LaboratoryTests : MachineTest
     }
 
     [Fact]
+    public void AReceptacleBlockedWithinASecondOfItsFirstLaserStaysOff()
+    {
+        bool lit = false;
+        Receptacle(new Vector3(0, 1, 0), v => lit = v);
+        Laser(new Vector3(0, 1, 10), 180);
+        EngineHost.Frames(10);
+        Box<Transform>("Crate", new Vector3(0, 1, 5), Vector3.one);
+        EngineHost.Frames(90);
+        Assert.False(lit);
+    }
+
+    [Fact]
     public void SwitchesMovePlatformsAndTheLampFlickersOn()
     {
         LabToggleButton toggle = Part<LabToggleButton>("Toggle", new Vector3(0, 0, 40));
