@@ -205,6 +205,7 @@ public class GlueDynamicMesh : MonoBehaviour
         Vector3[] verticesArray = vertices.ToArray();
         int[] trianglesArray = triangles.ToArray();
 
+        glueMesh.Clear();
         glueMesh.vertices = verticesArray;
         glueMesh.triangles = trianglesArray;
 

@@ -455,6 +455,7 @@ public class KleinMesh : MonoBehaviour
         }
 
         numQuads = quadVerts.Count / 4;
+        mesh.Clear();
         mesh.vertices = quadVerts.ToArray();
         mesh.uv = quadUVs.ToArray();
     }
