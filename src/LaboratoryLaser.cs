@@ -90,7 +90,7 @@ public class LaboratoryLaser : MonoBehaviour
                 lineVertices.Add(transform.InverseTransformPoint(lastVertex - lastTangent * 500));
                 lineTangents.Add(lineTangents[lineTangents.Count - 1]);
 
-                continue;
+                break;
             }
 
             lineVertices.Add(transform.InverseTransformPoint(hit.point));
