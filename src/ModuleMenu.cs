@@ -53,8 +53,9 @@ public class ModuleMenu : MonoBehaviour
 		{
 			OverlayCamera.gameIsPaused = false;
 		}
-		else if (!wasActive && isActive && !OverlayCamera.gameIsPaused)
+		else if (!wasActive && isActive)
 		{
+			isActive = !OverlayCamera.gameIsPaused;
 			OverlayCamera.gameIsPaused = true;
 		}
 

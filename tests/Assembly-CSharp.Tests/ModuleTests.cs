@@ -53,6 +53,9 @@ public class ModuleTests : LevelTest
         Assert.True(ModuleLists.HasModule("shoot"));
         Assert.False(ball.activeSelf);
         Vector3 held = body.position;
+        Press(2, "1");
+        EngineHost.Frames(2);
+        Assert.True(OverlayCamera.gameIsPaused);
         EngineHost.Frames(60);
         Assert.Equal(held, body.position);
 
