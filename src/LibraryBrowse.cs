@@ -63,10 +63,10 @@ public class LibraryBrowse : Saveable
         if (unlocked == null)
         {
             unlocked = new List<bool>();
-            for (int i = 0; i < slides.Count; i++)
-            {
-                unlocked.Add(false);
-            }
+        }
+        for (int i = unlocked.Count; i < slides.Count; i++)
+        {
+            unlocked.Add(false);
         }
 
         slideIndex = 0;

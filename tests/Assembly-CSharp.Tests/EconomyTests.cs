@@ -298,6 +298,8 @@ public class EconomyTests : LevelTest
             pad.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 2);
             pad.AddComponent<ProjectorMeshL>().projector = library;
         });
+        //A save from when the slides file held one slide
+        library.Load("0");
         Rigidbody ball = Object.FindObjectOfType<MarbleControl>().GetComponent<Rigidbody>();
         EngineHost.Frames(30);
         Press(30, "d");
