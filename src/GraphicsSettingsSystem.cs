@@ -181,7 +181,7 @@ public class GraphicsSettingsSystem : MonoBehaviour
         
 
 
-        backupResolution = Screen.currentResolution;
+        backupResolution = new Resolution { width = Screen.width, height = Screen.height, refreshRate = Screen.currentResolution.refreshRate };
         backupFullScreenMode = Screen.fullScreenMode;
         Screen.SetResolution(resolution.width, resolution.height, fullScreenMode);
 

@@ -123,6 +123,8 @@ namespace UnityEngine
         };
         internal static Resolution current = available[2];
         internal static FullScreenMode mode = FullScreenMode.FullScreenWindow;
+        /// <summary>The desktop's own mode, which currentResolution reports while windowed, as Unity's does; unset, it follows the window.</summary>
+        internal static Resolution? desktop;
 
         static Screen()
         {
@@ -130,15 +132,16 @@ namespace UnityEngine
             {
                 current = available[2];
                 mode = FullScreenMode.FullScreenWindow;
+                desktop = null;
             };
         }
 
-        internal static int width
+        public static int width
         {
             get { return current.width; }
         }
 
-        internal static int height
+        public static int height
         {
             get { return current.height; }
         }
@@ -151,7 +154,7 @@ namespace UnityEngine
 
         public static Resolution currentResolution
         {
-            get { return current; }
+            get { return mode == FullScreenMode.Windowed && desktop.HasValue ? desktop.Value : current; }
         }
 
         public static FullScreenMode fullScreenMode

@@ -55,6 +55,21 @@ public class GraphicsSettingsTests : SettingsTest
     }
 
     [Fact]
+    public void RevertingInAWindowGivesBackTheWindowSizeNotTheDesktops()
+    {
+        Screen.desktop = new Resolution { width = 2560, height = 1440, refreshRate = 60 };
+        OpenPage("graphics");
+        Select("resolution");
+        Tap("d");
+        Select("apply");
+        Tap("space");
+        Assert.Equal(1600, Screen.width);
+        EngineHost.Frames(620);
+        Assert.Equal(1280, Screen.width);
+        Assert.Equal(720, Screen.height);
+    }
+
+    [Fact]
     public void PresetsAndResolutionsWrapAndAnUnlistedValueStepsToItsNeighbour()
     {
         OpenPage("graphics");
