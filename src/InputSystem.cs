@@ -276,6 +276,7 @@ public class InputSystem : MonoBehaviour
                 }
                 catch (Exception e)
                 {
+                    Debug.LogError("Could not read controller bindings \"" + controllerBindingsFiles[i] + "\": " + e.Message);
                     bindingArray = new BindingArray();
                 }
             }
