@@ -36,6 +36,16 @@ public class GrapplePower : MonoBehaviour
             hitSource.PlayOneShot(hitSound);
             rustleSource.Play();
         }
+        else
+        {
+            //A new shot replaces the chain already hanging
+            Destroy(pivot.gameObject);
+            foreach (var r in segments)
+            {
+                Destroy(r.gameObject);
+            }
+            segments.Clear();
+        }
 
         grappling = true;
         wasHoldingLeft = true;

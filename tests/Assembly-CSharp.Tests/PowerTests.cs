@@ -136,6 +136,12 @@ public class PowerTests : LevelTest
         Assert.True(grapple.chain.GetComponent<MeshRenderer>().enabled);
         Assert.Equal(4 * 13, grapple.chain.mesh.vertices.Length);
 
+        //A second shot landing while hanging replaces the chain
+        Fire(Box("Hook", new Vector3(3, 4, 0), Vector3.one, grip));
+        Assert.True(pivot == null);
+        joints = Object.FindObjectsOfType<CharacterJoint>();
+        Assert.Equal(4 * (2 * (joints.Length - 1) + 1), grapple.chain.mesh.vertices.Length);
+
         EngineHost.Hold("mouse 0");
         EngineHost.Frames(3);
         Assert.False(grapple.IsGrappling());
