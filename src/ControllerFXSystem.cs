@@ -88,6 +88,8 @@ public class ControllerFXSystem : MonoBehaviour
             DS4_SetVibration(cfxtd.left, cfxtd.right);
             Thread.Sleep(100); //Sleep for 100ms because I'm not sure how the cost of this thread is
         }
+        //The last word to the pad is a zero, so a pass under way when the game quit sends no old colour or rumble after it
+        DS4_Zero();
         wooting_rgb_reset();
     }
 
