@@ -193,7 +193,7 @@ public class ShootPower : MonoBehaviour
 
 					// If you just fired a grapplebullet, aim in the direction of the wall you just shot
 					// Grapplebullet aim assist!
-					if (lastGrappleTime < 0.2f)
+					if (lastGrappleTime < 0.2f && ModuleLists.GetAltControl("grapple") > 0.5f)
 						bullet.transform.position = lastGrapplePoint;
 				}
 				wasFiring = true;
