@@ -1205,7 +1205,7 @@ public class MarbleControl : MonoBehaviour
 
 
             GetComponent<Rigidbody>().drag = 0;
-            GetComponent<Rigidbody>().angularDrag = 1.8f;
+            GetComponent<Rigidbody>().angularDrag = isGluey ? 5 : 1.8f;
 
             for (int i = 7; i < 13; i++)
             {
