@@ -214,6 +214,7 @@ public class Oktoss : Saveable
                         Instantiate(explosion, bodyRigidbody.position, bodyRigidbody.rotation);
                         DummyEnemySaver.Create(identifier);
                         Destroy(gameObject); //Bye bye
+                        enabled = false; //Destroy waits for the frame's end: no more physics steps before it
                     }
                     break;
                 }

@@ -181,10 +181,12 @@ public class OktossTests : LevelTest
         BossFlagSaving.SetBossIons(150);
         Oktoss oktoss = Arena();
         EngineHost.Frames(2);
+        Time.fixedDeltaTime = 0.001f; //several physics steps each frame
         oktoss.SetState(State.DYING);
         Bosses.Until(() => oktoss == null, 320);
         Assert.Equal(0, Bosses.Count<IonCell>(cell => true));
-        Assert.NotNull(GameObject.Find("Power Core(Clone)"));
+        Assert.Equal(1, Bosses.Count<Transform>(t => t.name == "Power Core(Clone)"));
+        Assert.Equal(1, Bosses.Count<Transform>(t => t.name == "Explosion(Clone)"));
         Assert.Equal(150, BossFlagSaving.GetBossIons());
     }
 }
