@@ -284,6 +284,7 @@ public class Quaver : Saveable, HasOnRespawn
 	public void OnRespawn()
 	{
 		this.buttonsLeft = 20;
+		this.cartPlaces.gameObject.SetActive(true);
 		this.begun = false;
 		this.transform.position = this.startPos;
 		this.transform.rotation = this.startRot;

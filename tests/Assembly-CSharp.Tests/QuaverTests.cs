@@ -128,4 +128,22 @@ public class QuaverTests : LevelTest
         string[] lines = File.ReadAllLines(SaveFile());
         Assert.Equal("True", lines[Array.IndexOf(lines, "=> quaver") + 1]);
     }
+
+    [Fact]
+    public void ARespawnAfterEveryButtonWasHitBringsTheButtonsBack()
+    {
+        Quaver quaver = new GameObject("Quaver").AddComponent<Quaver>();
+        quaver.bmt = new GameObject("Boss Track").AddComponent<BossMinecartTrack>();
+        quaver.cartPlaces = new GameObject("Cart Places").transform;
+        EngineHost.Frames(2);
+        for (int i = 0; i < 20; i++)
+        {
+            quaver.OnHitButton();
+        }
+        Assert.False(quaver.cartPlaces.gameObject.activeSelf);
+        marble.Respawn();
+        Assert.True(quaver.cartPlaces.gameObject.activeSelf);
+        quaver.OnHitButton();
+        Assert.True(quaver.cartPlaces.gameObject.activeSelf);
+    }
 }
