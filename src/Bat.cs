@@ -140,7 +140,7 @@ public class Bat : Saveable, HasOnBlast
   }
   public void OnBlast(Vector3 position)
   {
-    if ((position - transform.position).magnitude < 5)
+    if (!exploded && (position - transform.position).magnitude < 5)
     { Explode(); }
   }
   public override string Save()
