@@ -42,8 +42,9 @@ public class Tank : Saveable
 
         if (players.Length == 0) return;
 
-        if (transform.position.y < deathY)
+        if (!exploded && transform.position.y < deathY)
         {
+            exploded = true;
             GiveIonAndDestroy();
         }
 
