@@ -131,7 +131,7 @@ public class Focuser : Saveable
 
     void OnCollisionEnter(Collision collision)
     {
-        if (collision.collider.GetComponent<MarbleControl>() != null)
+        if (destroyT < -0.5f && collision.collider.GetComponent<MarbleControl>() != null)
         {
             destroyT = 0.0f;
         }
