@@ -21,8 +21,8 @@ public class PuzzleTests : EngineTest
         return part;
     }
 
-    [Fact]
-    public void TheSliderPuzzleWinsOnceEveryBarrelRestsOnAnX()
+    /// <summary>A slider puzzle loading that layout, built in a scene.</summary>
+    static SliderPuzzle Slider(string layout)
     {
         GameObject barrel = EngineHost.Prefab("Barrel", p =>
         {
@@ -30,7 +30,6 @@ public class PuzzleTests : EngineTest
             Part("Model", p.transform);
             Sound(Part("Stop", p.transform));
         });
-        int wins = 0;
         SliderPuzzle puzzle = null;
         EngineHost.Build(() =>
         {
@@ -41,9 +40,17 @@ public class PuzzleTests : EngineTest
             puzzle.floorPrefab = EngineHost.Prefab("Floor");
             puzzle.padPrefab = EngineHost.Prefab("Pad");
             puzzle.turnPrefab = EngineHost.Prefab("Turn");
-            puzzle.puzzleToLoad = new TextAsset("######\r\n#O  X#\r\n#O  ##\r\n#  X #\r\n######");
-            puzzle.winEvent.AddListener(() => wins++);
+            puzzle.puzzleToLoad = new TextAsset(layout);
         });
+        return puzzle;
+    }
+
+    [Fact]
+    public void TheSliderPuzzleWinsOnceEveryBarrelRestsOnAnX()
+    {
+        int wins = 0;
+        SliderPuzzle puzzle = Slider("######\r\n#O  X#\r\n#O  ##\r\n#  X #\r\n######");
+        puzzle.winEvent.AddListener(() => wins++);
         EngineHost.Frame();
         List<Transform> barrels = new List<Transform>();
         foreach (Transform child in puzzle.transform)
@@ -79,25 +86,8 @@ public class PuzzleTests : EngineTest
     [Fact]
     public void ABarrelStoppedWhereTwoMeetHoldsItsCellAgainstTheBarrelBehindIt()
     {
-        GameObject barrel = EngineHost.Prefab("Barrel", p =>
-        {
-            Sound(p);
-            Part("Model", p.transform);
-            Sound(Part("Stop", p.transform));
-        });
-        SliderPuzzle puzzle = null;
-        EngineHost.Build(() =>
-        {
-            puzzle = new GameObject("Slider").AddComponent<SliderPuzzle>();
-            Sound(puzzle.gameObject);
-            puzzle.barrelPrefab = barrel;
-            puzzle.cubePrefab = EngineHost.Prefab("Cube");
-            puzzle.floorPrefab = EngineHost.Prefab("Floor");
-            puzzle.padPrefab = EngineHost.Prefab("Pad");
-            puzzle.turnPrefab = EngineHost.Prefab("Turn");
-            // Left: a barrel turned right meets one coming down; right: two turned barrels meet head on
-            puzzle.puzzleToLoad = new TextAsset("##############\n#  O  ##     #\n#O    ##   O #\n#O    ## O O #\n#L    ## L J #\n##############");
-        });
+        // Left: a barrel turned right meets one coming down; right: two turned barrels meet head on
+        SliderPuzzle puzzle = Slider("##############\n#  O  ##     #\n#O    ##   O #\n#O    ## O O #\n#L    ## L J #\n##############");
         EngineHost.Frame();
         puzzle.PressDownButton();
         EngineHost.Frames(240);
