@@ -85,7 +85,7 @@ public class EnemyTests : LevelTest
         return tank;
     }
 
-    // The enemies of J38 apart from each other around the marble's floor
+    // The common enemies apart from each other around the marble's floor
     private static void BuildEnemies()
     {
         LevelScene.Build();
