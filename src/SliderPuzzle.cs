@@ -113,11 +113,11 @@ public class SliderPuzzle : Saveable
 					collisionTiles[i, j] = ' ';
 			}
 		
-		GameObject grr;
+		GameObject spawned;
 		
 		// Spawn a floor platform big enough to hold the whole puzzle
-		grr = Instantiate(this.floorPrefab, this.transform.position, Quaternion.identity, this.transform);
-		grr.transform.localScale = new Vector3(width, 1f, this.height);
+		spawned = Instantiate(this.floorPrefab, this.transform.position, Quaternion.identity, this.transform);
+		spawned.transform.localScale = new Vector3(width, 1f, this.height);
 		
 		for (int i = 0; i < this.height; i++)
 		{
@@ -138,7 +138,7 @@ public class SliderPuzzle : Saveable
 				case 'O':
 					if (this.solved)
 						continue;
-					grr = Instantiate(this.barrelPrefab, pos, Quaternion.identity, this.transform);
+					spawned = Instantiate(this.barrelPrefab, pos, Quaternion.identity, this.transform);
 					BarrelState bs = new BarrelState();
 					bs.row = i;
 					bs.column = j;
@@ -146,7 +146,7 @@ public class SliderPuzzle : Saveable
 					bs.nextColumn = j;
 					bs.dirX = 0;
 					bs.dirZ = 0;
-					bs.image = grr.transform;
+					bs.image = spawned.transform;
 					barrels.Add(bs);
 					continue;
 				case 'F':
@@ -164,7 +164,7 @@ public class SliderPuzzle : Saveable
 				case 'X':
 					if (this.solved)
 					{
-						grr = Instantiate(this.barrelPrefab, pos, Quaternion.identity, this.transform);
+						spawned = Instantiate(this.barrelPrefab, pos, Quaternion.identity, this.transform);
 						BarrelState bs2 = new BarrelState();
 						bs2.row = i;
 						bs2.column = j;
@@ -172,7 +172,7 @@ public class SliderPuzzle : Saveable
 						bs2.nextColumn = j;
 						bs2.dirX = 0;
 						bs2.dirZ = 0;
-						bs2.image = grr.transform;
+						bs2.image = spawned.transform;
 						barrels.Add(bs2);
 					}
 					
