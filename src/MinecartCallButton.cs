@@ -26,7 +26,7 @@ public class MinecartCallButton : MonoBehaviour
         {
             rotDir = 1.0f;
         }
-        if (isBeginning && minecart.GetPercentage() > 0.99989998340606689)
+        if (isBeginning && minecart.GetPercentage() > 0.9999f)
         {
             rotDir = 1.0f;
         }

@@ -20,7 +20,7 @@ public class MinecartTrigger : MonoBehaviour
                 r.HammerTime();
             }
         }
-        else if (minecart.GetPercentage() > 0.99989998340606689)
+        else if (minecart.GetPercentage() > 0.9999f)
         {
             foreach (RailEnd r in railEnds)
             {
