@@ -36,10 +36,10 @@ public class Pusher : Saveable, CanTestIfExploded
         GameObject[] marbles = GameObject.FindGameObjectsWithTag("Player");
         if (!isFalling && marbles.Length != 0)
         {
-            Vector3 yes = transform.TransformPoint(new Vector3(0.0f, 0.1f, 1.7f));
-            Vector3 believesInEternalActivationOfAluminumGears = marbles[0].transform.position;
+            Vector3 eyePosition = transform.TransformPoint(new Vector3(0.0f, 0.1f, 1.7f));
+            Vector3 marblePosition = marbles[0].transform.position;
             RaycastHit hit;
-            if (Physics.Raycast(yes, believesInEternalActivationOfAluminumGears - yes, out hit, 10.0f)
+            if (Physics.Raycast(eyePosition, marblePosition - eyePosition, out hit, 10.0f)
                 && hit.rigidbody == marbles[0].GetComponent<Rigidbody>()
                 && Physics.Raycast(hit.rigidbody.position, Vector3.down, 0.7f))
             {
@@ -49,7 +49,7 @@ public class Pusher : Saveable, CanTestIfExploded
                 }
                 look = true;
                 
-                Quaternion lookRot = Quaternion.LookRotation(Vector3.up, yes - believesInEternalActivationOfAluminumGears);
+                Quaternion lookRot = Quaternion.LookRotation(Vector3.up, eyePosition - marblePosition);
                 float angle = Quaternion.Angle(transform.rotation, lookRot);
                 float speed = 8.0f / (1.0f + angle * 0.1f);
 
@@ -128,9 +128,9 @@ public class Pusher : Saveable, CanTestIfExploded
     private void Explode()
     {
         exploder.Play();
-        GameObject ono = Instantiate(explosionPrefab);
-        ono.transform.position = transform.position + transform.up * 1.5f;
-        exploder.transform.parent = ono.transform;
+        GameObject explosion = Instantiate(explosionPrefab);
+        explosion.transform.position = transform.position + transform.up * 1.5f;
+        exploder.transform.parent = explosion.transform;
         Invoke("GiveIonAndDestroy", 0.1f);
     }
 
