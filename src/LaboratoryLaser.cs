@@ -31,10 +31,10 @@ public class LaboratoryLaser : MonoBehaviour
     {
         ComputeLaserTrajectory();
 
-        bool different = true;
+        bool unchanged = true;
         if (previousTrajectory.Count != lineVertices.Count)
         {
-            different = false;
+            unchanged = false;
         }
         else
         {
@@ -42,13 +42,13 @@ public class LaboratoryLaser : MonoBehaviour
             {
                 if (previousTrajectory[i] != lineVertices[i])
                 {
-                    different = false;
+                    unchanged = false;
                     break;
                 }
             }
         }
 
-        if (!different)
+        if (!unchanged)
         {
             laserMesh.Clear();
 
