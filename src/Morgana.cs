@@ -111,8 +111,8 @@ public class Morgana : Saveable
                             go.AddComponent<FlyToPoint>().targetPosition = new Vector3(10f * Mathf.Cos(i * Mathf.PI / 3f), 80.5f, -20f + 10f * Mathf.Sin(i * Mathf.PI / 3f));
                         }
                     }
-                    GameObject go2 = Instantiate(corePrefab, body.position, Quaternion.identity);
-                    go2.AddComponent<FlyToPoint>().targetPosition = new Vector3(0, 80.5f, -20f);
+                    GameObject core = Instantiate(corePrefab, body.position, Quaternion.identity);
+                    core.AddComponent<FlyToPoint>().targetPosition = new Vector3(0, 80.5f, -20f);
 
                     GameObject boom = Instantiate(explosion, body.position, body.rotation);
                     DummyEnemySaver.Create(identifier);
