@@ -302,8 +302,8 @@ namespace UnityEngine
             {
                 angularVelocity = angularVelocity.normalized * maxAngularVelocity;
             }
-            velocity = Mask(velocity, 2);
-            angularVelocity = Mask(angularVelocity, 16);
+            velocity = Mask(velocity, (int)RigidbodyConstraints.FreezePositionX);
+            angularVelocity = Mask(angularVelocity, (int)RigidbodyConstraints.FreezeRotationX);
         }
 
         private Vector3 Mask(Vector3 v, int firstFlag)
@@ -318,7 +318,7 @@ namespace UnityEngine
         internal Vector3 InverseInertiaTimes(Vector3 v)
         {
             Quaternion r = transform.rotation;
-            return Mask(r * Vector3.Scale(inverseInertia, Quaternion.Inverse(r) * v), 16);
+            return Mask(r * Vector3.Scale(inverseInertia, Quaternion.Inverse(r) * v), (int)RigidbodyConstraints.FreezeRotationX);
         }
 
         internal Vector3 VelocityAt(Vector3 point) { return velocity + Vector3.Cross(angularVelocity, point - worldCenter); }
@@ -327,18 +327,18 @@ namespace UnityEngine
         internal float Response(Vector3 direction, Vector3 point)
         {
             Vector3 r = point - worldCenter;
-            return Vector3.Dot(direction, Mask(direction, 2) * inverseMass + Vector3.Cross(InverseInertiaTimes(Vector3.Cross(r, direction)), r));
+            return Vector3.Dot(direction, Mask(direction, (int)RigidbodyConstraints.FreezePositionX) * inverseMass + Vector3.Cross(InverseInertiaTimes(Vector3.Cross(r, direction)), r));
         }
 
         internal void ApplyImpulse(Vector3 j, Vector3 point)
         {
-            velocity += Mask(j, 2) * inverseMass;
+            velocity += Mask(j, (int)RigidbodyConstraints.FreezePositionX) * inverseMass;
             angularVelocity += InverseInertiaTimes(Vector3.Cross(point - worldCenter, j));
         }
 
         internal void Push(Vector3 offset)
         {
-            offset = Mask(offset, 2);
+            offset = Mask(offset, (int)RigidbodyConstraints.FreezePositionX);
             transform.position += offset;
             pushed += offset;
         }
