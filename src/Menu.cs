@@ -39,20 +39,18 @@ public class Menu : MonoBehaviour
 
     private void Start()
     {
-        MenuOption[] array = options;
-        foreach (MenuOption menuOption in array)
+        foreach (MenuOption option in options)
         {
-            menuOption.parentMenu = this;
+            option.parentMenu = this;
         }
 
         selectedIndex = firstSelectedIndex;
         offsetIndex = 0;
 
-        array = options;
-        foreach (MenuOption menuOption2 in array)
+        foreach (MenuOption option in options)
         {
-            menuOption2.selected = menuOption2 == options[selectedIndex];
-            menuOption2.SkipAnimation();
+            option.selected = option == options[selectedIndex];
+            option.SkipAnimation();
         }
     }
 
@@ -62,23 +60,22 @@ public class Menu : MonoBehaviour
         offsetTimer -= Time.unscaledDeltaTime;
         clickDelay -= Time.unscaledDeltaTime;
         Ray ray = Camera.main.GetComponent<Camera>().ScreenPointToRay(Input.mousePosition);
-        Plane plane = new Plane(base.transform.TransformDirection(Vector3.back), base.transform.position);
+        Plane plane = new Plane(transform.TransformDirection(Vector3.back), transform.position);
         float enter;
-        Vector3 vector = Vector3.zero;
-        int num = -1;
+        Vector3 localMousePoint = Vector3.zero;
+        int hoveredIndex = -1;
         if (plane.Raycast(ray, out enter) && !InputSystem.ShouldSuppress())
         {
             Vector3 point = ray.GetPoint(enter);
-            Vector3 vector2 = base.transform.InverseTransformPoint(point);
-            vector = vector2;
-            float num2 = -400f + 250f * (float)offsetIndex;
-            num = Mathf.FloorToInt((vector2.y - num2) / -250f);
-            if ((Input.mousePosition != lastMousePosition || num < offsetIndex + 1 || num > offsetIndex + 3) && num != lastMouseSelectedIndex && offsetTimer <= 0f)
+            localMousePoint = transform.InverseTransformPoint(point);
+            float firstRowTop = -400f + 250f * offsetIndex;
+            hoveredIndex = Mathf.FloorToInt((localMousePoint.y - firstRowTop) / -250f);
+            if ((Input.mousePosition != lastMousePosition || hoveredIndex < offsetIndex + 1 || hoveredIndex > offsetIndex + 3) && hoveredIndex != lastMouseSelectedIndex && offsetTimer <= 0f)
             {
-                lastMouseSelectedIndex = num;
-                if (num >= 0 && num < options.Length)
+                lastMouseSelectedIndex = hoveredIndex;
+                if (hoveredIndex >= 0 && hoveredIndex < options.Length)
                 {
-                    selectedIndex = num;
+                    selectedIndex = hoveredIndex;
                     MenuSounds.instance.GetComponent<AudioSource>().PlayOneShot(selectSound);
                     justChangedOption = true;
                 }
@@ -107,53 +104,53 @@ public class Menu : MonoBehaviour
                 selectedIndex = 0;
             }
         }
-        Adjustment component = options[selectedIndex].GetComponent<Adjustment>();
-        HasMenuValue component2 = options[selectedIndex].GetComponent<HasMenuValue>();
-        if (component != null)
+        Adjustment adjustment = options[selectedIndex].GetComponent<Adjustment>();
+        HasMenuValue menuValue = options[selectedIndex].GetComponent<HasMenuValue>();
+        if (adjustment != null)
         {
             pauseMenu.isTopMode = true;
-            valueText.text = component.GetCurrentValue();
+            valueText.text = adjustment.GetCurrentValue();
             leftRightArrows.localPosition = new Vector3(1600f, options[selectedIndex].transform.localPosition.y - 100f, 0f);
             if (InputSystem.GetControlPressed("Horizontal", true) || InputSystem.GetControlPressed("Yaw", true))
             {
                 MenuSounds.instance.GetComponent<AudioSource>().PlayOneShot(pressSound);
                 pauseMenu.MoveTop(1);
-                component.AdjustRight();
+                adjustment.AdjustRight();
                 options[selectedIndex].callback.Invoke();
             }
             if (InputSystem.GetControlPressedNeg("Horizontal", true) || InputSystem.GetControlPressedNeg("Yaw", true))
             {
                 MenuSounds.instance.GetComponent<AudioSource>().PlayOneShot(pressSound);
                 pauseMenu.MoveTop(-1);
-                component.AdjustLeft();
+                adjustment.AdjustLeft();
                 options[selectedIndex].callback.Invoke();
             }
 
             if (InputSystem.GetControlPressed("Cross", true) || InputSystem.GetControlPressed("Triangle", true) || (Input.GetKeyDown("mouse 0") && !InputSystem.ShouldSuppress()))
             {
-                if (num == selectedIndex && vector.x > 1400f && vector.x < 1600f && clickDelay <= 0f)
+                if (hoveredIndex == selectedIndex && localMousePoint.x > 1400f && localMousePoint.x < 1600f && clickDelay <= 0f)
                 {
                     clickDelay = 0.1f;
                     pauseMenu.MoveTop(-1);
-                    component.AdjustLeft();
+                    adjustment.AdjustLeft();
                     options[selectedIndex].callback.Invoke();
                 }
 
-                if (num == selectedIndex && vector.x > 1600f && vector.x < 1800f && clickDelay <= 0f)
+                if (hoveredIndex == selectedIndex && localMousePoint.x > 1600f && localMousePoint.x < 1800f && clickDelay <= 0f)
                 {
                     clickDelay = 0.1f;
                     pauseMenu.MoveTop(1);
-                    component.AdjustRight();
+                    adjustment.AdjustRight();
                     options[selectedIndex].callback.Invoke();
                 }
             }
         }
-        else if (component2 != null)
+        else if (menuValue != null)
         {
             pauseMenu.isTopMode = false;
             if (valueText != null)
             {
-                valueText.text = component2.GetCurrentValue();
+                valueText.text = menuValue.GetCurrentValue();
             }
             if (leftRightArrows != null)
             {
@@ -189,7 +186,7 @@ public class Menu : MonoBehaviour
             menuOption.selected = k == selectedIndex;
             menuOption.yOffset = offsetIndex;
         }
-        int num3 = offsetIndex;
+        int previousOffsetIndex = offsetIndex;
         if (selectedIndex < offsetIndex + 1 && justChangedOption)
         {
             offsetIndex = selectedIndex - 1;
@@ -214,31 +211,30 @@ public class Menu : MonoBehaviour
         {
             offsetIndex = 0;
         }
-        if (num3 != offsetIndex)
+        if (previousOffsetIndex != offsetIndex)
         {
             offsetTimer = 0.2f;
         }
         descriptionText.text = options[selectedIndex].description;
         if (leftRightArrows != null)
         {
-            Image[] componentsInChildren = leftRightArrows.GetComponentsInChildren<Image>();
-            foreach (Image image in componentsInChildren)
+            foreach (Image image in leftRightArrows.GetComponentsInChildren<Image>())
             {
-                float num4 = Mathf.Clamp01(3f - Mathf.Abs((leftRightArrows.localPosition.y + 900f) / 250f));
-                image.color = new Color(1f, 1f, 1f, num4);
+                float alpha = Mathf.Clamp01(3f - Mathf.Abs((leftRightArrows.localPosition.y + 900f) / 250f));
+                image.color = new Color(1f, 1f, 1f, alpha);
             }
         }
     }
 
     public void DisableForTwoSeconds()
     {
-        base.enabled = false;
+        enabled = false;
         Invoke("ReEnableAfterTwoSeconds", 2f);
     }
 
     private void ReEnableAfterTwoSeconds()
     {
-        base.enabled = true;
+        enabled = true;
     }
 
     public void EnterMenu()
@@ -249,14 +245,13 @@ public class Menu : MonoBehaviour
         {
             previousMenu.gameObject.SetActive(false);
         }
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
         selectedIndex = firstSelectedIndex;
         offsetIndex = 0;
-        MenuOption[] array = options;
-        foreach (MenuOption menuOption in array)
+        foreach (MenuOption option in options)
         {
-            menuOption.selected = menuOption == options[selectedIndex];
-            menuOption.SkipAnimation();
+            option.selected = option == options[selectedIndex];
+            option.SkipAnimation();
         }
         OverlayCamera.currentMenu = this;
     }
@@ -270,6 +265,6 @@ public class Menu : MonoBehaviour
         }
         previousMenu.gameObject.SetActive(true);
         OverlayCamera.currentMenu = previousMenu;
-        base.gameObject.SetActive(false);
+        gameObject.SetActive(false);
     }
 }
