@@ -15,8 +15,8 @@ public class MenuCredits : MonoBehaviour
         {
             credits.gameObject.SetActive(value: true);
         }
-        float num = t / 60f;
-        credits.localPosition = new Vector3(0f, -17f + 29f * num, 2f);
+        float progress = t / 60f;
+        credits.localPosition = new Vector3(0f, -17f + 29f * progress, 2f);
         t += Time.unscaledDeltaTime;
     }
 

@@ -35,8 +35,8 @@ public class MenuOption : MonoBehaviour
     private void Start()
     {
         text = GetComponent<Text>();
-        initialX = base.transform.localPosition.x;
-        initialY = base.transform.localPosition.y;
+        initialX = transform.localPosition.x;
+        initialY = transform.localPosition.y;
         initialTransp = text.color.a;
         text.color = new Color(text.color.r, text.color.g, text.color.b, 0f);
     }
@@ -44,7 +44,7 @@ public class MenuOption : MonoBehaviour
     public void MoveUp()
     {
         initialY += 250f;
-        base.transform.localPosition += Vector3.up * 250f;
+        transform.localPosition += Vector3.up * 250f;
     }
 
     private void Update()
@@ -58,12 +58,11 @@ public class MenuOption : MonoBehaviour
             t = Mathf.Lerp(t, 0f, 20f * Time.unscaledDeltaTime);
         }
         yOffsetCurrent = Mathf.Lerp(yOffsetCurrent, yOffset, 20f * Time.unscaledDeltaTime);
-        float num = initialY + 250f * yOffsetCurrent;
-        visibleT = Mathf.Clamp01(3f - Mathf.Abs((num + 900f) / 250f));
-        base.transform.localPosition = new Vector3(initialX + 50f * t, num, base.transform.localPosition.z);
+        float y = initialY + 250f * yOffsetCurrent;
+        visibleT = Mathf.Clamp01(3f - Mathf.Abs((y + 900f) / 250f));
+        transform.localPosition = new Vector3(initialX + 50f * t, y, transform.localPosition.z);
         text.color = new Color(text.color.r, text.color.g, text.color.b, initialTransp / 2f * (1f + t) * visibleT);
-        Image[] componentsInChildren = GetComponentsInChildren<Image>();
-        foreach (Image image in componentsInChildren)
+        foreach (Image image in GetComponentsInChildren<Image>())
         {
             image.color = text.color;
         }
