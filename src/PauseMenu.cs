@@ -27,12 +27,11 @@ public class PauseMenu : MonoBehaviour
             return;
         }
         obj.layer = newLayer;
-        foreach (Transform item in obj.transform)
+        foreach (Transform child in obj.transform)
         {
-            Transform transform = item;
-            if (transform != null)
+            if (child != null)
             {
-                SetLayerRecursively(transform.gameObject, newLayer);
+                SetLayerRecursively(child.gameObject, newLayer);
             }
         }
     }
@@ -46,8 +45,7 @@ public class PauseMenu : MonoBehaviour
             firstMenu.EnterMenu();
             return;
         }
-        OtherMenu[] array = otherMenus;
-        foreach (OtherMenu otherMenu in array)
+        foreach (OtherMenu otherMenu in otherMenus)
         {
             if (otherMenu.menuName == menuName)
             {
@@ -59,7 +57,7 @@ public class PauseMenu : MonoBehaviour
 
     private void OpenMenuAfter()
     {
-        fakeMarble = UnityEngine.Object.Instantiate(marbleModel, base.transform, instantiateInWorldSpace: true);
+        fakeMarble = UnityEngine.Object.Instantiate(marbleModel, transform, instantiateInWorldSpace: true);
         SetLayerRecursively(fakeMarble, LayerMask.NameToLayer("UI"));
     }
 
@@ -76,15 +74,15 @@ public class PauseMenu : MonoBehaviour
     {
         if (fakeMarble != null)
         {
-            Vector3 targetPosition = base.transform.TransformPoint(new Vector3(0.3f, 0f, 0.6f));
+            Vector3 targetPosition = transform.TransformPoint(new Vector3(0.3f, 0f, 0.6f));
             Quaternion targetRotation;
             if (isTopMode)
             {
-                targetRotation = base.transform.rotation * Quaternion.Euler(-90f, 30f, 0f) * Quaternion.Euler(0f, topIndex * 60f, 0f);
+                targetRotation = transform.rotation * Quaternion.Euler(-90f, 30f, 0f) * Quaternion.Euler(0f, topIndex * 60f, 0f);
             }
             else
             {
-                targetRotation = base.transform.rotation * Quaternion.Euler(-30f, 0f, 0f) * Quaternion.Euler(0f, Time.unscaledTime * 90f, 0f);
+                targetRotation = transform.rotation * Quaternion.Euler(-30f, 0f, 0f) * Quaternion.Euler(0f, Time.unscaledTime * 90f, 0f);
             }
             fakeMarble.transform.position = Vector3.Lerp(fakeMarble.transform.position, targetPosition, 5 * Time.unscaledDeltaTime);
             fakeMarble.transform.rotation = Quaternion.Slerp(fakeMarble.transform.rotation, targetRotation, 5 * Time.unscaledDeltaTime);
