@@ -25,15 +25,15 @@ public class ModuleBox : Saveable
 	}
 	private float SmoothLerp(float a, float b, float t)
 	{
-		if ((double)t < 0.0)
+		if (t < 0.0)
 		{
 			return a;
 		}
-		if ((double)t > 1.0)
+		if (t > 1.0)
 		{
 			return b;
 		}
-		if ((double)t < 0.5)
+		if (t < 0.5)
 		{
 			return a + (b - a) * 2f * t * t;
 		}
