@@ -120,7 +120,7 @@ public class ModuleMenu : MonoBehaviour
 		if (mouse.magnitude > 10.0f)
 		{
 			float angle = Mathf.Atan2(mouse.y, mouse.x);
-			angle *= (180.0f / 3.1415927f);
+			angle *= (180.0f / Mathf.PI);
 			angle = 90.0f - angle;
 			if (angle < 0.0f) angle += 360.0f;
 			angle /= 360.0f;

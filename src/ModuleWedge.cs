@@ -33,7 +33,7 @@ public class ModuleWedge : MonoBehaviour
 	{
 		for (int i = 0; i < 102; i++)
 		{
-			float angle = ((minAngle + (maxAngle - minAngle) * (i / 2) / 50.0f) * 3.1415927f / 180.0f);
+			float angle = ((minAngle + (maxAngle - minAngle) * (i / 2) / 50.0f) * Mathf.PI / 180.0f);
 			float radius = (size) * (0.1f + thickness * (i % 2));
 			vertices[i] = new Vector3(radius * Mathf.Sin(angle),radius * Mathf.Cos(angle) - 0.11f,0.0f );
 		}
