@@ -52,7 +52,7 @@ public class MarbleCamera : MonoBehaviour
     {
         distance = regularDistance;
         offset = 0;
-        marbleLookingRotation = Quaternion.Euler(57.29578f * pitch, 57.29578f * yaw, 0);
+        marbleLookingRotation = Quaternion.Euler(Mathf.Rad2Deg * pitch, Mathf.Rad2Deg * yaw, 0);
     }
 
     private Quaternion marbleLookingRotation;
@@ -138,7 +138,7 @@ public class MarbleCamera : MonoBehaviour
             yaw += leftRight * xs;
             pitch -= upDown * xs;
             pitch = Mathf.Clamp(pitch, -1.5f, 1.5f);
-            Quaternion r = Quaternion.Euler(57.29578f * pitch, 57.29578f * yaw, 0);
+            Quaternion r = Quaternion.Euler(Mathf.Rad2Deg * pitch, Mathf.Rad2Deg * yaw, 0);
             freePosition += InputSystem.GetControl("Vertical", false) * 30f * Time.deltaTime * (r * Vector3.forward);
             freePosition += InputSystem.GetControl("Horizontal", false) * 30f * Time.deltaTime * (r * Vector3.right);
             transform.position = freePosition;
@@ -229,13 +229,13 @@ public class MarbleCamera : MonoBehaviour
 
         if (marble.gravityStrength < 0.001f)
         {
-            marbleLookingRotation = marbleLookingRotation * Quaternion.Euler(0, 57.29578f * leftRight2 * xm, 0);
-            marbleLookingRotation = marbleLookingRotation * Quaternion.Euler(-57.29578f * upDown2 * xm, 0, 0);
+            marbleLookingRotation = marbleLookingRotation * Quaternion.Euler(0, Mathf.Rad2Deg * leftRight2 * xm, 0);
+            marbleLookingRotation = marbleLookingRotation * Quaternion.Euler(-Mathf.Rad2Deg * upDown2 * xm, 0, 0);
         }
         else
         {
-            marbleLookingRotation = Quaternion.FromToRotation(Vector3.up, -marble.gravityDirection) * Quaternion.Euler(0, 57.29578f * leftRight2 * xm, 0) * Quaternion.FromToRotation(-marble.gravityDirection, Vector3.up) * marbleLookingRotation;
-            Quaternion nextRotation = marbleLookingRotation * Quaternion.Euler(-57.29578f * upDown2 * xm, 0, 0);
+            marbleLookingRotation = Quaternion.FromToRotation(Vector3.up, -marble.gravityDirection) * Quaternion.Euler(0, Mathf.Rad2Deg * leftRight2 * xm, 0) * Quaternion.FromToRotation(-marble.gravityDirection, Vector3.up) * marbleLookingRotation;
+            Quaternion nextRotation = marbleLookingRotation * Quaternion.Euler(-Mathf.Rad2Deg * upDown2 * xm, 0, 0);
             if(Vector3.Angle(nextRotation * Vector3.up, -marble.gravityDirection) < 86)
             {
                 marbleLookingRotation = nextRotation;
@@ -246,7 +246,7 @@ public class MarbleCamera : MonoBehaviour
                 for(int i = 0; Vector3.Angle(nextRotation * Vector3.up, -marble.gravityDirection) < 86 && i < 20; ++i)
                 {
                     marbleLookingRotation = nextRotation;
-                    nextRotation = marbleLookingRotation * Quaternion.Euler(-57.29578f * upDown2 * xm * 0.05f, 0, 0);
+                    nextRotation = marbleLookingRotation * Quaternion.Euler(-Mathf.Rad2Deg * upDown2 * xm * 0.05f, 0, 0);
                     float angle = Vector3.Angle(nextRotation * Vector3.up, -marble.gravityDirection);
                 }
             }
@@ -353,7 +353,7 @@ public class MarbleCamera : MonoBehaviour
     {
         yaw = newYaw;
         pitch = newPitch;
-        marbleLookingRotation = Quaternion.Euler(57.29578f * pitch, 57.29578f * yaw, 0);
+        marbleLookingRotation = Quaternion.Euler(Mathf.Rad2Deg * pitch, Mathf.Rad2Deg * yaw, 0);
     }
 
     public void MoveBack()
