@@ -180,10 +180,10 @@ public class Menu : MonoBehaviour
             MenuSounds.instance.GetComponent<AudioSource>().PlayOneShot(pressSound);
             ExitMenu();
         }
-        for (int k = 0; k < options.Length; k++)
+        for (int i = 0; i < options.Length; i++)
         {
-            MenuOption menuOption = options[k];
-            menuOption.selected = k == selectedIndex;
+            MenuOption menuOption = options[i];
+            menuOption.selected = i == selectedIndex;
             menuOption.yOffset = offsetIndex;
         }
         int previousOffsetIndex = offsetIndex;
