@@ -10,10 +10,10 @@ public class MenuCredits : MonoBehaviour
 
     private void Update()
     {
-        pm.SetFakeMarbleOn(on: false);
+        pm.SetFakeMarbleOn(false);
         if (t > 0.1f)
         {
-            credits.gameObject.SetActive(value: true);
+            credits.gameObject.SetActive(true);
         }
         float progress = t / 60f;
         credits.localPosition = new Vector3(0f, -17f + 29f * progress, 2f);
@@ -27,8 +27,8 @@ public class MenuCredits : MonoBehaviour
 
     public void ResetCredits()
     {
-        pm.SetFakeMarbleOn(on: true);
-        credits.gameObject.SetActive(value: false);
+        pm.SetFakeMarbleOn(true);
+        credits.gameObject.SetActive(false);
         t = 0f;
     }
 }

@@ -75,7 +75,7 @@ public class OverlayCamera : MonoBehaviour
                     gameIsPaused = true;
                     pauseMenu.gameObject.SetActive(true);
                     pauseMenu.OpenMenu("");
-                    InputSystem.SetInMenu(isInMenu: true);
+                    InputSystem.SetInMenu(true);
                     FindObjectOfType<MarbleCamera>()?.UpdatePortalOverlayVisibility();
                     Cursor.lockState = CursorLockMode.None;
                     Cursor.visible = true;
@@ -96,7 +96,7 @@ public class OverlayCamera : MonoBehaviour
     {
         pauseMenu.gameObject.SetActive(true);
         pauseMenu.OpenMenu(menuName);
-        InputSystem.SetInMenu(isInMenu: true);
+        InputSystem.SetInMenu(true);
         Cursor.lockState = CursorLockMode.None;
         Cursor.visible = true;
         displayDarkBackground2 = true;
@@ -106,13 +106,13 @@ public class OverlayCamera : MonoBehaviour
     {
         if (currentMenu != null)
         {
-            currentMenu.gameObject.SetActive(value: false);
+            currentMenu.gameObject.SetActive(false);
         }
         currentMenu = null;
         pauseMenu.CloseMenu();
-        pauseMenu.gameObject.SetActive(value: false);
+        pauseMenu.gameObject.SetActive(false);
         gameIsPaused = false;
-        InputSystem.SetInMenu(isInMenu: false);
+        InputSystem.SetInMenu(false);
         FindObjectOfType<MarbleCamera>()?.UpdatePortalOverlayVisibility();
         Cursor.lockState = CursorLockMode.Locked;
         Cursor.visible = false;
