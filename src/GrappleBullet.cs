@@ -13,9 +13,9 @@ public class GrappleBullet : MonoBehaviour
         transform.rotation = Quaternion.FromToRotation(transform.forward, GetComponent<Rigidbody>().velocity) * transform.rotation;
 
         // If there is something stopping the grapple, just destroy
-        Transform bbb = gp.transform;
+        Transform marble = gp.transform;
         RaycastHit rh;
-        if (Physics.Raycast(bbb.position, transform.position - bbb.position, out rh, (transform.position - bbb.position).magnitude)
+        if (Physics.Raycast(marble.position, transform.position - marble.position, out rh, (transform.position - marble.position).magnitude)
             && rh.collider.attachedRigidbody != GetComponent<Rigidbody>())
         {
             destroyTimer = 0.2f;
