@@ -28,15 +28,15 @@ public class ExtraOption : MonoBehaviour
 
     private void RemoveExtraOption()
     {
-        List<MenuOption> list = new List<MenuOption>(menu.options);
-        int num = list.IndexOf(extraOption);
-        list.RemoveAt(num);
-        menu.options = list.ToArray();
-        for (int i = num; i < list.Count; i++)
+        List<MenuOption> options = new List<MenuOption>(menu.options);
+        int index = options.IndexOf(extraOption);
+        options.RemoveAt(index);
+        menu.options = options.ToArray();
+        for (int i = index; i < options.Count; i++)
         {
-            list[i].MoveUp();
+            options[i].MoveUp();
         }
-        extraOption.gameObject.SetActive(value: false);
+        extraOption.gameObject.SetActive(false);
     }
 
     public void ExtraCallback()
