@@ -10,8 +10,7 @@ public class DS4ControllerAdjustment : MonoBehaviour, Adjustment, HasMenuValue
     public void AdjustLeft()
     {
         var i = ControllerFXSystem.GetController();
-        unchecked
-        { i--; }
+        i--;
         // Stepping left from -1 wraps to the last controller; with no controllers, that is -1
         // again.
         if (i < -1)
@@ -24,8 +23,7 @@ public class DS4ControllerAdjustment : MonoBehaviour, Adjustment, HasMenuValue
     public void AdjustRight()
     {
         var i = ControllerFXSystem.GetController();
-        unchecked
-        { i++; }
+        i++;
         if (i >= ControllerFXSystem.NumControllers())
         {
             i = -1;
