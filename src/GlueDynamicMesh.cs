@@ -170,7 +170,7 @@ public class GlueDynamicMesh : MonoBehaviour
                             {
                                 atLeastOneVertex = true;
 
-                                int edge = System.Convert.ToInt32(triConfig[l * 3 + m]) - (int)System.Convert.ToChar('0');
+                                int edge = System.Convert.ToInt32(triConfig[l * 3 + m]) - System.Convert.ToChar('0');
 
                                 if (vertexIndices[edge] < 0)
                                 {
