@@ -591,7 +591,7 @@ public class Cybur : Saveable
                     Vector3 pos = cubie.GetComponentInChildren<BoxCollider>().transform.position - transform.forward * 2f;
                     Quaternion rot = transform.rotation * Quaternion.Euler(-90f, 0f, 0f);
 
-                    GameObject tileObj = (GameObject) Instantiate(tilePrefab, pos, rot, cubie);
+                    GameObject tileObj = Instantiate(tilePrefab, pos, rot, cubie);
 
                     toCleanup.Add(tileObj);
 
@@ -671,7 +671,7 @@ public class Cybur : Saveable
                 Vector3 pos = cubie.GetComponentInChildren<BoxCollider>().transform.position - transform.forward * 2f;
                 Quaternion rot = transform.rotation;
 
-                GameObject gun = (GameObject)Instantiate(gunPrefab, pos, rot, cubie);
+                GameObject gun = Instantiate(gunPrefab, pos, rot, cubie);
 
                 toCleanup.Add(gun);
             }
@@ -689,7 +689,7 @@ public class Cybur : Saveable
                 Vector3 pos = cubie.GetComponentInChildren<BoxCollider>().transform.position;
                 Quaternion rot = transform.rotation * Quaternion.Euler(-90f, 0f, 0f);
 
-                GameObject block = (GameObject) Instantiate(blockPrefab, pos, rot, cubie);
+                GameObject block = Instantiate(blockPrefab, pos, rot, cubie);
                 block.GetComponent<CyburSpawnCube>().cybur = this;
 
                 toCleanup.Add(block);
@@ -768,9 +768,9 @@ public class Cybur : Saveable
             }
             
             Transform cube = cubies[i].GetComponentInChildren<BoxCollider>().transform;
-            GameObject scubeImLep = (GameObject)Instantiate(blockPPrefab, cube.position, cube.rotation);
-            scubeImLep.GetComponent<Rigidbody>().velocity = transform.TransformVector(cube.localPosition) * 5f;
-            scubeImLep.GetComponent<ShrinkDestroy>().SetScaleTimer(5f);
+            GameObject cubePiece = Instantiate(blockPPrefab, cube.position, cube.rotation);
+            cubePiece.GetComponent<Rigidbody>().velocity = transform.TransformVector(cube.localPosition) * 5f;
+            cubePiece.GetComponent<ShrinkDestroy>().SetScaleTimer(5f);
         }
 
         if (BossFlagSaving.GetBossIons() == 0)
@@ -779,14 +779,14 @@ public class Cybur : Saveable
 
             for (int i = 0; i < 10; i++)
             {
-                GameObject insaveIon = (GameObject)Instantiate(ionPrefab, transform.position + Vector3.up * (i * 0.7f - 3.5f), transform.rotation);
-                insaveIon.GetComponentInChildren<IonCell>().notInSaveFile = true;
+                GameObject spawnIon = Instantiate(ionPrefab, transform.position + Vector3.up * (i * 0.7f - 3.5f), transform.rotation);
+                spawnIon.GetComponentInChildren<IonCell>().notInSaveFile = true;
             }
         }
 
         Instantiate(pcPrefab, transform.position + Vector3.up * 3.5f, transform.rotation);
 
-        GameObject exp = (GameObject) Instantiate(explosionPrefab);
+        GameObject exp = Instantiate(explosionPrefab);
         exp.transform.localScale *= 5f;
         exp.transform.position = transform.position;
 
