@@ -64,7 +64,7 @@ public class Kairal : Saveable, HasOnRespawn
     {
         if (music.timeSamples > 7408800)
         {
-            music.timeSamples += -7338240;
+            music.timeSamples -= 7338240;
         }
 
         if (started)
@@ -96,8 +96,8 @@ public class Kairal : Saveable, HasOnRespawn
         totalTime += Time.deltaTime;
         stateTime += Time.deltaTime;
 
-        float barrelDistance = 0f;
-		float bobHeight = 0f, pitch = 0f, peakRoll = 0f, yaw = 0f;
+        float distance = 0f;
+		float bobHeight = 0f, pitch = 0f, flap = 0f, yaw = 0f;
 		var currentState = state;
         
         if (interiorState >= 0 && interiorT > 1f && ModuleLists.GetControl("blast") >= 0.5f)
@@ -133,10 +133,10 @@ public class Kairal : Saveable, HasOnRespawn
 		{
 			case KairalState.IDLE:
 			{
-                    barrelDistance = -70f * (1f - startT + 1f - 0.006f * mainh);
-                    peakRoll = 15f * Mathf.Sin(stateTime * 2f * (float)Mathf.PI);
+                    distance = -70f * (1f - startT + 1f - 0.006f * mainh);
+                    flap = 15f * Mathf.Sin(stateTime * 2f * Mathf.PI);
 			        yaw = theta;
-			        bobHeight = mainh + 2f*Mathf.Cos(stateTime * 2f * (float) Mathf.PI) - 2f;
+			        bobHeight = mainh + 2f*Mathf.Cos(stateTime * 2f * Mathf.PI) - 2f;
 			        
 			        if (stateTime >= 2f)
 			        {
@@ -158,7 +158,7 @@ public class Kairal : Saveable, HasOnRespawn
 			    else
 			        t2 = (stateTime - 12f) / 6f;
 
-			    float t = 0.5f - 0.5f * Mathf.Cos(t2 * (float)Mathf.PI);
+			    float t = 0.5f - 0.5f * Mathf.Cos(t2 * Mathf.PI);
 
 			    float t3 = 0f;
 			    if (stateTime > 3f && stateTime < 15f)
@@ -166,11 +166,11 @@ public class Kairal : Saveable, HasOnRespawn
 			        t3 = (stateTime - 3f) / 12f;
 			    }
 
-                barrelDistance = -70f * Mathf.Cos(t2 * (float)Mathf.PI) * (1f - 0.006f * mainh);
-			    peakRoll = 10f / (1f + Mathf.Pow(2.15f * (t2 - 0.5f), 100));
-			    peakRoll += 30f * t3 * (1f - t3) * Mathf.Cos(t3 * 100f);
-                bobHeight = mainh - 8f + 8f * Mathf.Cos(t * (float)Mathf.PI * 2f);
-			    pitch = 10f * Mathf.Sin(t * (float)Mathf.PI * 2f);
+                distance = -70f * Mathf.Cos(t2 * Mathf.PI) * (1f - 0.006f * mainh);
+			    flap = 10f / (1f + Mathf.Pow(2.15f * (t2 - 0.5f), 100));
+			    flap += 30f * t3 * (1f - t3) * Mathf.Cos(t3 * 100f);
+                bobHeight = mainh - 8f + 8f * Mathf.Cos(t * Mathf.PI * 2f);
+			    pitch = 10f * Mathf.Sin(t * Mathf.PI * 2f);
 			    pitch += 40f / (1f + Mathf.Pow(20f * t - 10f, 2f));
 			    yaw = theta;
 			    
@@ -197,9 +197,9 @@ public class Kairal : Saveable, HasOnRespawn
 			{
                     float t = stateTime / 2f;
 
-                    barrelDistance = (90f - 20f * Mathf.Cos(t * (float)Mathf.PI)) * (1f - 0.006f * mainh);
-				    peakRoll = 15f * Mathf.Sin(stateTime * 2f * Mathf.PI);
-                    bobHeight = mainh + 2f * Mathf.Cos(stateTime * 2f * (float) Mathf.PI) - 2f;
+                    distance = (90f - 20f * Mathf.Cos(t * Mathf.PI)) * (1f - 0.006f * mainh);
+				    flap = 15f * Mathf.Sin(stateTime * 2f * Mathf.PI);
+                    bobHeight = mainh + 2f * Mathf.Cos(stateTime * 2f * Mathf.PI) - 2f;
 					theta += 30f * t * Time.deltaTime;
 					yaw = theta + 90f * t;
 
@@ -212,9 +212,9 @@ public class Kairal : Saveable, HasOnRespawn
 			}
 			case KairalState.FLYAROUND:
 			{
-				    barrelDistance = 110f * (1f - 0.006f * mainh);
-				    peakRoll = 15f * Mathf.Sin(stateTime * 2f * (float) Mathf.PI);
-                    bobHeight = mainh + 2f * Mathf.Cos(stateTime * 2f * (float) Mathf.PI) - 2f;
+				    distance = 110f * (1f - 0.006f * mainh);
+				    flap = 15f * Mathf.Sin(stateTime * 2f * Mathf.PI);
+                    bobHeight = mainh + 2f * Mathf.Cos(stateTime * 2f * Mathf.PI) - 2f;
 					theta += 30f * Time.deltaTime;
 					yaw = theta + 90f;
 
@@ -232,16 +232,16 @@ public class Kairal : Saveable, HasOnRespawn
 			{
 				    float t = 1f - stateTime / 2f;
 
-                    barrelDistance = (90f - 20f * Mathf.Cos(t * (float)Mathf.PI)) * (1f - 0.006f * mainh);
-				    peakRoll = 15f * Mathf.Sin(stateTime * 2f * (float) Mathf.PI);
-                    bobHeight = mainh + 2f * Mathf.Cos(stateTime * 2f * (float) Mathf.PI) - 2f;
+                    distance = (90f - 20f * Mathf.Cos(t * Mathf.PI)) * (1f - 0.006f * mainh);
+				    flap = 15f * Mathf.Sin(stateTime * 2f * Mathf.PI);
+                    bobHeight = mainh + 2f * Mathf.Cos(stateTime * 2f * Mathf.PI) - 2f;
 					theta += 30f * t * Time.deltaTime;
 					yaw = theta + 180f - 90f * t;
 
 					if (stateTime >= 2f)
 					{
 					    theta += 180f;
-					    barrelDistance = -barrelDistance;
+					    distance = -distance;
                         state = KairalState.IDLE;
 						stateTime = 0f;
 					}
@@ -249,18 +249,18 @@ public class Kairal : Saveable, HasOnRespawn
 			}
 		}
 
-        transform.localPosition = new Vector3(barrelDistance * Mathf.Sin(Mathf.Deg2Rad * theta), 50f + bobHeight, barrelDistance * Mathf.Cos(Mathf.Deg2Rad * theta));
+        transform.localPosition = new Vector3(distance * Mathf.Sin(Mathf.Deg2Rad * theta), 50f + bobHeight, distance * Mathf.Cos(Mathf.Deg2Rad * theta));
 		transform.localRotation = Quaternion.Euler(pitch, yaw, 0f);
 
-        wingL.localRotation = Quaternion.Euler(-90f + peakRoll, -90f, 90f);
-        wingR.localRotation = Quaternion.Euler(-90f + peakRoll, 90f, -90f);
+        wingL.localRotation = Quaternion.Euler(-90f + flap, -90f, 90f);
+        wingR.localRotation = Quaternion.Euler(-90f + flap, 90f, -90f);
 
-        if(peakRoll < 0f && prevflap >= 0f && started)
+        if(flap < 0f && prevflap >= 0f && started)
         {
             GetComponent<AudioSource>().Play();
         }
 
-        prevflap = peakRoll;
+        prevflap = flap;
 
         drill.localRotation = Quaternion.Euler(0, 0, totalTime * 360f);
 
