@@ -44,7 +44,7 @@ public class DatacenterFanBlades : Saveable
 
         if(stoppingT < -0.5f)
         {
-            rotAngle += 1440f * Time.deltaTime;
+            rotAngle += spinSpeed * Time.deltaTime;
 
             // A stop request waits for the angle to pass 360°, so slowing always starts from 0°.
             if(stoppingT > -1.5f && rotAngle > 360f)
