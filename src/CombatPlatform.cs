@@ -27,12 +27,12 @@ public class CombatPlatform : MonoBehaviour
 
     private void FixedUpdate()
     {
-        bool enemy = true;
+        bool enemiesCleared = true;
         foreach (GameObject b in enemies) 
         {
             if (b != null && !b.GetComponent<CanTestIfExploded>().HasExploded())
             {
-                enemy = false;
+                enemiesCleared = false;
                 break;
             }
         }
@@ -63,7 +63,7 @@ public class CombatPlatform : MonoBehaviour
             float d = Mathf.Max(Mathf.Abs(marble.x - transform.position.x), Mathf.Abs(marble.z - transform.position.z));
             if (d < 2.0f)
             {
-                if (enemy)
+                if (enemiesCleared)
                 {
                     targetY = 60.0f;
                 }
