@@ -57,7 +57,7 @@ public class PauseMenu : MonoBehaviour
 
     private void OpenMenuAfter()
     {
-        fakeMarble = UnityEngine.Object.Instantiate(marbleModel, transform, instantiateInWorldSpace: true);
+        fakeMarble = Instantiate(marbleModel, transform, true);
         SetLayerRecursively(fakeMarble, LayerMask.NameToLayer("UI"));
     }
 
@@ -65,7 +65,7 @@ public class PauseMenu : MonoBehaviour
     {
         if (fakeMarble != null)
         {
-            UnityEngine.Object.Destroy(fakeMarble);
+            Destroy(fakeMarble);
         }
         InputSystem.DisableControlsTimed(0.3f);
     }
