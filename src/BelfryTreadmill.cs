@@ -3,21 +3,21 @@ public class BelfryTreadmill : MonoBehaviour
 {
   private void Update()
   {
-    float xval = transform.localPosition.z;
-    xval += Time.deltaTime * 2.5f;
+    float zval = transform.localPosition.z;
+    zval += Time.deltaTime * 2.5f;
 
-    if (xval >= -18)
+    if (zval >= -18)
     {
-      xval -= 40;
+      zval -= 40;
     }
 
     float yval = 143.5f;
-    if (xval < -18 - 36)
+    if (zval < -18 - 36)
     {
       yval = 146.5f;
     }
 
     transform.localPosition = new Vector3(transform.localPosition.x,
-        yval, xval);
+        yval, zval);
   }
 }
