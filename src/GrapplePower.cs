@@ -29,7 +29,7 @@ public class GrapplePower : MonoBehaviour
         chain.transform.localScale = Vector3.one;
     }
 
-    public void Grapple(Rigidbody bullet)
+    public void Grapple(Rigidbody newPivot)
     {
         if (!grappling)
         {
@@ -50,7 +50,7 @@ public class GrapplePower : MonoBehaviour
         grappling = true;
         wasHoldingLeft = true;
 
-        pivot = bullet;
+        pivot = newPivot;
 
         Vector3 startPos = transform.position + transform.up * 0.2f;
         Vector3 endPos = pivot.position;
