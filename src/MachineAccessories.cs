@@ -779,9 +779,9 @@ public class Kronkar: Saveable, HasOnRespawn {
 
         if(players.Length > 0 && activated) {
 
-            Vector3 toPlayer = players[0].transform.position;
+            Vector3 playerPosition = players[0].transform.position;
             Vector3 position = gunDome.position;
-            Vector3 towards = toPlayer - position;
+            Vector3 towards = playerPosition - position;
             float yaw = Mathf.Atan2(towards.z, towards.x) * Mathf.Rad2Deg;
             gunDome.rotation = Quaternion.Euler(-90, 0, 90 - yaw);
 
