@@ -7,12 +7,12 @@ public class FixMissingMeshColliders : MonoBehaviour
 {
     public List<MeshCollider> GetAllMissingMeshColliders()
     {
-        List<GameObject> list = new List<GameObject>(); 
+        List<GameObject> rootObjects = new List<GameObject>(); 
         var scene = SceneManager.GetActiveScene();
-        scene.GetRootGameObjects(list);
+        scene.GetRootGameObjects(rootObjects);
 
         List<MeshCollider> result = new List<MeshCollider>();
-        foreach (var rootGameObject in list)
+        foreach (var rootGameObject in rootObjects)
         {
             var childrenMeshColliders = rootGameObject.GetComponentsInChildren<MeshCollider>(true);
             foreach (var meshCollider in childrenMeshColliders)
